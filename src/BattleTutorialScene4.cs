@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class BattleTutorialScene4 : MonoBehaviour {
+
+	public PlayableBattle manager;
+
+	private GameObject objWindow;
+
+	// Use this for initialization
+	void Start () {
+		
+		var main = this.manager.ResourceLoad("prefab/BattleUI/Tuto4");
+		
+		this.objWindow = (GameObject)Instantiate(main);
+		this.objWindow.transform.SetParent(this.manager.uiCanvas2.transform, false);
+
+		// This fills playerSpine[1]'s skill gauge so the skill hint can be used right away.
+		this.manager.playerSpine[1].currentSkillGauge = this.manager.playerSpine[1].maxSkillGauge;
+	}
+	
+	// Update is called once per frame
+	void Update () {
+
+		if (Input.GetMouseButtonUp(0)) {
+			
+			this.Term();
+		}
+	}
+
+	/// <summary>
+	/// 後始末.
+	/// </summary>
+	void Term() {
+
+		// Skill gauge buildup is switched back on for every player when this hint closes.
+		for (int i = 0; i < this.manager.playerSpine.Length; ++i) {
+
+			this.manager.playerSpine[i].skillGageNotAccumulate = false;
+		}
+
+		Destroy(this.objWindow);
+		Destroy(this);
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace SPFX
+{
+    // SPFX
+
+    public class SPFXCamera : SPFXCameraBase
+    {
+    }
+}
