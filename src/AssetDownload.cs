@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using AssetLoader;
-using Network;
 using UnityEngine;
-using UniRx;
 
 
 /// <summary>

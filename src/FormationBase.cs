@@ -37,6 +37,14 @@ public class FormationBase : MonoBehaviour {
 		FormationStateMax,
 	}
 
+	/// The cell values of effective[,] by the names DrawTerrainCellExtend uses: 1 fixed, 2 percent.
+	public static class Effective {
+		public const int ATK1 = (int)FormationState.AtkUpIm, ATK2 = (int)FormationState.AtkUpPer;
+		public const int DEF1 = (int)FormationState.DefUpIm, DEF2 = (int)FormationState.DefUpPer;
+		public const int AGI1 = (int)FormationState.AgiUpIm, AGI2 = (int)FormationState.AgiUpPer;
+		public const int INT1 = (int)FormationState.IntUpIm, INT2 = (int)FormationState.IntUpPer;
+	}
+
 	/// <summary>
 	/// x_pos is used per column and z_pos per row. SetFormation mirrors x for the enemy side.
 	/// </summary>

@@ -98,7 +98,7 @@ public class KerberosBattle : PlayableBattle
         // Admission
         taskTable[(int)MainState.AdmissionInit].funcTable = AdmissionInit;
         taskTable[(int)MainState.AdmissionLoop].funcTable = AdmissionLoop;
-        taskTable[(int)MainState.TutorialScene1].funcTable = TutotiralScene1;
+        taskTable[(int)MainState.TutotiralScene1].funcTable = TutotiralScene1;
         //BattleStart
         taskTable[(int)MainState.BattleStart].funcTable = BattleStart;
         taskTable[(int)MainState.BattleStartLoop].funcTable = BattleStartLoop;

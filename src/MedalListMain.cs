@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using AssetLoader;
-using GameData.Constant;
 using UnityEngine;
-using UnityEngine.Events;
 using Behavior = CommonButton.Behavior;
-using Range = GameData.Constant.ConstData.Range;
+using Range = ConstData.Range;
 
 public class MedalListMain : MonoBehaviour {
     /// <summary>
@@ -373,7 +371,7 @@ public class MedalListMain : MonoBehaviour {
     #endregion
     
     public void OnClickSortWindow() {
-        sortWindow.Show();
+        sortWindow.Show(null);
     }
 
     public MenuMedal GetMenuMedal(long medalId) {

@@ -1,4 +1,3 @@
-using GameData.Constant;
 using UnityEngine;
 
 public class Movie : MonoBehaviour {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GameData.Constant;
 using UnityEngine;
 
 using Behavior = CommonButton.Behavior;

@@ -709,7 +709,7 @@ public class PlayerStatus : MonoBehaviour
 
 	public void OnClickBasicStatusUp()
 	{
-		statusUpWindow.Show();
+		statusUpWindow.Show(null);
 	}
 
 	public void OnClickMedalAbiility(GameObject medalObj)
@@ -720,7 +720,7 @@ public class PlayerStatus : MonoBehaviour
 
 		if(medalButton.menuMedal != null) {
 			selectMedalButton = medalButton;
-			abilityWindow.Show(medalButton.menuMedal.GetUserMedalID());
+			abilityWindow.Show(medalButton.menuMedal.GetUserMedalID(), null);
 		}
 	}
 	

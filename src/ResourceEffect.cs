@@ -15,7 +15,7 @@ public class ResourceEffect : BaseLoadEffect {
         }
         // The table is indexed by the state cast to int, so every state that Update can reach
         // needs an entry here.
-        taskTable = new funcArray[(int)AssetEffectState.TableSize];
+        taskTable = new funcArray[(int)AssetEffectState.MaxLength];
 
         taskTable[(int)AssetEffectState.LoadWait].funcTable = LoadWait;
         taskTable[(int)AssetEffectState.PlayWait].funcTable = PlayWait;

@@ -22,7 +22,7 @@ public class SelfEffect : BaseLoadEffect
             return;
         }
 
-        taskTable = new funcArray[(int)AssetEffectState.TableSize];
+        taskTable = new funcArray[(int)AssetEffectState.MaxLength];
 
         taskTable[(int)AssetEffectState.LoadWait].funcTable = LoadWait;
         taskTable[(int)AssetEffectState.PlayWait].funcTable = PlayWait;

@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 
-using ConstData;
 
 /// <summary>
 /// Healing skill sequence driven by SkillHealState: aura, support animation, hit effects, a 2
@@ -66,7 +65,7 @@ public class SkillHeal : SkillBase
 		
 		//	サーチ
 		int offsetId = appData.masterSkills[skillId].skillOffsetType;
-		MasterSkillOffset masterSkillOffset = appData.masterSkillOffsets[offsetId];
+		MasterSkillOffsetData masterSkillOffset = appData.masterSkillOffsets[offsetId];
 		switch (masterSkillOffset.type)
 		{
 			//	自分が対象
@@ -205,7 +204,7 @@ public class SkillHeal : SkillBase
 		}
 		for( int i = 0; i < listTargetSpine.Count; i++ )
 		{
-			ShowDamageValue( spineChara, listTargetSpine[i], COEFFICIENT, TYPE );
+			ShowDamageValue( spineChara, listTargetSpine[i], COEFFICIENT, TYPE, 0 );
 		}
 		
 		totalTime = 0;
@@ -266,7 +265,7 @@ public class SkillHeal : SkillBase
 	private void SearchTarget()		//　　そのスキルの使用者をターゲットに
 	{
 		int offsetId = appData.masterSkills[skillId].skillOffsetType;
-		MasterSkillOffset masterSkillOffset = appData.masterSkillOffsets[offsetId];
+		MasterSkillOffsetData masterSkillOffset = appData.masterSkillOffsets[offsetId];
 
 		int[][] search = masterSkillOffset.offsets;
 		// Clears first so targets do not pile up across searches.
@@ -294,7 +293,7 @@ public class SkillHeal : SkillBase
 	private void SearchTargetAbsolutely()      //　　味方全員に効果
 	{
 		int offsetId = appData.masterSkills[skillId].skillOffsetType;
-		MasterSkillOffset masterSkillOffset = appData.masterSkillOffsets[offsetId];
+		MasterSkillOffsetData masterSkillOffset = appData.masterSkillOffsets[offsetId];
 
 		int[][] search = masterSkillOffset.offsets;
 		listTargetSpine.Clear();

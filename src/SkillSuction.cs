@@ -1,5 +1,4 @@
 using UnityEngine;
-using ConstData;
 
 /// <summary>
 /// Flies a soul particle along a quadratic Bezier from vecStart to vecEnd after delayTime, then

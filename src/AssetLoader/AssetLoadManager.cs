@@ -1219,6 +1219,7 @@ namespace AssetLoader
                                     if(www.isDone && null == www.error) {
                                         isError = false;
                                         dlObject = www.bytes;
+                                        File.WriteAllBytes(this.getAssetPath(target.bundle_name), dlObject);
                                         if(null != this.onDownloadAssetProgress) {
                                             // Reports 1 of the package's bundle count on each
                                             // success, not a running total.

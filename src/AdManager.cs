@@ -1,0 +1,56 @@
+using UnityEngine;
+
+/// <summary>
+/// Sets up the ad SDKs (ADG interstitials, Unity Ads, AdColony rewarded videos). The SDKs of this
+/// build only log; no ad is bought or sold here.
+/// </summary>
+public class AdManager : MonoBehaviour
+{
+	private static AdManager instance = null;
+
+	public bool isADGInterstitialReady = false;
+	public bool isUnityAdsReady = false;
+	/// <summary>The AdColony reward the next video is for (1 normal, 2/3 the quest bonus ads), 0 before InitAdColony.</summary>
+	public int adColonyRewardType = 0;
+
+	public static AdManager GetInstance()
+	{
+		if (instance == null) {
+			GameObject obj = new GameObject("AdManager");
+			DontDestroyOnLoad(obj);
+			instance = obj.AddComponent<AdManager>();
+		}
+		return instance;
+	}
+
+	/// <summary>Makes sure the manager exists (the Splash calls it once the token is in).</summary>
+	public static void Load()
+	{
+		GetInstance();
+	}
+
+	void OnDestroy()
+	{
+		if (instance == this) {
+			instance = null;
+		}
+	}
+
+	public void InitADGForInterstitial()
+	{
+		isADGInterstitialReady = true;
+		Debug.Log("AdManager: ADG interstitial set up");
+	}
+
+	public void InitUnityAds()
+	{
+		isUnityAdsReady = true;
+		Debug.Log("AdManager: Unity Ads set up");
+	}
+
+	public void InitAdColony(int rewardType)
+	{
+		adColonyRewardType = rewardType;
+		Debug.Log("AdManager: AdColony set up for reward type " + rewardType);
+	}
+}

@@ -1,0 +1,176 @@
+// Stand-in for the Unity player: sets persistentDataPath and the server URL, fills the scene table, loads the first
+// scene "Main", runs frames (each 1/30 s of game time) until a frame count or until the game quits, applies the taps
+// given on the command line or in a script file, prints every log line as it happens and at the end the screen as text.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+public static class Player
+{
+	class Scheduled
+	{
+		public int frame;
+		public string action;
+	}
+
+	const string Usage = "usage: Player [--data DIR] [--api-url URL | --server] [--frames N] [--script FILE] [--at FRAME:ACTION]...\n"
+		+ "  ACTION: tap Type.Method[ arg] | text VALUE | gui TEXT | key KEYCODE | drag X1,Y1 X2,Y2[ HOLD] | screen";
+
+	public static int Main(string[] args)
+	{
+		string data = null, apiUrl = null;
+		bool server = false;
+		int frames = 1800;
+		List<Scheduled> actions = new List<Scheduled>();
+		for (int i = 0; i < args.Length; i++) {
+			string a = args[i];
+			if (a.StartsWith(AppMain.API_URL_ARG, StringComparison.Ordinal)) { apiUrl = a.Substring(AppMain.API_URL_ARG.Length); continue; }
+			if (i + 1 >= args.Length && a != "--server") { Console.Error.WriteLine(Usage); return 2; }
+			switch (a) {
+			case "--data": data = args[++i]; break;
+			case "--api-url": apiUrl = args[++i]; break;
+			case "--server": server = true; break;
+			case "--frames": frames = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
+			case "--at": actions.Add(ParseAction(args[++i], ':')); break;
+			case "--script":
+				foreach (string line in File.ReadAllLines(args[++i])) {
+					string l = line.Trim();
+					if (l.Length > 0 && !l.StartsWith("#", StringComparison.Ordinal)) actions.Add(ParseAction(l, ' '));
+				}
+				break;
+			default: Console.Error.WriteLine(Usage); return 2;
+			}
+		}
+		actions = actions.OrderBy(x => x.frame).ToList();
+
+		if (data == null) data = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+		Directory.CreateDirectory(data);
+		Application.persistentDataPath = data;
+		Console.WriteLine("data: " + data);
+		GameServer.Server srv = null;
+		if (server) {
+			srv = new GameServer.Server();
+			srv.Start();
+			apiUrl = srv.Url;
+			Console.WriteLine("server: " + srv.Url);
+		}
+		if (apiUrl != null) Environment.SetEnvironmentVariable(AppMain.API_URL_ENV, apiUrl);
+
+		StandIn.SceneRoots["Main"] = "AppMain";
+		StandIn.SceneRoots["Battle"] = "Manager";
+		StandIn.SceneObjects["Battle"] = new[] { "UICamera", "DepthCamera" };
+		typeof(AppData).Assembly.GetTypes();	// the game's types, for FindType (scene roots, taps)
+		StandIn.Logged += line => Console.WriteLine("[f" + Time.frameCount.ToString("D4") + "] " + line);
+
+		StandIn.LoadScene("Main");
+		int next = 0;
+		while (Time.frameCount < frames && !StandIn.QuitRequested) {
+			// the actions for frame F are applied just before it runs (queued input is read at its start)
+			while (next < actions.Count && actions[next].frame <= Time.frameCount + 1) {
+				try { Apply(actions[next++].action); }
+				catch (Exception e) { StandIn.Log("action failed: " + e.Message); }
+			}
+			// the game's requests are real HTTP (HttpWebRequest) checked once a frame against a timeout in game time:
+			// while its request queue is busy, frames run at a device's 30 a second; otherwise as fast as they can
+			WebAPIProcess web = WebAPIProcess.GetInstance();
+			if (web != null && web.IsBusy()) Thread.Sleep((int)(StandIn.FrameTime * 1000));
+			try { StandIn.Step(); }
+			catch (Exception e) { StandIn.Log("frame failed: " + e.Message); }
+		}
+		if (StandIn.QuitRequested) StandIn.Log("quit");
+		Console.Write(ScreenText());
+		Console.WriteLine("exceptions: " + StandIn.Exceptions.Count);
+		if (srv != null) srv.Stop();
+		return 0;
+	}
+
+	static Scheduled ParseAction(string s, char sep)
+	{
+		int k = s.IndexOf(sep);
+		if (k < 0) throw new ArgumentException("expected FRAME" + sep + "ACTION: " + s);
+		return new Scheduled { frame = int.Parse(s.Substring(0, k).Trim(), CultureInfo.InvariantCulture), action = s.Substring(k + 1).Trim() };
+	}
+
+	static void Apply(string action)
+	{
+		int k = action.IndexOf(' ');
+		string verb = k < 0 ? action : action.Substring(0, k), rest = k < 0 ? "" : action.Substring(k + 1).Trim();
+		switch (verb) {
+		case "tap":
+			int sp = rest.IndexOf(' ');
+			string handler = sp < 0 ? rest : rest.Substring(0, sp);
+			StandIn.QueueTap(handler, TapArgs(handler, sp < 0 ? null : rest.Substring(sp + 1)));
+			break;
+		case "text":
+			UIInput input = StandIn.FindActive<UIInput>();
+			if (input == null) { StandIn.Log("text: no active UIInput"); break; }
+			StandIn.Log("text: " + rest);
+			input.value = rest;
+			break;
+		case "gui": StandIn.QueueGuiClick(rest); break;
+		case "key": StandIn.QueueKey((KeyCode)Enum.Parse(typeof(KeyCode), rest)); break;
+		case "drag":
+			string[] p = rest.Split(' ');
+			StandIn.QueueDrag(Point(p[0]), Point(p[1]), p.Length > 2 ? int.Parse(p[2], CultureInfo.InvariantCulture) : 1);
+			break;
+		case "screen": Console.Write(ScreenText()); break;
+		default: StandIn.Log("unknown action: " + action); break;
+		}
+	}
+
+	// One argument, converted to the handler's parameter type (int, enum, string...).
+	static object[] TapArgs(string handler, string arg)
+	{
+		if (arg == null) return new object[0];
+		int dot = handler.LastIndexOf('.');
+		Type type = dot < 0 ? null : StandIn.FindType(handler.Substring(0, dot));
+		MethodInfo m = type == null ? null : type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+			.FirstOrDefault(x => x.Name == handler.Substring(dot + 1) && x.GetParameters().Length == 1);
+		if (m == null) return new object[] { arg };
+		Type pt = m.GetParameters()[0].ParameterType;
+		if (pt.IsEnum) return new object[] { Enum.Parse(pt, arg) };
+		if (pt == typeof(string) || !typeof(IConvertible).IsAssignableFrom(pt)) return new object[] { arg };
+		return new object[] { Convert.ChangeType(arg, pt, CultureInfo.InvariantCulture) };
+	}
+
+	static Vector3 Point(string s)
+	{
+		string[] xy = s.Split(',');
+		return new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0f);
+	}
+
+	/// <summary>The active screen as text: the sub-scene, each shown label's or Text's text (with its object path),
+	/// each open window, and the IMGUI texts of the last frame.</summary>
+	public static string ScreenText()
+	{
+		StringBuilder sb = new StringBuilder();
+		sb.AppendLine("---- screen after frame " + Time.frameCount + " (scene " + Application.loadedLevelName + ") ----");
+		AppMain app = UnityEngine.Object.FindObjectOfType<AppMain>();
+		if (app != null) sb.AppendLine("sub-scene: " + app.GetScene());
+		foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			if (l.enabled && !string.IsNullOrEmpty(l.text)) sb.AppendLine("label " + PathOf(l.transform) + ": " + OneLine(l.text));
+		foreach (UnityEngine.UI.Text t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
+			if (t.enabled && !string.IsNullOrEmpty(t.text)) sb.AppendLine("text " + PathOf(t.transform) + ": " + OneLine(t.text));
+		foreach (CommonWindow w in UnityEngine.Object.FindObjectsOfType<CommonWindow>())
+			sb.AppendLine("window: " + w.name);
+		foreach (string g in StandIn.GuiTexts)
+			if (!string.IsNullOrEmpty(g)) sb.AppendLine("gui: " + OneLine(g));
+		sb.AppendLine("----");
+		return sb.ToString();
+	}
+
+	static string PathOf(Transform t)
+	{
+		string path = t.name;
+		for (Transform p = t.parent; p != null; p = p.parent) path = p.name + "/" + path;
+		return path;
+	}
+
+	static string OneLine(string s) { return s.Replace("\r", "").Replace("\n", "\\n"); }
+}

@@ -1,0 +1,282 @@
+// Stand-in for the Unity engine (UnityEngine): GameObject — components, active state, tags, layers, Find, SendMessage,
+// and the placeholder rules for prefabs that have no file (see DESIGN.md).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal List<Component> components = new List<Component>();
+		internal Transform transformCache;
+		internal bool activeSelfValue = true;
+		internal bool inScene;
+		internal bool dontDestroyOnLoad;
+		/// Made from a placeholder prefab (no file): GetComponent of a missing component adds it.
+		public bool isPlaceholder;
+		public string tag = "Untagged";
+		public int layer;
+
+		public GameObject() : this("New Game Object", true) { }
+		public GameObject(string name) : this(name, true) { }
+		public GameObject(string name, params Type[] components) : this(name, true)
+		{
+			foreach (Type t in components) AddComponent(t);
+		}
+		internal GameObject(string name, bool inScene)
+		{
+			this.name = name;
+			Component.pendingOwner = this;
+			transformCache = new Transform();
+			Component.pendingOwner = null;
+			transformCache.owner = this;
+			components.Add(transformCache);
+			if (inScene) StandIn.Register(this);
+		}
+
+		internal override void ResetForClone()
+		{
+			base.ResetForClone();
+			components = new List<Component>();
+			transformCache = null;
+			inScene = false;
+			dontDestroyOnLoad = false;
+		}
+
+		public Transform transform { get { return transformCache; } }
+		public GameObject gameObject { get { return this; } }
+		public bool activeSelf { get { return activeSelfValue; } }
+		public bool activeInHierarchy
+		{
+			get
+			{
+				if (!inScene || destroyed) return false;
+				for (Transform t = transformCache; t != null; t = t.parentTransform)
+					if (!t.owner.activeSelfValue) return false;
+				return true;
+			}
+		}
+		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+
+		public void SetActive(bool value)
+		{
+			if (activeSelfValue == value) return;
+			bool was = activeInHierarchy;
+			activeSelfValue = value;
+			bool now = activeInHierarchy;
+			if (was != now) StandIn.ActiveChanged(this, now);
+		}
+
+		public bool CompareTag(string tag) { return this.tag == tag; }
+
+		// ---- components ----
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type type)
+		{
+			if (type.IsAbstract) throw new ArgumentException("Cannot add component of abstract type " + type.Name);
+			if (typeof(Transform).IsAssignableFrom(type))
+			{
+				if (type.IsInstanceOfType(transformCache)) return transformCache;
+				Component.pendingOwner = this;
+				Transform nt = (Transform)Activator.CreateInstance(type, true);
+				Component.pendingOwner = null;
+				nt.owner = this;
+				transformCache.MoveTo(nt);
+				components[components.IndexOf(transformCache)] = nt;
+				transformCache.destroyed = true;
+				transformCache = nt;
+				return nt;
+			}
+			Component.pendingOwner = this;
+			Component c;
+			try { c = (Component)Activator.CreateInstance(type, true); }
+			finally { Component.pendingOwner = null; }
+			c.owner = this;
+			components.Add(c);
+			if (isPlaceholder) StandIn.FillSerialized(c);
+			MonoBehaviour b = c as MonoBehaviour;
+			if (b != null && inScene) StandIn.behaviours.Add(b);
+			if (activeInHierarchy) StandIn.Activate(c);
+			return c;
+		}
+
+		internal Component Find(Type type)
+		{
+			foreach (Component c in components)
+				if (type.IsInstanceOfType(c)) return c;
+			return null;
+		}
+
+		// on a placeholder a missing concrete component is added, as the prefab would have held it
+		internal bool CanAddPlaceholder(Type type)
+		{
+			return isPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters;
+		}
+
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component GetComponent(Type type)
+		{
+			Component c = Find(type);
+			if (c == null && CanAddPlaceholder(type)) c = AddComponent(type);
+			return c;
+		}
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in components)
+				for (Type t = c.GetType(); t != null; t = t.BaseType)
+					if (t.Name == type || t.FullName == type) return c;
+			if (isPlaceholder)
+			{
+				Type t = StandIn.FindType(type);
+				if (t != null && CanAddPlaceholder(t)) return AddComponent(t);
+			}
+			return null;
+		}
+
+		public T[] GetComponents<T>() { return Convert<T>(GetComponents(typeof(T))); }
+		public Component[] GetComponents(Type type)
+		{
+			List<Component> list = new List<Component>();
+			foreach (Component c in components) if (type.IsInstanceOfType(c)) list.Add(c);
+			return list.ToArray();
+		}
+
+		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+		public Component GetComponentInChildren(Type type, bool includeInactive)
+		{
+			Component c = FindInChildren(type, includeInactive);
+			if (c == null && CanAddPlaceholder(type)) c = FindInChildren(type, true) ?? AddComponent(type);
+			return c;
+		}
+		Component FindInChildren(Type type, bool includeInactive)
+		{
+			if (!includeInactive && inScene && !activeInHierarchy) return null;
+			Component c = Find(type);
+			if (c != null) return c;
+			foreach (Transform child in transformCache.children)
+			{
+				c = child.owner.FindInChildren(type, includeInactive);
+				if (c != null) return c;
+			}
+			return null;
+		}
+
+		public T[] GetComponentsInChildren<T>() { return Convert<T>(GetComponentsInChildren(typeof(T), false)); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Convert<T>(GetComponentsInChildren(typeof(T), includeInactive)); }
+		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			List<Component> list = new List<Component>();
+			CollectInChildren(type, includeInactive, list);
+			return list.ToArray();
+		}
+		void CollectInChildren(Type type, bool includeInactive, List<Component> list)
+		{
+			if (!includeInactive && inScene && !activeInHierarchy) return;
+			foreach (Component c in components) if (type.IsInstanceOfType(c)) list.Add(c);
+			foreach (Transform child in transformCache.children) child.owner.CollectInChildren(type, includeInactive, list);
+		}
+
+		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+		public Component GetComponentInParent(Type type)
+		{
+			for (Transform t = transformCache; t != null; t = t.parentTransform)
+			{
+				Component c = t.owner.Find(type);
+				if (c != null) return c;
+			}
+			if (CanAddPlaceholder(type)) return AddComponent(type);
+			return null;
+		}
+		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
+		public T[] GetComponentsInParent<T>(bool includeInactive)
+		{
+			List<Component> list = new List<Component>();
+			for (Transform t = transformCache; t != null; t = t.parentTransform)
+				foreach (Component c in t.owner.components) if (c is T) list.Add(c);
+			return Convert<T>(list.ToArray());
+		}
+
+		internal static T[] Convert<T>(Component[] cs)
+		{
+			T[] r = new T[cs.Length];
+			for (int i = 0; i < cs.Length; i++) r[i] = (T)(object)cs[i];
+			return r;
+		}
+
+		// ---- messages ----
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			foreach (Component c in components.ToArray())
+			{
+				MonoBehaviour b = c as MonoBehaviour;
+				if (b == null || b.destroyed) continue;
+				MethodInfo m = StandIn.FindMethod(b.GetType(), methodName, 1) ?? StandIn.FindMethod(b.GetType(), methodName, 0);
+				if (m == null) continue;
+				received = true;
+				try { m.Invoke(b, m.GetParameters().Length == 1 ? new object[] { value } : null); }
+				catch (TargetInvocationException e) { StandIn.LogException(e.InnerException); }
+			}
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			if (!activeInHierarchy) return;
+			SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+			foreach (Transform child in transformCache.children.ToArray())
+				child.owner.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+		}
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+		{
+			for (Transform t = transformCache; t != null; t = t.parentTransform)
+				t.owner.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+		}
+
+		// ---- find ----
+		public static GameObject Find(string name)
+		{
+			if (name.Contains("/"))
+			{
+				string path = name.TrimStart('/');
+				int slash = path.IndexOf('/');
+				string rootName = slash < 0 ? path : path.Substring(0, slash);
+				foreach (GameObject go in StandIn.sceneObjects.ToArray())
+				{
+					if (go.transformCache.parentTransform != null || go.name != rootName || !go.activeInHierarchy) continue;
+					if (slash < 0) return go;
+					Transform t = go.transformCache.FindPath(path.Substring(slash + 1), false);
+					if (t != null && t.owner.activeInHierarchy) return t.owner;
+				}
+				return null;
+			}
+			foreach (GameObject go in StandIn.sceneObjects)
+				if (go.name == name && go.activeInHierarchy) return go;
+			return null;
+		}
+		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			foreach (GameObject go in StandIn.sceneObjects)
+				if (go.tag == tag && go.activeInHierarchy) return go;
+			return null;
+		}
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			List<GameObject> list = new List<GameObject>();
+			foreach (GameObject go in StandIn.sceneObjects)
+				if (go.tag == tag && go.activeInHierarchy) list.Add(go);
+			return list.ToArray();
+		}
+	}
+}

@@ -1,0 +1,117 @@
+// Stand-in for the Unity engine (UnityEngine): Resources (reads StandIn.ResourcesPath/<path>.<txt|csv|json|xml|bytes>;
+// anything else is a placeholder asset, see DESIGN.md) and TextAsset.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		string textValue;
+		byte[] bytesValue;
+
+		public TextAsset() : this("") { }
+		public TextAsset(string text)
+		{
+			textValue = text ?? "";
+			bytesValue = Encoding.UTF8.GetBytes(textValue);
+		}
+		/// Stand-in extra: a TextAsset holding these bytes (text is their UTF-8 decoding).
+		public static TextAsset FromBytes(byte[] bytes)
+		{
+			TextAsset t = new TextAsset();
+			t.bytesValue = bytes;
+			t.textValue = DecodeUtf8(bytes);
+			return t;
+		}
+		static string DecodeUtf8(byte[] b)
+		{
+			int start = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
+			return Encoding.UTF8.GetString(b, start, b.Length - start);
+		}
+		public string text { get { return textValue; } }
+		public byte[] bytes { get { return bytesValue; } }
+		public override string ToString() { return textValue; }
+	}
+
+	public sealed class Resources
+	{
+		static readonly string[] textExtensions = { ".txt", ".csv", ".json", ".xml", ".bytes" };
+		static Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+		static string FindFile(string path)
+		{
+			foreach (string ext in textExtensions)
+			{
+				string f = Path.Combine(StandIn.ResourcesPath, path + ext);
+				if (File.Exists(f)) return f;
+			}
+			return null;
+		}
+
+		static string LastPart(string path)
+		{
+			int i = path.LastIndexOf('/');
+			return i < 0 ? path : path.Substring(i + 1);
+		}
+
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			string key = systemTypeInstance.FullName + "|" + path;
+			Object o;
+			if (loaded.TryGetValue(key, out o) && o != null) return o;
+			string file = FindFile(path);
+			// A blank asset file with Unity's extension names the type of an untyped load: .controller, or .asset holding the type's name.
+			string typed = Path.Combine(StandIn.ResourcesPath, path);
+			if (file == null && systemTypeInstance == typeof(Object) && File.Exists(typed + ".controller")) systemTypeInstance = typeof(RuntimeAnimatorController);
+			if (file == null && systemTypeInstance == typeof(Object) && File.Exists(typed + ".asset")) systemTypeInstance = StandIn.FindType(File.ReadAllText(typed + ".asset").Trim());
+			if (file != null && (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(TextAsset)))
+			{
+				TextAsset t = TextAsset.FromBytes(File.ReadAllBytes(file));
+				t.name = LastPart(path);
+				o = t;
+			}
+			else
+				o = StandIn.MakePlaceholderAsset(systemTypeInstance, LastPart(path));
+			loaded[key] = o;
+			return o;
+		}
+
+		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			Object[] all = LoadAll(path, typeof(T));
+			T[] r = new T[all.Length];
+			for (int i = 0; i < all.Length; i++) r[i] = (T)all[i];
+			return r;
+		}
+		public static Object[] LoadAll(string path, Type systemTypeInstance)
+		{
+			List<Object> list = new List<Object>();
+			string dir = Path.Combine(StandIn.ResourcesPath, path);
+			if (Directory.Exists(dir))
+				foreach (string f in Directory.GetFiles(dir))
+				{
+					string ext = Path.GetExtension(f).ToLowerInvariant();
+					if (Array.IndexOf(textExtensions, ext) < 0) continue;
+					Object o = Load(path.TrimEnd('/') + "/" + Path.GetFileNameWithoutExtension(f), systemTypeInstance);
+					if (o != null) list.Add(o);
+				}
+			return list.ToArray();
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			AsyncOperation op = new AsyncOperation();
+			op.isDone = true;
+			return op;
+		}
+		public static void UnloadAsset(Object assetToUnload) { }
+
+		internal static void Reset() { loaded.Clear(); }
+	}
+}
