@@ -34,9 +34,11 @@ public class BackupData
 	public long currentQuestId;
 	public long currentFormationId;
 	public ConstData.SortType sortType = ConstData.SortType.Level;
-	public bool muteBgm;
-	public bool muteSe;
-	public bool isNotification = true;
+	// The device's settings live in PlayerPrefs (SoundManager reads them when it starts), so they
+	// are kept across runs as soon as they are set; the backup file does not carry them.
+	[XmlIgnore] public bool muteBgm { get { return GetSetting("muteBgm", false); } set { SetSetting("muteBgm", value); } }
+	[XmlIgnore] public bool muteSe { get { return GetSetting("muteSe", false); } set { SetSetting("muteSe", value); } }
+	[XmlIgnore] public bool isNotification { get { return GetSetting("isNotification", true); } set { SetSetting("isNotification", value); } }
 	public bool ageVerification;
 
 	public UserData userData;
@@ -49,6 +51,17 @@ public class BackupData
 	public List<QuestRecordData> questRecords = new List<QuestRecordData>();
 	public List<DramaRecordData> dramaRecords = new List<DramaRecordData>();
 	public List<QuestMemberData> questMembers = new List<QuestMemberData>();
+
+	static bool GetSetting(string key, bool defaultValue)
+	{
+		return PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) == 1;
+	}
+
+	static void SetSetting(string key, bool value)
+	{
+		PlayerPrefs.SetInt(key, value ? 1 : 0);
+		PlayerPrefs.Save();
+	}
 }
 
 /// <summary>

@@ -54,6 +54,9 @@ public class AppMain : MonoBehaviour
 	public const string API_URL_ARG = "--api-url=";
 
 	public bool isSceneChanging = false;
+	// The new screen is open and its transition-in runs; a change it asks for meanwhile waits in changeAfterOpening.
+	bool sceneOpening;
+	Action changeAfterOpening;
 	public bool isTouchEnabled = true;
 	public bool isEscapeEnabled = true;
 
@@ -115,8 +118,18 @@ public class AppMain : MonoBehaviour
 		if (isBare) {
 			return;
 		}
+		// The debug overlay of the scene "Main" (it shows itself only in debug builds).
+		if (GetComponent<AppDebug>() == null) {
+			gameObject.AddComponent<AppDebug>();
+		}
+		// The scene's other boot objects: frame rate and resolution (SettingScript), analytics start.
+		Instantiate(Resources.Load("Prefabs/SettingScript"));
+		Instantiate(Resources.Load("Prefabs/GoogleUniversalAnalyticsBoot"));
 		// The request queue of the menu scenes lives under the root (the battle brings its own).
 		WebAPIProcess.Load(gameObject);
+		// The asset loader is there from the start, as the Main scene's manager, so its Start has read the
+		// local asset state (Revision) before the Splash compares it with the server's.
+		DontDestroyOnLoad(AssetLoader.AssetLoadManager.Instance.gameObject);
 		Scene first = isReturning ? VariableManager.appMainCurrentScene : Scene.Splash;
 		ChangeScene(first, null, null, SceneOption.Destroy);
 	}
@@ -140,7 +153,12 @@ public class AppMain : MonoBehaviour
 	public void ChangeScene(Scene scene, TransitionData outData, TransitionData inData, SceneOption option = SceneOption.Destroy, bool touchDisable = false, bool unloadAssets = false, OnChangeSceneBefore onBefore = null)
 	{
 		if (isSceneChanging) {
-			Debug.LogWarning("AppMain: ignored ChangeScene(" + scene + ") during a scene change");
+			// Asked for by the screen being opened (a screen that routes on at once, as the Splash does after
+			// a fast reply): it runs when the opening ends. Asked for while leaving a screen: ignored.
+			if (sceneOpening) {
+				changeAfterOpening = () => ChangeScene(scene, outData, inData, option, touchDisable, unloadAssets, onBefore);
+			}
+			Debug.LogWarning("AppMain: " + (sceneOpening ? "delayed" : "ignored") + " ChangeScene(" + scene + ") during a scene change");
 			return;
 		}
 		bool keep = option == SceneOption.KeepAlive;
@@ -242,6 +260,7 @@ public class AppMain : MonoBehaviour
 		} else {
 			OpenScene(scene);
 		}
+		sceneOpening = true;
 		if (unloadAssets) {
 			Resources.UnloadUnusedAssets();
 		}
@@ -252,7 +271,13 @@ public class AppMain : MonoBehaviour
 			TouchEnable();
 		}
 		TransitionManager.GetInstance().End();
+		sceneOpening = false;
 		isSceneChanging = false;
+		if (changeAfterOpening != null) {
+			Action next = changeAfterOpening;
+			changeAfterOpening = null;
+			next();
+		}
 	}
 
 	private void LeaveCurrentScene(bool keep, bool record)
@@ -402,9 +427,10 @@ public class AppMain : MonoBehaviour
 		return Debug.isDebugBuild ? ConstData.MOVIE_ASSET_URL_STG : ConstData.MOVIE_ASSET_URL_PROD;
 	}
 
+	/// <summary>Plays a downloaded movie full-screen from the asset folder (the path comes from the asset loader).</summary>
 	public void PlayMovie(string fileName)
 	{
-		Movie.PlayMovie(fileName);
+		Movie.PlayMovie(AssetLoader.AssetLoadManager.Instance.getAssetLocalSchema(fileName));
 	}
 
 	/// <summary>Schedules the "stamina is full" notification (the device call is logged).</summary>

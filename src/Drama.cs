@@ -178,6 +178,7 @@ public class Drama : MonoBehaviour
 
 	//本編を飛ばすフラグ
 	bool skipRunning;
+	bool scriptEnded;
 	MonoBehaviour eventReceiver;
 
 	// 前フレームから経過した秒数
@@ -906,6 +907,9 @@ public class Drama : MonoBehaviour
 		// ドラマのスクリプトが終了した時の動作
 		if (this.currentCommandIndex >= this.commands.Count)
 		{
+			// The routing below runs once; later frames wait for the movie window or the scene change.
+			if (this.scriptEnded) { return; }
+			this.scriptEnded = true;
 			if (PlayerPrefs.GetInt("prologueState", -1) == 2){
 				UnityEngine.Time.timeScale = 1.0f;
 				// In state 2 the scene stays here and the movie window takes over. The state moves
@@ -931,8 +935,7 @@ public class Drama : MonoBehaviour
 			else if (PlayerPrefs.GetInt("prologueState", -1) == 6){
 				WebAPIProcess.GetInstance().Begin(new WebAPI.AreaList.Get());
 				UnityEngine.Time.timeScale = 1.0f;
-				// State 6 sets state 7 before the requests are sent and the scene changes, so
-				// these run once.
+				// State 6 sets state 7 before the requests are sent and the scene changes.
 				PlayerPrefs.SetInt("prologueState", 7);
 				PlayerPrefs.Save();
 				//マイページのクリスタルの数を更新する

@@ -1004,21 +1004,27 @@ public class MedalDetailMain : MonoBehaviour
 
 	private void OnEnable()
 	{
+		AppMain app = AppMain.GetInstance ();
+		// The first enable comes before Start, which reads the medal and draws the screen.
+		if( userMedalData == null )
+		{
+			app.AddEscape (OnClickBack);
+			return;
+		}
 		// The medal is fetched again by id each time the screen is enabled, so it picks up changes
-		// made on other screens. It throws if the medal is no longer in userMedals.
+		// made on other screens. A medal not in userMedals (a friend's or a new one) keeps its data.
 		long currnetID = userMedalData.id; 
-		userMedalData = appData.userMedals[currnetID];
+		if( appData.userMedals.ContainsKey( currnetID ) ) userMedalData = appData.userMedals[currnetID];
 
 		UpdateSkill();
 		UpdateStatus();
 		UpdateStatus2();
 		UpdateButtons();
 		
-		menuMedal.SetUserMedal( userMedalData.id );
-		rankSprite.SetRank( appData.userMedals[userMedalData.id].rarity );
+		menuMedal.SetUserMedal( userMedalData );
+		rankSprite.SetRank( userMedalData.rarity );
 		
-		rankUpNotice.gameObject.SetActive( appData.userMedals[ userMedalData.id ].isEnabledRankUp );
-		AppMain app = AppMain.GetInstance ();
+		rankUpNotice.gameObject.SetActive( userMedalData.isEnabledRankUp );
 		
 		// The escape handler added here is removed in OnDisable, so they stay paired.
 		app.AddEscape (OnClickBack);

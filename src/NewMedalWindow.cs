@@ -80,6 +80,8 @@ public class NewMedalWindow : MonoBehaviour
 	public void OnClickNext()
     {
 		MedalDetailMain.SetMedal (targetUserMedal);
+		// The details open as those of a new medal (OK only), which MedalDetailMain.Start reads.
+		appData.medalDetailsStartedForNewMedal = true;
 		AppMain.GetInstance ().ChangeScene (AppMain.Scene.MedalDetailMain, AppMain.SceneOption.KeepAlive, true,
                                             new AppMain.OnChangeSceneBefore (ReadyForNext));
 	}

@@ -426,6 +426,9 @@ public class RecoveryWindow : MonoBehaviour
 				moveShopStatusSprite.spriteName = "icon_bp";
 				break;
 		}
+		// The recovery items held, against which OnClickItem checks costItem.
+		UserItemData possess;
+		selectSubject.possessItem = appData.userItems.TryGetValue(selectSubject.MasterItemId, out possess) ? possess.amount : 0;
 	}
 
 	public void OnClickItem()

@@ -197,8 +197,9 @@ public class Result : MonoBehaviour
                         // The remaining-download counter is set high here. The asset download
                         // scene reads this key.
                         PlayerPrefs.SetInt("assetDownloadRemainCount", 9999);
+                        // The loading images are those of the area being downloaded.
                         StartCoroutine(
-                            CreateAssetLoadingTextures(battleResult.areaId)
+                            CreateAssetLoadingTextures(areaId)
                         );
                     }
                 }
@@ -214,7 +215,7 @@ public class Result : MonoBehaviour
     /// </summary>
     private IEnumerator CreateAssetLoadingTextures(long areaId)
     {
-        string fileName = "asset_loading_" + areaId.ToString() + "_1.png";
+        string fileName = "asset_loading_" + areaId.ToString() + "_1";
         yield return AssetLoader.AssetLoadManager.Instance.LoadAssetBundle(
             string.Format("{0}.png", fileName),
             typeof(Texture2D),

@@ -53,6 +53,9 @@ public class SoundManager : MonoBehaviour
 			GameObject obj = new GameObject("SoundManager");
 			DontDestroyOnLoad(obj);
 			instance = obj.AddComponent<SoundManager>();
+			// The mute settings chosen in the Other menu (BackupData, kept in PlayerPrefs).
+			instance.isMuteBGM = PlayerPrefs.GetInt("muteBgm", 0) == 1;
+			instance.isMuteSE = PlayerPrefs.GetInt("muteSe", 0) == 1;
 		}
 		return instance;
 	}

@@ -231,6 +231,10 @@ public class SpineChara : MonoBehaviour
 			shootEffect.attribute = (int)GetAttribute() - 1;
 			shootEffect.offsetY = masterMonsterData.shootEffectOffsetY;
 		}
+		// Every enemy has its aura, skills or not (KerberosEvent plays it on the skill-less Kerberos).
+		auraEffect = gameObject.AddComponent<AuraEffect>();
+		auraEffect.manager = manager;
+		auraEffect.spineChara = this;
 		if (skillIds.Count == 0)
 		{
 			return;
@@ -256,10 +260,6 @@ public class SpineChara : MonoBehaviour
 		skillHitEffect = gameObject.AddComponent<SkillHitEffect>();
 		skillHitEffect.masterSkillIds = skillIds.ToArray();
 		skillHitEffect.manager = manager;
-
-		auraEffect = gameObject.AddComponent<AuraEffect>();
-		auraEffect.manager = manager;
-		auraEffect.spineChara = this;
 	}
 
 	public void setHpAndATBGauge()
@@ -537,7 +537,7 @@ public class SpineChara : MonoBehaviour
 	/// </summary>
 	bool EnemyAction()
 	{
-		if (isConfusion || isParalysis || auraEffect == null)
+		if (isConfusion || isParalysis || auraEffect == null || skillHitEffect == null)
 		{
 			return false;
 		}

@@ -278,6 +278,8 @@ public class WebAPIProcess : MonoBehaviour {
 												this.panel.sortingOrder+20); // root
 					// キューをすべてクリアして完全に受付を閉ざす
 					this.apiList.Clear();
+					// The head went with the queue: wait idle for the next request (no success branch).
+					continue;
 				}
 				// マスター最新か
 				else if(api.isLatestMaster() == false)
@@ -287,6 +289,8 @@ public class WebAPIProcess : MonoBehaviour {
 												 this.panel.sortingOrder+20); // root
 				    // キューをすべてクリアして完全に受付を閉ざす
 				    this.apiList.Clear();
+					// As above: the update button's Server.Post is then the next request sent.
+					continue;
 				}
 				// AccessToken 取得
 				else if( api.isValidAccessToken() == false){
@@ -389,7 +393,7 @@ public class WebAPIProcess : MonoBehaviour {
 					this.errorMessage.text = string.Empty;
 				}
 
-				if( api.errorMessage != string.Empty ) {
+				if( !string.IsNullOrEmpty( api.errorMessage ) ) {
 					AppDebug.LogError( api.errorMessage );
 
 					// エラーメッセージとスタックトレースを記憶しておく

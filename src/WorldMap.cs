@@ -142,12 +142,14 @@ public class WorldMap : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Spawns the login bonus only when the MyPage result flagged it. OnClickInformation also calls
-	/// this directly when there is no web view, so the bonus still appears.
+	/// Spawns the login bonus only when the MyPage result flagged it, once per flag (the next MyPage
+	/// result sets it again). OnClickInformation also calls this directly when there is no web view,
+	/// so the bonus still appears.
 	/// </summary>
 	public void OnCloseNotifyWindow()
 	{
 		if(this.isLoginBonusHourlies){
+			this.isLoginBonusHourlies = false;
 			loginBonus = (GameObject)Instantiate(AppMain.GetInstance().ResourceLoad("Prefabs/LoginBonus"));
 			loginBonus.transform.parent = loginBonusPanel.gameObject.transform;
 			loginBonus.transform.SetScale( 1f, 1f, 1f );
@@ -407,7 +409,8 @@ public class WorldMap : MonoBehaviour
 					
 					yield return AssetLoader.AssetLoadManager.Instance.LoadAssetBundle(string.Format("WorldMapIcons/Icon_{0}.prefab", area.obj.name), typeof(GameObject), false, delegate(string asset_name, Object asset) {
 						
-						GameObject objWorldMapIcon = (GameObject)asset;
+						// A copy of the loaded prefab goes on the point; the asset itself stays out of the scene.
+						GameObject objWorldMapIcon = (GameObject)Instantiate(asset);
 						UnityEngine.Transform point = this.gameObject.transform.Find("ScroolView/Areas/" + area.obj.name + "/Point");
 						
 						objWorldMapIcon.transform.SetParent(point.gameObject.transform, false);

@@ -320,10 +320,9 @@ namespace AssetLoader
         /// <value><c>true</c> if this instance is ready; otherwise, <c>false</c>.</value>
         public bool isReady {
             get {
-                // This reports ready only while both Caching.ready and Caching.enabled are false
-                // and Start has run.
-                return false == Caching.ready
-                    && false == Caching.enabled
+                // Ready once Caching is ready and enabled and Start has run.
+                return true == Caching.ready
+                    && true == Caching.enabled
                     && true == this._is_initialize;
             }
         }
@@ -1189,6 +1188,7 @@ namespace AssetLoader
                 }
                 else {
                     Debug.Log("Bundle DL Start.");
+                    int downloaded_count = 0;
                     foreach(string package in update_target_list.Keys) {
                         PackageListData.Package package_data = packageListData.PackageItems.Find(
                             (PackageListData.Package target) => {
@@ -1221,9 +1221,8 @@ namespace AssetLoader
                                         dlObject = www.bytes;
                                         File.WriteAllBytes(this.getAssetPath(target.bundle_name), dlObject);
                                         if(null != this.onDownloadAssetProgress) {
-                                            // Reports 1 of the package's bundle count on each
-                                            // success, not a running total.
-                                            this.onDownloadAssetProgress(1, update_target_list[package].Count);
+                                            // A running total over every bundle to download.
+                                            this.onDownloadAssetProgress(++downloaded_count, update_asset_count);
                                         }
                                         break;
                                     }
@@ -1250,6 +1249,12 @@ namespace AssetLoader
                         // package whose target list is empty also counts as success.
                         if(!isError) {
                             result = true;
+                            // The finished package becomes the local one, so its assets can be
+                            // loaded and it is not downloaded again.
+                            this._asset_data.PackageItems.RemoveAll(p => p.package_name.Equals(package));
+                            this._asset_data.PackageItems.Add(package_data);
+                            this.saveAssetData(this.AssetDataPath, this._asset_data);
+                            this.updateAssetDict();
                         }
                     }
                     Debug.Log("Bundle DL End.");

@@ -13,9 +13,11 @@ namespace GameServer
 	{
 		public const string PackageListFile = "00efe90a8e604a7c840e88d03a67f6b7d8.dat";
 
-		/// <summary>The bundle that holds an asset: "WorldMapIcons/Icon_1.prefab" → "WorldMapIcons_Icon_1.prefab.unity3d".</summary>
+		/// <summary>The bundle that holds an asset: "WorldMapIcons/Icon_1.prefab" → "WorldMapIcons_Icon_1.prefab.unity3d";
+		/// a movie (movie=1, not a bundle) is its own file, which the game plays from {asset folder}/{name}.</summary>
 		public static string BundleName(string assetName)
 		{
+			if (assetName.EndsWith(".mp4")) return assetName;
 			return assetName.Replace('/', '_') + ".unity3d";
 		}
 

@@ -162,8 +162,8 @@ namespace GameServer
 
 			// items, formations, presents, equips, gacha, ads
 			On("GET", U + "/items", (m, b) => Clone(player["items"]));
-			On("POST", U + "/items/sell", (m, b) => UserAndItems(m));
-			On("POST", U + "/items/use", (m, b) => UserAndItems(m));
+			On("POST", U + "/items/sell", (m, b) => ItemsSpent(m, b, (int)Id(b["amount"]), true));
+			On("POST", U + "/items/use", (m, b) => ItemsSpent(m, b, 1, false));
 			On("GET", U + "/formations", (m, b) => Clone(player["formations"]));
 			On("GET", U + "/present_boxes", (m, b) => Clone(player["presents"]));
 			On("POST", U + "/present_boxes", (m, b) => {
@@ -249,6 +249,16 @@ namespace GameServer
 			JsonData r = Obj();
 			r["user"] = User(m.Groups["key"].Value);
 			r["items"] = Clone(player["items"]);
+			return r;
+		}
+
+		/// <summary>The player and items after the request's item_id lost that many (a sale also pays its disposal price).</summary>
+		JsonData ItemsSpent(Match m, JsonData b, int amount, bool sold)
+		{
+			JsonData r = UserAndItems(m);
+			foreach (JsonData item in r["items"])
+				if (Id(item["master_item_id"]) == Id(b["item_id"])) item["amount"] = (int)Id(item["amount"]) - amount;
+			if (sold) r["user"]["gold"] = (int)Id(r["user"]["gold"]) + amount * (int)Id(Find(masters["item"], Id(b["item_id"]))["disposal_price"]);
 			return r;
 		}
 
@@ -376,10 +386,31 @@ namespace GameServer
 				medal["id"] = newId++;
 				medal["master_medal_id"] = Id(masterMedalId);
 				medal["unite_count"] = 0;
+				// a medal the player owns already is united into it: the reply names the new count and the owned
+				// medal's values before the unite with each gain (10 %, at least 1)
+				foreach (JsonData owned in player["medals"])
+				{
+					if (Id(owned["master_medal_id"]) != Id(masterMedalId)) continue;
+					JsonData unite = Obj();
+					unite["unite_count"] = owned["unite_count"];
+					unite["unite_count_add"] = 1;
+					foreach (string k in new[] { "life", "attack", "defense", "agility", "intelligence" })
+					{
+						unite[k] = owned[k];
+						unite[k + "_add"] = Math.Max(1, (int)Id(owned[k]) / 10);
+					}
+					medal["unite_count"] = (int)Id(owned["unite_count"]) + 1;
+					medal["unite"] = unite;
+				}
 				medals.Add(medal);
 			}
 			r["medals"] = medals;
-			r["formations"] = Arr();
+			// the formations the quest teaches (its "formation_ids"), from the player's data
+			JsonData formations = Arr();
+			JsonData quest = Find(world["quests"], questId);
+			if (quest != null && Has(quest, "formation_ids"))
+				foreach (long id in Ids(quest["formation_ids"])) formations.Add(Clone(Find(player["formations"], id)));
+			r["formations"] = formations;
 			r["areas"] = Clone(world["areas"]);
 			return r;
 		}

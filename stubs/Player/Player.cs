@@ -76,11 +76,7 @@ public static class Player
 				try { Apply(actions[next++].action); }
 				catch (Exception e) { StandIn.Log("action failed: " + e.Message); }
 			}
-			// the game's requests are real HTTP (HttpWebRequest) checked once a frame against a timeout in game time:
-			// while its request queue is busy, frames run at a device's 30 a second; otherwise as fast as they can
-			WebAPIProcess web = WebAPIProcess.GetInstance();
-			if (web != null && web.IsBusy()) Thread.Sleep((int)(StandIn.FrameTime * 1000));
-			try { StandIn.Step(); }
+			try { Step(); }
 			catch (Exception e) { StandIn.Log("frame failed: " + e.Message); }
 		}
 		if (StandIn.QuitRequested) StandIn.Log("quit");
@@ -88,6 +84,15 @@ public static class Player
 		Console.WriteLine("exceptions: " + StandIn.Exceptions.Count);
 		if (srv != null) srv.Stop();
 		return 0;
+	}
+
+	/// One frame. The game's requests are real HTTP (HttpWebRequest) checked once a frame against a timeout in game
+	/// time: while its request queue is busy, frames run at a device's 30 a second; otherwise as fast as they can.
+	public static void Step()
+	{
+		WebAPIProcess web = WebAPIProcess.GetInstance();
+		if (web != null && web.IsBusy()) Thread.Sleep((int)(StandIn.FrameTime * 1000));
+		StandIn.Step();
 	}
 
 	static Scheduled ParseAction(string s, char sep)

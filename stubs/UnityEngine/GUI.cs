@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIContent, GUISkin).
-// Nothing is drawn: each Label/Box/Button text goes to StandIn.GuiTexts, and a Button returns true in the frame whose
-// queued GUI click (StandIn.QueueGuiClick) names its text.
+// Nothing is drawn: each Label/Box/Button text goes to StandIn.GuiTexts, and a Button returns true (a Toggle flips) in
+// the frame whose queued GUI click (StandIn.QueueGuiClick) names its text.
 using System;
 
 namespace UnityEngine
@@ -108,7 +108,7 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text, GUIStyle style) { return Clicked(text); }
 		public static bool Button(Rect position, GUIContent content) { return Clicked(content.text); }
 		public static bool Button(Rect position, GUIContent content, GUIStyle style) { return Clicked(content.text); }
-		public static bool Toggle(Rect position, bool value, string text) { Drawn(text); return value; }
+		public static bool Toggle(Rect position, bool value, string text) { return Clicked(text) ? !value : value; }
 		public static string TextField(Rect position, string text) { return text; }
 		public static string TextField(Rect position, string text, int maxLength) { return text; }
 		public static string TextArea(Rect position, string text) { return text; }
@@ -152,7 +152,7 @@ namespace UnityEngine
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Clicked(text); }
 		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUI.Clicked(content.text); }
 		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.Clicked(content.text); }
-		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { GUI.Drawn(text); return value; }
+		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Clicked(text) ? !value : value; }
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Drawn(text); return value; }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
 		public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return text; }

@@ -15,6 +15,8 @@ namespace UnityEngine
 		internal bool dontDestroyOnLoad;
 		/// Made from a placeholder prefab (no file): GetComponent of a missing component adds it.
 		public bool isPlaceholder;
+		/// A scene's root objects are placeholders that fill their fields, but, unlike a prefab, add no component on GetComponent.
+		internal bool isSceneRoot;
 		public string tag = "Untagged";
 		public int layer;
 
@@ -72,7 +74,9 @@ namespace UnityEngine
 
 		// ---- components ----
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(Type type)
+		public Component AddComponent(Type type) { return AddComponent(type, false); }
+		/// implicitAdd: the placeholder's own script or a GetComponent add (the prefab held it); a code AddComponent leaves fields typed as the game's scripts empty, as Unity does.
+		internal Component AddComponent(Type type, bool implicitAdd)
 		{
 			if (type.IsAbstract) throw new ArgumentException("Cannot add component of abstract type " + type.Name);
 			if (typeof(Transform).IsAssignableFrom(type))
@@ -94,7 +98,8 @@ namespace UnityEngine
 			finally { Component.pendingOwner = null; }
 			c.owner = this;
 			components.Add(c);
-			if (isPlaceholder) StandIn.FillSerialized(c);
+			// On a scene's own object only the scene's script is filled (the scene file holds its fields); what code adds there later starts empty, as in Unity.
+			if (isPlaceholder && (!isSceneRoot || StandIn.rootScriptPending)) { StandIn.rootScriptPending = false; StandIn.FillSerialized(c, implicitAdd); }
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b != null && inScene) StandIn.behaviours.Add(b);
 			if (activeInHierarchy) StandIn.Activate(c);
@@ -111,14 +116,14 @@ namespace UnityEngine
 		// on a placeholder a missing concrete component is added, as the prefab would have held it
 		internal bool CanAddPlaceholder(Type type)
 		{
-			return isPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters;
+			return isPlaceholder && !isSceneRoot && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters;
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type)
 		{
 			Component c = Find(type);
-			if (c == null && CanAddPlaceholder(type)) c = AddComponent(type);
+			if (c == null && CanAddPlaceholder(type)) c = AddComponent(type, true);
 			return c;
 		}
 		public Component GetComponent(string type)
@@ -129,7 +134,7 @@ namespace UnityEngine
 			if (isPlaceholder)
 			{
 				Type t = StandIn.FindType(type);
-				if (t != null && CanAddPlaceholder(t)) return AddComponent(t);
+				if (t != null && CanAddPlaceholder(t)) return AddComponent(t, true);
 			}
 			return null;
 		}
@@ -148,7 +153,7 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			Component c = FindInChildren(type, includeInactive);
-			if (c == null && CanAddPlaceholder(type)) c = FindInChildren(type, true) ?? AddComponent(type);
+			if (c == null && CanAddPlaceholder(type)) c = FindInChildren(type, true) ?? AddComponent(type, true);
 			return c;
 		}
 		Component FindInChildren(Type type, bool includeInactive)
@@ -188,7 +193,7 @@ namespace UnityEngine
 				Component c = t.owner.Find(type);
 				if (c != null) return c;
 			}
-			if (CanAddPlaceholder(type)) return AddComponent(type);
+			if (CanAddPlaceholder(type)) return AddComponent(type, true);
 			return null;
 		}
 		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }

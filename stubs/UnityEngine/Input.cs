@@ -21,6 +21,7 @@ namespace UnityEngine
 	public sealed class Input
 	{
 		static bool touching;
+		static int fingers;
 		static Touch current;
 		static Vector3 mousePos;
 		static bool down, held, up;
@@ -36,8 +37,9 @@ namespace UnityEngine
 			keysDown.Clear();
 		}
 
-		internal static void SetTouch(Vector3 pos, TouchPhase phase)
+		internal static void SetTouch(Vector3 pos, TouchPhase phase, int fingerCount = 1)
 		{
+			fingers = fingerCount;
 			Vector3 last = mousePos;
 			mousePos = pos;
 			touching = true;
@@ -51,11 +53,13 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
 		public static bool GetMouseButton(int button) { return button == 0 && held; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
-		public static int touchCount { get { return touching ? 1 : 0; } }
+		public static int touchCount { get { return touching ? fingers : 0; } }
 		public static Touch GetTouch(int index)
 		{
-			if (!touching || index != 0) throw new System.ArgumentException("Index out of bounds.");
-			return current;
+			if (!touching || index < 0 || index >= fingers) throw new System.ArgumentException("Index out of bounds.");
+			Touch t = current;
+			t.fingerId = index;
+			return t;
 		}
 		public static Touch[] touches { get { return touching ? new[] { current } : new Touch[0]; } }
 		public static bool anyKeyDown { get { return keysDown.Count > 0 || down; } }
