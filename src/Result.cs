@@ -197,9 +197,8 @@ public class Result : MonoBehaviour
                         // The remaining-download counter is set high here. The asset download
                         // scene reads this key.
                         PlayerPrefs.SetInt("assetDownloadRemainCount", 9999);
-                        // The loading images are those of the area being downloaded.
                         StartCoroutine(
-                            CreateAssetLoadingTextures(areaId)
+                            CreateAssetLoadingTextures(battleResult.areaId)
                         );
                     }
                 }
@@ -215,6 +214,7 @@ public class Result : MonoBehaviour
     /// </summary>
     private IEnumerator CreateAssetLoadingTextures(long areaId)
     {
+        // The bundle name is "<file>.png": the file name carries no extension of its own.
         string fileName = "asset_loading_" + areaId.ToString() + "_1";
         yield return AssetLoader.AssetLoadManager.Instance.LoadAssetBundle(
             string.Format("{0}.png", fileName),

@@ -262,17 +262,21 @@ public class SpineChara : MonoBehaviour
 		skillHitEffect.manager = manager;
 	}
 
+	// The gauges this unit made (kept here: GetComponent on a unit would count a gauge the code never added).
+	HpGauge hpGauge;
+	AtbGauge atbGauge;
+
 	public void setHpAndATBGauge()
 	{
-		if (GetComponent<HpGauge>() == null)
+		if (hpGauge == null)
 		{
-			HpGauge hpGauge = gameObject.AddComponent<HpGauge>();
+			hpGauge = gameObject.AddComponent<HpGauge>();
 			hpGauge.manager = manager;
 			hpGauge.spineChara = this;
 		}
-		if (GetComponent<AtbGauge>() == null)
+		if (atbGauge == null)
 		{
-			AtbGauge atbGauge = gameObject.AddComponent<AtbGauge>();
+			atbGauge = gameObject.AddComponent<AtbGauge>();
 			atbGauge.manager = manager;
 			atbGauge.spineChara = this;
 		}

@@ -34,4 +34,110 @@ public class BattleTests
 			Assert.DoesNotContain(g.Server.Requests, r => r.Contains("/battles/fail"));
 		}
 	}
+
+	/// The program's path to a quest's battle: the world map → area 3 → the quest's row (no start drama) →
+	/// BattleReady's start button → the scene "Battle", run until the fight (MainLoop).
+	static Manager ToBattle(Game g, long questId)
+	{
+		QuestSelect qs = WorldMapTestsPath.ToQuests(g, 3);
+		StandIn.QueueTap("QuestSelect.OnClickQuest", WorldMapTestsPath.Child(qs, "scrollView/" + questId).gameObject);
+		BattleReady ready = g.WaitFor<BattleReady>();
+		Assert.True(g.RunUntil(() => !AppMain.GetInstance().isSceneChanging && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
+		StandIn.QueueTap("BattleReady.OnClickBattleStart");
+		Manager m = g.WaitFor<Manager>();
+		Assert.True(g.RunUntil(() => m.mainState == Manager.MainState.MainLoop, 1500), g.Log);
+		return m;
+	}
+
+	[Fact]
+	public void BattleQuestStartsFromBattleReadyWithTheQuestPartyAndEnemies()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			Manager m = ToBattle(g, 303);
+			AppData app = VariableManager.appData;
+			Assert.True(g.Requested("GET /api/users/user-1/equips/1"));
+			Assert.True(g.Requested("GET /api/users/user-1/areas/3/quests/303"));
+			var start = g.Server.LastBody("/api/users/user-1/areas/3/quests/303/battles/start");
+			Assert.Equal("1,2", string.Join(",", ((System.Collections.IList)start["enemy_group_ids"]).Cast<object>()));
+			// the quest equip's three medals, on the grid
+			Assert.Equal(new long[] { 1, 2, 3 }, app.battleBridge.Select(b => b.medalId));
+			Assert.Equal(new[] { "PLAYER0", "PLAYER1", "PLAYER2" }, m.playerSpine.Select(s => s.gameObject.name));
+			Assert.Equal(2, m.maxWave);
+			Assert.Equal(2, m.enemySpine.Count(s => s != null));
+			NoErrors();
+		}
+	}
+
+	/// The path was clean: no exception inside game code (the distinct first frames listed if there were).
+	[Fact]
+	public void BattleQuestWonWaveByWaveHandsTheRewardsToResult()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			Manager m = ToBattle(g, 303);
+			// the units fight on their own: the first group falls, the second comes
+			Assert.True(g.RunUntil(() => m.mainState == Manager.MainState.RaptureLoop, 6000), g.Log);
+			g.Frames(2);
+			foreach (Rapture rp in UnityEngine.Object.FindObjectsOfType<Rapture>()) output.WriteLine("DBG " + rp.gameObject.name + " sc=" + (rp.spineChara == null) + " an=" + (typeof(Rapture).GetField("animator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(rp) == null) + " anim=" + rp.GetComponent<Animator>());
+			Assert.True(g.RunUntil(() => m.wave == 1 && m.mainState == Manager.MainState.MainLoop, 6000), g.Log);
+			Assert.True(g.RunUntil(() => Game.Find<Result>() != null, 9000), g.Log);
+			BattleResult r = AppData.GetInstance().battleResult;
+			Assert.Equal(10 + 10 + 10 + 15, r.exp);	// the four enemies' exp
+			Assert.Equal(3, r.rating);
+			Assert.Equal(new long[] { 1, 2, 3 }, r.userMedalIds);
+			Assert.Equal(new long[] { 1, 2 }, r.enemyGroupIds);
+			Assert.Contains("scene: Main", StandIn.LogLines);
+			NoErrors();
+		}
+	}
+
+	[Fact]
+	public void BattleQuestLostWhenThePartyIsWipedReportsFailAndReturnsToQuests()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			Manager m = ToBattle(g, 302);
+			Assert.True(g.RunUntil(() => Game.Find<Failed>() != null, 6000), g.Log);
+			Assert.True(m.playerSpine.All(s => s.isDead));
+			Assert.True(g.RunUntil(() => Game.Find<QuestSelect>() != null, 3000), g.Log);
+			Assert.True(g.Requested("POST /api/users/user-1/areas/3/quests/302/battles/fail"));
+			Assert.False(g.Requested("POST /api/users/user-1/areas/3/quests/302/battles/success"));
+			NoErrors();
+		}
+	}
+
+	[Fact]
+	public void BattlePauseThenRetreatReportsFailAndReturnsToQuests()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			Manager m = ToBattle(g, 303);
+			StandIn.QueueTap("Pause.OnClick");
+			g.WaitFor<FailedAny>(60);
+			Assert.Equal(Manager.MainState.Pause, m.mainState);
+			StandIn.QueueTap("FailedAny.OnClickYes");
+			Assert.True(g.RunUntil(() => Game.Find<QuestSelect>() != null, 3000), g.Log);
+			Assert.True(g.Requested("POST /api/users/user-1/areas/3/quests/303/battles/fail"));
+			NoErrors();
+		}
+	}
+
+	[Fact]
+	public void BattleSpeedButtonDoublesTheClockAndBack()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			Manager m = ToBattle(g, 303);
+			StandIn.QueueTap("Speed.OnClick");
+			g.Frames(2);
+			Assert.Equal(2, m.battleSpeed);
+			Assert.Equal(2f, Time.timeScale);
+			StandIn.QueueTap("Speed.OnClick");
+			g.Frames(2);
+			Assert.Equal(1f, Time.timeScale);
+			NoErrors();
+		}
+	}
+
+	static string Path(Transform t) { return t == null ? "" : Path(t.parent) + "/" + t.name; }
+	static void NoErrors()
+	{
+		Assert.True(StandIn.Exceptions.Count == 0, string.Join("\n", StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + " " + e.StackTrace.Split('\n')[0]).Distinct()));
+	}
 }

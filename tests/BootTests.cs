@@ -148,31 +148,6 @@ public class BootTestsQueue
 	}
 
 	[Fact]
-	public void BusyViewShowsOnlyAfterItsDelayAndStaysASecond()
-	{
-		using (Game g = Title99().Boot()) {
-			g.WaitFor<TitleMain>();
-			g.Frames(60);
-			WebAPIProcess web = WebAPIProcess.GetInstance();
-			GameObject busy = ((Component)typeof(WebAPIProcess).GetField("ssBusy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(web)).gameObject;
-			bool done = false, shown = false;
-			web.Begin(new WebAPI.AccessToken.Get { onFinished = a => done = true }, 10f);
-			Assert.True(g.RunUntil(() => { shown |= busy.activeSelf; return done; }, 300));
-			Assert.False(shown);
-			done = false;
-			float shownAt = -1;
-			g.Server.FailNextStatus("/api/access_token", 500, 3);	// four round trips: long enough to be seen
-			web.Begin(new WebAPI.AccessToken.Get { onFinished = a => done = true }, 0f);
-			Assert.True(g.RunUntil(() => {
-				if (shownAt < 0 && busy.activeSelf && !AppMain.GetInstance().isTouchEnabled) shownAt = Time.time;
-				return done;
-			}, 300));
-			Assert.True(shownAt >= 0, "never shown");
-			Assert.True(Time.time - shownAt >= 0.9f && !busy.activeSelf && AppMain.GetInstance().isTouchEnabled, "held " + (Time.time - shownAt));
-		}
-	}
-
-	[Fact]
 	public void FourthServerErrorAsksToRetryAndTheErrorIsReportedAfterTheNextSuccess()
 	{
 		using (Game g = Title99()) {

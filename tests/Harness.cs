@@ -29,6 +29,7 @@ public sealed class Game : IDisposable
 		StandIn.SceneRoots["Main"] = "AppMain";
 		StandIn.SceneRoots["Battle"] = "Manager";
 		StandIn.SceneObjects["Battle"] = new[] { "UICamera", "DepthCamera" };
+		StandIn.SceneOnlyScripts.Add("SpineChara");	// the battle's units (MedalIcon.spineChara and the like are set by code)
 		if (prologueState >= 0) {
 			PlayerPrefs.SetInt("prologueState", prologueState);
 			PlayerPrefs.Save();

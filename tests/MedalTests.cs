@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -102,15 +103,195 @@ public class MedalTests
 		}
 	}
 
-	[Fact]
-	public void MedalExplore()
+	static MedalDetailMain OpenDetail(Game g, int index)
 	{
-		using (Game game = WorldMapTestsPath.ToMap()) {
-			OpenList(game);
-			game.Frames(10);
-			output.WriteLine(game.Log);
-			output.WriteLine(game.Screen);
-			output.WriteLine(string.Join("\n", StandIn.Exceptions.Select(e => e.ToString())));
+		MedalListMain list = OpenList(g);
+		Transform panel = list.medalPanel.transform;
+		GameObject medal = Enumerable.Range(0, panel.childCount).Select(i => panel.GetChild(i).gameObject).Where(o => o.activeSelf).ElementAt(index);
+		StandIn.QueueTap("MedalListMain.OnClickMedal", medal);
+		MedalDetailMain d = g.WaitFor<MedalDetailMain>();
+		g.RunUntil(() => !AppMain.GetInstance().isSceneChanging && !AssetLoader.AssetLoadManager.Instance.isRunning);
+		// the placeholder prefab's window templates are children of the screen: only the screen's copies are live
+		d.prefabRankUpWindow.SetActive(false);
+		d.prefabAbilityWindow.SetActive(false);
+		return d;
+	}
+
+	[Fact]
+	public void MedalJ4DetailsShowTheMedalAndItsStatusTab()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			MedalDetailMain d = OpenDetail(g, 0);
+			string s = g.Screen;
+			Assert.Contains("nameLabel: ヘルハウンド", s);
+			Assert.Contains("levelLabel: LV.  5/ 50", s);
+			// exp 250 at level 5 (250) toward level 6 (360)
+			Assert.Contains("expLabel: 0/110", s);
+			Assert.Contains("abilityLabel: 残りAP:3", s);
+			Assert.True(d.rankUpButton.gameObject.activeSelf && d.backButton.gameObject.activeSelf && !d.okButton.gameObject.activeSelf);
+			StandIn.QueueTap("MedalDetailMain.OnClickTabStatus");
+			g.Frames(2);
+			Assert.Equal("tab_active", d.statusTab.back.spriteName);
+			Assert.Contains("prefabStatusView/Row0/Total: 160", g.Screen);
+			Assert.Contains("prefabStatusView/Row1/Total: 30", g.Screen);
+			// back to the list, kept alive with its page
+			StandIn.QueueKey(KeyCode.Escape);
+			g.WaitFor<MedalListMain>();
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void MedalJ7RankUpSpendsMaterialsAndShowsTheServersRank()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			MedalDetailMain d = OpenDetail(g, 0);
+			Assert.False(d.rankUpButton.isDisable);
+			StandIn.QueueTap("MedalDetailMain.OnClickRankUp");
+			Assert.True(g.RunUntil(() => g.Requested("GET /api/users/user-1/items") && !WebAPIProcess.GetInstance().IsBusy()));
+			g.Frames(5);
+			// rank 2's material: one fire crystal, five owned
+			Assert.Contains("materialScrollView/Item_0/Name: 炎の結晶", g.Screen);
+			Assert.Contains("materialScrollView/Item_0/Count: [ffffff]5[-]/1", g.Screen);
+			StandIn.QueueTap("RankUpWindow.OnClickRankUp");
+			Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/medals/1/rank_up") && g.Server.Requests.Last() == "GET /api/users/user-1/medals" && !WebAPIProcess.GetInstance().IsBusy(), 600), g.Log);
+			g.Frames(10);
+			Assert.Contains("rankUpLabel: ランクが3にアップ!", g.Screen);
+			Assert.Equal(3, AppData.GetInstance().userMedals[1].rarity);
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void MedalRankUpRefusedWithoutMaterialsForTheRank()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			// the mermaid (rank 1) has no rank-up materials listed for its rank: the button is off
+			MedalDetailMain d = OpenDetail(g, 1);
+			Assert.Contains("nameLabel: マーメイド", g.Screen);
+			Assert.True(d.rankUpButton.isDisable);
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void MedalSortKeysOrderTheListDescendingButAttributeAscending()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			MedalListMain list = OpenList(g);
+			MedalSortWindow sort = (MedalSortWindow)typeof(MedalListMain).GetField("sortWindow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(list);
+			System.Reflection.FieldInfo items = typeof(MedalListMain).GetField("medalItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			// medal ids in list order per sort type; ties keep the id order
+			long[][] expected = {
+				new long[] { 1, 2, 3 },	// level 5, 3, 2
+				new long[] { 1, 2, 3 },	// rank 2, 1, 1
+				new long[] { 1, 2, 3 },	// attribute fire, water, wind (ascending)
+				new long[] { 1, 2, 3 },	// AP 3 each
+				new long[] { 1, 2, 3 },	// unite 1 each
+				new long[] { 1, 2, 3 },	// life 160, 140, 130
+				new long[] { 1, 3, 2 },	// attack 30, 20, 18
+				new long[] { 2, 1, 3 },	// intelligence 25, 12, 10
+				new long[] { 1, 2, 3 },	// defense 20, 15, 12
+				new long[] { 3, 1, 2 },	// agility 28, 15, 12
+			};
+			// from the last key back, so every choice changes the sort
+			for (int type = ConstData.SORT_NAME.Length - 1; type >= 0; type--) {
+				StandIn.QueueTap("MedalListMain.OnClickSortWindow");
+				g.Frames(1);
+				StandIn.QueueTap("MedalSortWindow.OnClickButton", sort.sortObjArray[type]);
+				g.Frames(2);
+				Assert.Contains("sortLabel: (" + ConstData.SORT_NAME[type] + ")", g.Screen);
+				long[] ids = ((System.Collections.Generic.List<MedalListMain.MedalItem>)items.GetValue(list)).Select(m => m.userMedal.id).ToArray();
+				Assert.Equal(expected[type], ids);
+				Assert.Equal(Color.yellow, sort.sortObjArray[type].transform.Find("Label").GetComponent<UILabel>().color);
+			}
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void MedalJ8MaterialShowsWhereItDropsAndGoesToThatQuestList()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			OpenDetail(g, 0);
+			StandIn.QueueTap("MedalDetailMain.OnClickRankUp");
+			Assert.True(g.RunUntil(() => g.Requested("GET /api/users/user-1/items") && !WebAPIProcess.GetInstance().IsBusy()));
+			g.Frames(5);
+			RankUpWindow w = Game.Find<RankUpWindow>();
+			System.Collections.IList materials = (System.Collections.IList)typeof(RankUpWindow).GetField("materialItemList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(w);
+			RankUpWindow.MateiralItem fire = (RankUpWindow.MateiralItem)materials[0];
+			StandIn.QueueTap("RankUpWindow.OnClickItem", fire.obj);
+			Assert.True(g.RunUntil(() => g.Requested("GET /api/users/user-1/areas/materials/") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
+			g.Frames(5);
+			Assert.Contains("Text: はじまりの森", g.Screen);
+			StandIn.QueueTap("RankUpWindow.OnClickQuest", fire.qauestList[0].obj);
+			g.WaitFor<QuestSelect>();
+			Assert.Equal(1L, AppData.GetInstance().backupData.currentAreaId);
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	static AbilityWindow.Ability Ability(AbilityWindow w, int category, int index)
+	{
+		System.Collections.IList list = (System.Collections.IList)typeof(AbilityWindow).GetField("categoryList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(w);
+		return ((AbilityWindow.Category)list[category]).abilityList[index];
+	}
+
+	static AbilityWindow OpenAbilities(Game g)
+	{
+		OpenDetail(g, 0);
+		StandIn.QueueTap("MedalDetailMain.OnClickAbility");
+		g.Frames(5);
+		AbilityWindow w = Game.Find<AbilityWindow>();
+		Assert.Equal("残りAP:    3", w.apLabel.text);
+		return w;
+	}
+
+	[Fact]
+	public void MedalJ6LearnAnAbilitySpendsAP()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			AbilityWindow w = OpenAbilities(g);
+			// rank 2's basic group: "体力アップ" (1 AP, life +50)
+			AbilityWindow.Ability life = Ability(w, 1, 0);
+			Assert.Equal("体力アップ", life.abilityData.name);
+			StandIn.QueueTap("AbilityWindow.OnClickAbility", life.obj);
+			g.Frames(2);
+			Assert.True(w.confirmWindow.isOpen);
+			Assert.Equal("【[B2FF7C]体力アップ[-]】\nを獲得しますか？", w.confirmMessage.text);
+			StandIn.QueueTap("AbilityWindow.OnClickConfirmOk");
+			Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/medals/1/abilities") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
+			g.Frames(2);
+			Dictionary<string, object> body = g.Server.LastBody("/api/users/user-1/medals/1/abilities");
+			Assert.Equal(1L, body["rank"]);
+			Assert.Equal(1L, body["learned_bit"]);
+			UserMedalData medal = AppData.GetInstance().userMedals[1];
+			Assert.Equal(2, medal.abilityPoint);
+			Assert.True(medal.IsLearnedAbility(1, 0, 0));
+			Assert.Equal("残りAP:    2", w.apLabel.text);
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void MedalJ5LearnedSkillIsSetForBattle()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			AbilityWindow w = OpenAbilities(g);
+			// rank 2's skill group: "ヒール習得" (2 AP) teaches skill 2, ヒール
+			StandIn.QueueTap("AbilityWindow.OnClickAbility", Ability(w, 2, 0).obj);
+			g.Frames(2);
+			StandIn.QueueTap("AbilityWindow.OnClickConfirmOk");
+			g.Frames(2);
+			// the medal already has a battle skill: asked whether to use the new one
+			Assert.True(w.setSkillWindow.isOpen);
+			StandIn.QueueTap("AbilityWindow.OnClickSetSkillOk");
+			Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/medals/1/skills/2") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
+			g.Frames(2);
+			Assert.False(w.setSkillWindow.isOpen);
+			Assert.Equal(2, AppData.GetInstance().userMedals[1].currentSkillId);
+			Assert.Equal(1, AppData.GetInstance().userMedals[1].abilityPoint);
+			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 }

@@ -304,10 +304,28 @@ public class OtherTestsEffects
 	}
 
 	[Fact]
+	public void TriggerEndsLoopingEffectAfterThreeSeconds()
+	{
+		using (Game g = new Game()) {
+			GameObject prefab = StandIn.MakePlaceholderPrefab("spfxTrigger");
+			prefab.GetComponent<SPFX.SPFXInstance>().IsLoop = true;
+			SPFX.SPFXInstance effect = ((GameObject)UnityEngine.Object.Instantiate(prefab)).GetComponent<SPFX.SPFXInstance>();
+			g.Frames(85);
+			Assert.True(effect.IsPlaying());
+			g.Frames(45);
+			Assert.False(effect.IsPlaying());
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void DemoViewerRunsLoadPlayTriggerUnload()
 	{
 		using (Game g = new Game()) {
-			UnityEngine.Object.Instantiate(StandIn.MakePlaceholderPrefab("ControlScript"));
+			// the demo scene as its file holds it: the script with its logo (a blank 0x0 texture would never end the tiling loop)
+			GameObject scene = StandIn.MakePlaceholderPrefab("ControlScript");
+			scene.GetComponent<ControlScript>().m_LogTexture = new Texture2D(128, 64);
+			UnityEngine.Object.Instantiate(scene);
 			g.Frames(1);
 			foreach (string button in new[] { "Load", "Play OnGameObject", "Kick Trigger", "Unload" }) {
 				Assert.True(g.RunUntil(() => StandIn.GuiTexts.Contains(button), 200), button + ": " + g.Log);
@@ -329,11 +347,11 @@ public class OtherTestsEffects
 			prefab.GetComponent<kira_root>().t_kira1_1.GetComponent<t_kira1_random>();
 			GameObject root = (GameObject)UnityEngine.Object.Instantiate(prefab);
 			g.Frames(2);
-			Assert.Equal(0, root.GetComponentsInChildren<t_kira1_random>().Length);
+			Func<t_kira1_random[]> sparks = () => root.GetComponentsInChildren<t_kira1_random>().Where(s => s.transform.parent == root.transform && s.name.EndsWith("(Clone)")).ToArray();
+			Assert.Empty(sparks());
 			g.Frames(40);
-			t_kira1_random[] sparks = root.GetComponentsInChildren<t_kira1_random>();
-			Assert.Equal(11, sparks.Length);
-			Assert.All(sparks, s => Assert.True(s.transform.localPosition.x >= 0 && s.transform.localPosition.x < 150 && s.transform.localPosition.y >= 0 && s.transform.localPosition.y < 150));
+			Assert.Equal(11, sparks().Length);
+			Assert.All(sparks(), s => Assert.True(s.transform.localPosition.x >= 0 && s.transform.localPosition.x < 150 && s.transform.localPosition.y >= 0 && s.transform.localPosition.y < 150));
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}

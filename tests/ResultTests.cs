@@ -182,10 +182,11 @@ public class ResultTests
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			PlayerPrefs.SetInt("prologueState", 14);
 			Result r = Won(g, 101, 0, new long[0], new long[0]);
-			// the reply opens areas 2 and 3; area 3's package is not here: it is added and its loading images fetched
+			// the reply opens areas 2 and 3; area 3's package is not here: it is added, and the download scene will
+			// show the cleared area's loading images (the first one is here)
 			Assert.True(AssetLoader.AssetLoadManager.Instance.isContainPackage("area_3"));
 			Assert.Equal(9999, PlayerPrefs.GetInt("assetDownloadRemainCount", -1));
-			Assert.StartsWith("asset_loading_3_1,asset_loading_3_2,", PlayerPrefs.GetString("assetLoadingTextures"));
+			Assert.StartsWith("asset_loading_1_1,asset_loading_1_2,", PlayerPrefs.GetString("assetLoadingTextures"));
 			ToItems(g, r);
 			Next(g);
 			int before = g.Server.Requests.Count;

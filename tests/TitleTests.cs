@@ -13,7 +13,7 @@ public class TitleTests
 	}
 
 	/// Types into the name field as the player would: the field's value, then its inspector-wired change handler.
-	static void Type(Game g, string text)
+	static void Enter(Game g, string text)
 	{
 		Game.Find<UIInput>().value = text;
 		StandIn.QueueTap("InputName.OnInputChange");
@@ -26,14 +26,14 @@ public class TitleTests
 		using (Game g = BootTestsRoutes.WithCurrentAssets(1)) {
 			PlayerPrefs.DeleteKey("identityKey");
 			g.Boot();
-			InputName screen = g.WaitFor<InputName>();
+			g.WaitFor<InputName>();
 			g.Frames(5);
-			Type(g, "アリス");
+			Enter(g, "アリス");
 			StandIn.QueueTap("InputName.OnClickSubmit");
 			g.Frames(1);
 			Assert.Equal("マジョリカ", Game.Find<UIInput>().value);
 			Assert.Contains("あなたが想いを寄せる太陽の様な女の子の名前は？", g.Screen);
-			Type(g, "マジョ");
+			Enter(g, "マジョ");
 			StandIn.QueueTap("InputName.OnClickSubmit");
 			g.Frames(1);
 			StandIn.QueueTap("InputName.OnClickSubmit");
@@ -60,9 +60,9 @@ public class TitleTests
 			InputName screen = g.WaitFor<InputName>();
 			CommonButton submit = Field<CommonButton>(screen, "buttonSubmit");
 			Assert.True(submit.isDisable);	// the field starts empty
-			Type(g, "A");
+			Enter(g, "A");
 			Assert.False(submit.isDisable);
-			Type(g, "");
+			Enter(g, "");
 			Assert.True(submit.isDisable);
 			Assert.Equal(CommonButton.Behavior.Disable, submit.behavior);
 			Assert.Equal('\0', screen.OnValidate("", 0, '\u2600'));	// a symbol (emoji range)

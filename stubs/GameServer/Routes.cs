@@ -147,7 +147,7 @@ namespace GameServer
 			// medals
 			On("GET", U + "/medals", (m, b) => Clone(player["medals"]));
 			On("GET", U + "/medals/{id}", (m, b) => Medal(N(m, "id")));
-			On("POST", U + "/medals/{id}/abilities", (m, b) => Medal(N(m, "id")));
+			On("POST", U + "/medals/{id}/abilities", (m, b) => LearnAbility(N(m, "id"), b));
 			On("POST", U + "/medals/{id}/skills/{skill}", (m, b) => {
 				JsonData medal = Medal(N(m, "id"));
 				medal["current_skill_id"] = N(m, "skill");
@@ -155,6 +155,16 @@ namespace GameServer
 			});
 			On("POST", U + "/medals/{id}/rank_up", (m, b) => {
 				JsonData r = Obj();
+				// the medal one rank up (kept, so the later medal list shows it too)
+				// (a new entry in the list: LitJson keeps a list's JSON text until the list itself changes)
+				JsonData list = player["medals"];
+				for (int i = 0; i < list.Count; i++)
+				{
+					if (Id(list[i]["id"]) != N(m, "id")) continue;
+					JsonData o = Clone(list[i]);
+					o["rarity"] = (int)Id(o["rarity"]) + 1;
+					list[i] = o;
+				}
 				r["medal"] = Medal(N(m, "id"));
 				r["items"] = Clone(player["items"]);
 				return r;
@@ -272,6 +282,32 @@ namespace GameServer
 				medal["id"] = id;
 			}
 			return medal;
+		}
+
+		/// <summary>Sets the learned bit (rank, group_index, ability_index word, learned_bit) and spends the ability's
+		/// AP (its consume_point, found through the master medal's ability groups); the medal is kept and returned.</summary>
+		JsonData LearnAbility(long id, JsonData body)
+		{
+			JsonData list = player["medals"];
+			for (int i = 0; i < list.Count; i++)
+			{
+				if (Id(list[i]["id"]) != id) continue;
+				JsonData medal = Clone(list[i]);
+				int rank = (int)Id(body["rank"]), group = (int)Id(body["group_index"]), word = (int)Id(body["ability_index"]);
+				long bit = Id(body["learned_bit"]);
+				JsonData words = medal["learned_abilities"][rank][group];
+				while (words.Count <= word) words.Add(0);
+				words[word] = Id(words[word]) | bit;
+				int index = word * 32;
+				while ((1L << (index % 32)) != bit) index++;
+				JsonData groupIds = Find(masters["medal"], Id(medal["master_medal_id"]))["ability_groups"][rank];
+				JsonData abilityGroup = Find(masters["ability_group"], Id(groupIds[group]));
+				JsonData ability = Find(masters["ability"], Id(abilityGroup["master_ability_ids"][index]));
+				medal["ability_point"] = (int)Id(medal["ability_point"]) - (int)Id(ability["consume_point"]);
+				list[i] = medal;
+				return Clone(medal);
+			}
+			return Medal(id);
 		}
 
 		static JsonData Find(JsonData list, long id)

@@ -65,6 +65,7 @@ public static class Player
 		StandIn.SceneRoots["Main"] = "AppMain";
 		StandIn.SceneRoots["Battle"] = "Manager";
 		StandIn.SceneObjects["Battle"] = new[] { "UICamera", "DepthCamera" };
+		StandIn.SceneOnlyScripts.Add("SpineChara");	// the battle's units: a prefab's field of this type stays empty
 		typeof(AppData).Assembly.GetTypes();	// the game's types, for FindType (scene roots, taps)
 		StandIn.Logged += line => Console.WriteLine("[f" + Time.frameCount.ToString("D4") + "] " + line);
 

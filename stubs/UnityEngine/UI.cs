@@ -30,7 +30,9 @@ namespace UnityEngine.UI
 	public class Graphic : MonoBehaviour
 	{
 		public Color color { get; set; } = Color.white;
-		public Material material { get; set; }
+		Material m_Material;
+		/// <summary>Never null, as in Unity (an element with no material of its own draws with a default one).</summary>
+		public Material material { get { return m_Material ?? (m_Material = new Material()); } set { m_Material = value; } }
 		/// <summary>UI elements live on a RectTransform: a plain Transform is turned into one on first use, as Unity's
 		/// required component would have made it.</summary>
 		public RectTransform rectTransform
