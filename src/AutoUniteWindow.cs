@@ -276,7 +276,8 @@ public class AutoUniteWindow : MonoBehaviour
 		// least one entry here.
 		UserMedalData materialUserMedal = this.materialUserMedals.First.Value;
 		UniteData uniteData = this.uniteDataList.First.Value;
-		// The medal united into is the player's own medal of the same master medal, not the material.
+		this.targetUserMedal = materialUserMedal;
+		// The medal united into is the player's own medal of the same master medal, when there is one.
 		foreach (UserMedalData owned in this.appData.userMedals.Values) if (owned.masterMedal.id == materialUserMedal.masterMedal.id && owned.id != materialUserMedal.id) this.targetUserMedal = owned;
 		this.menuMedal.gameObject.SetActive(false);
 

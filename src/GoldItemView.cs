@@ -32,7 +32,6 @@ public class GoldItemView : MonoBehaviour
 		// depth canvas.
 		objGoldItemViewInst.transform.SetParent(manager.depthCanvasBG.transform, false);
 
-		// Gold stays 0 because addGold does nothing.
 		goldNum = 0;
 		textGold = objGoldItemViewInst.transform.FindChild("textGold").GetComponent<Text>();
 		textGold.text = goldNum.ToString();
@@ -49,6 +48,8 @@ public class GoldItemView : MonoBehaviour
 	
 	public void addGold(int add, Vector3 eftPos)
 	{
+		goldNum += add;
+		textGold.text = goldNum.ToString();
 	}
 	
 	// medal drop

@@ -1232,7 +1232,13 @@ public class Manager : MonoBehaviour
 
     protected void FailedAd()
     {
-        // Waits until the failure screen asks for an ad before showing it.
+        // Waits until the failure screen asks for an ad before showing it. With no ad received, Failed
+        // ends without asking: FailedLoop then sees it gone.
+        if (gameObject.GetComponent<Failed>() == null)
+        {
+            mainState = MainState.FailedLoop;
+            return;
+        }
         if (!gameObject.GetComponent<Failed>().isAdView)
         {
             return;

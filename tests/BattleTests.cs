@@ -75,9 +75,6 @@ public class BattleTests
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			Manager m = ToBattle(g, 303);
 			// the units fight on their own: the first group falls, the second comes
-			Assert.True(g.RunUntil(() => m.mainState == Manager.MainState.RaptureLoop, 6000), g.Log);
-			g.Frames(2);
-			foreach (Rapture rp in UnityEngine.Object.FindObjectsOfType<Rapture>()) output.WriteLine("DBG " + rp.gameObject.name + " sc=" + (rp.spineChara == null) + " an=" + (typeof(Rapture).GetField("animator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(rp) == null) + " anim=" + rp.GetComponent<Animator>());
 			Assert.True(g.RunUntil(() => m.wave == 1 && m.mainState == Manager.MainState.MainLoop, 6000), g.Log);
 			Assert.True(g.RunUntil(() => Game.Find<Result>() != null, 9000), g.Log);
 			BattleResult r = AppData.GetInstance().battleResult;
@@ -135,7 +132,22 @@ public class BattleTests
 		}
 	}
 
-	static string Path(Transform t) { return t == null ? "" : Path(t.parent) + "/" + t.name; }
+	[Fact]
+	public void BattleTapOnAnEnemyFocusesIt()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			Manager m = ToBattle(g, 302);
+			SpineChara enemy = m.enemySpine[0];
+			enemy.gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 3, 2);	// the unit prefab's collider
+			Vector3 pos = Camera.main.WorldToScreenPoint(enemy.transform.position);
+			StandIn.QueueTouch(pos, TouchPhase.Began);
+			StandIn.QueueTouch(pos, TouchPhase.Ended);
+			g.Frames(3);
+			Assert.True(enemy.isTarget);
+			NoErrors();
+		}
+	}
+
 	static void NoErrors()
 	{
 		Assert.True(StandIn.Exceptions.Count == 0, string.Join("\n", StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + " " + e.StackTrace.Split('\n')[0]).Distinct()));

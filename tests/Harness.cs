@@ -29,7 +29,7 @@ public sealed class Game : IDisposable
 		StandIn.SceneRoots["Main"] = "AppMain";
 		StandIn.SceneRoots["Battle"] = "Manager";
 		StandIn.SceneObjects["Battle"] = new[] { "UICamera", "DepthCamera" };
-		StandIn.SceneOnlyScripts.Add("SpineChara");	// the battle's units (MedalIcon.spineChara and the like are set by code)
+		StandIn.SceneOnlyScripts.UnionWith(new[] { "SpineChara", "Rapture" });	// scripts the battle adds to its units (a unit prefab holds none)
 		if (prologueState >= 0) {
 			PlayerPrefs.SetInt("prologueState", prologueState);
 			PlayerPrefs.Save();
@@ -60,14 +60,8 @@ public sealed class Game : IDisposable
 
 	public void Frames(int n) { for (int i = 0; i < n; i++) Step(); }
 
-	/// One frame. While the request queue is busy a frame also waits a little, as the start's frames then run at a
-	/// device's pace, so the server stand-in's reply comes within the queue's timeout (60 s of game time).
-	public static void Step()
-	{
-		WebAPIProcess web = WebAPIProcess.GetInstance();
-		if (web != null && web.IsBusy()) System.Threading.Thread.Sleep(5);
-		StandIn.Step();
-	}
+	/// One frame, as the start runs it: at a device's pace while a request is out.
+	public static void Step() { Player.Step(); }
 
 	/// The active screen as the start prints it.
 	public string Screen { get { return Player.ScreenText(); } }

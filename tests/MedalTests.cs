@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 /// What the screens' prefabs hold and a placeholder leaves empty (arrays): filled on the cached placeholder
 /// prefabs before a screen opens, as the prefab files would have them.
@@ -34,11 +33,10 @@ public static class MedalTestsPrefabs
 	}
 }
 
+/// J1–J9: the medal list, sorting, a medal's details, skills, abilities, rank-up, where materials drop, the prologue's
+/// guide on these screens. From the world map of a player past the tutorial (WorldMapTestsPath.ToMap).
 public class MedalTests
 {
-	readonly ITestOutputHelper output;
-	public MedalTests(ITestOutputHelper output) { this.output = output; }
-
 	static MedalListMain OpenList(Game g)
 	{
 		MedalTestsPrefabs.Fill();
@@ -103,9 +101,9 @@ public class MedalTests
 		}
 	}
 
-	static MedalDetailMain OpenDetail(Game g, int index)
+	static MedalDetailMain OpenDetail(Game g, int index, MedalListMain list = null)
 	{
-		MedalListMain list = OpenList(g);
+		list = list ?? OpenList(g);
 		Transform panel = list.medalPanel.transform;
 		GameObject medal = Enumerable.Range(0, panel.childCount).Select(i => panel.GetChild(i).gameObject).Where(o => o.activeSelf).ElementAt(index);
 		StandIn.QueueTap("MedalListMain.OnClickMedal", medal);
@@ -291,6 +289,32 @@ public class MedalTests
 			Assert.False(w.setSkillWindow.isOpen);
 			Assert.Equal(2, AppData.GetInstance().userMedals[1].currentSkillId);
 			Assert.Equal(1, AppData.GetInstance().userMedals[1].abilityPoint);
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void MedalJ9PrologueGuidesFromTheListToTheFirstAbility()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			PlayerPrefs.SetInt("prologueState", (int)PlayerPrefsState.TutorialPrisonFinish);
+			MedalListMain list = OpenList(g);
+			Assert.Contains("ここには手に入れたすべてのメダルがあるわ！", g.Screen);
+			Assert.True(list.backButton.isDisable);
+			MedalDetailMain d = OpenDetail(g, 0, list);
+			Assert.Contains("アビリティ獲得のボタンをタップし、アビリティツリーを開いて！", g.Screen);
+			Assert.True(d.rankUpButton.isDisable);
+			StandIn.QueueTap("MedalDetailMain.OnClickAbility");
+			g.Frames(5);
+			AbilityWindow w = Game.Find<AbilityWindow>();
+			Assert.Contains("APを使ってアビリティ「連撃」を獲得しましょう！", g.Screen);
+			StandIn.QueueTap("AbilityWindow.OnClickAbility", Ability(w, 1, 0).obj);
+			g.Frames(2);
+			StandIn.QueueTap("AbilityWindow.OnClickConfirmOk");
+			Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/medals/1/abilities") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
+			g.Frames(2);
+			Assert.Equal((int)PlayerPrefsState.ChangingSoul1_1, PlayerPrefs.GetInt("prologueState", -1));
+			Assert.Contains("無事獲得できたみたいね！", g.Screen);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}

@@ -137,7 +137,7 @@ public class OtherTestsDebug
 	[Fact]
 	public void TwoFingerHoldOpensOverlayWithItsWindows()
 	{
-		using (Game g = new Game()) {
+		try { using (Game g = new Game()) {
 			StandIn.DebugBuild = true;
 			AppDebug.isEnableLog = true;
 			g.Boot();
@@ -162,7 +162,13 @@ public class OtherTestsDebug
 			g.Frames(1);
 			string export = Directory.GetFiles(g.DataDir, "log_*.txt").Single();
 			Assert.Contains("AppMain scene: AssetDownload", File.ReadAllText(export));
+			StandIn.QueueGuiClick("Clear");
+			g.Frames(2);
+			Assert.DoesNotContain("marker for the log window", string.Join("\n", StandIn.GuiTexts));
 			Assert.Empty(StandIn.Exceptions);
+		} } finally {
+			StandIn.DebugBuild = false;
+			AppDebug.isEnableLog = false;
 		}
 	}
 

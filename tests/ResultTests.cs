@@ -101,6 +101,24 @@ public class ResultTests
 	}
 
 	[Fact]
+	public void ResultExpStopsAtTheRanksLevelCap()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			// the mermaid (rank 1, level cap 25) at its cap, 60 exp short of level 26 (6760)
+			UserMedalData mermaid = AppData.GetInstance().userMedals[2];
+			mermaid.level = 25;
+			mermaid.exp = 6700;
+			Result r = Won(g, 101, 150, new long[0], new long[0]);
+			Next(g); Next(g, 200);
+			MedalInfo info = r.GetComponentsInChildren<MedalInfo>().Where(m => m.medalExp.maxLevel > 0).ElementAt(1);
+			Assert.True(info.medalExp.IsCompleted());
+			Assert.Equal(25, info.medalExp.level);
+			Assert.Equal(1f, info.medalExp.rate);
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void ResultJ14InspectAnObtainedItem()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {

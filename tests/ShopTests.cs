@@ -211,7 +211,7 @@ public class ShopTests
 			AppData.GetInstance().userFriends.Add(f);
 			GameObject prefab = Resources.Load<GameObject>("Prefabs/FriendList");
 			FriendList proto = prefab.GetComponent<FriendList>();
-			proto.tabSprites = Enumerable.Range(0, 3).Select(i => new FriendList.TabData { back = Tab(prefab, "Tab" + i).AddComponent<UISprite>(), label = Tab(prefab, "TabLabel" + i).AddComponent<UILabel>() }).ToArray();
+			proto.tabSprites = Enumerable.Range(0, 3).Select(i => new FriendList.TabData { back = WorldMapTestsPath.Tab(prefab, "Tab" + i).AddComponent<UISprite>(), label = WorldMapTestsPath.Tab(prefab, "TabLabel" + i).AddComponent<UILabel>() }).ToArray();
 			FriendList list = Open<FriendList>(g);
 			string s = g.Screen;
 			Assert.Contains("Name: フレンドA", s);
@@ -222,12 +222,5 @@ public class ShopTests
 			Assert.True(list.search.activeSelf);
 			Assert.Empty(StandIn.Exceptions);
 		}
-	}
-
-	static GameObject Tab(GameObject prefab, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(prefab.transform, false);
-		return go;
 	}
 }

@@ -48,7 +48,8 @@ public static class WorldMapTestsPath
 		qs.difficultyButtonLabels = new[] { Tab(prefab, "NormalLabel").AddComponent<UILabel>(), Tab(prefab, "HardLabel").AddComponent<UILabel>() };
 	}
 
-	static GameObject Tab(GameObject prefab, string name)
+	/// A child of a prefab, for the objects its inspector arrays hold.
+	public static GameObject Tab(GameObject prefab, string name)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.SetParent(prefab.transform, false);

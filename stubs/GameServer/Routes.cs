@@ -250,7 +250,7 @@ namespace GameServer
 			JsonData user = Clone(player["user"]);
 			if (!string.IsNullOrEmpty(key)) user["identity_key"] = key;
 			int missing = Math.Max(0, (int)Id(user["stamina_max"]) - (int)Id(user["stamina"]));
-			user["stamina_recover_time"] = DateTime.Now.AddSeconds(missing * 120).ToString("yyyyMMddHHmmss");
+			user["stamina_recover_time"] = DateTime.UtcNow.AddSeconds(missing * 120).ToString("yyyyMMddHHmmss");
 			return user;
 		}
 

@@ -153,7 +153,7 @@ namespace UnityEngine
 		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUI.Clicked(content.text); }
 		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUI.Clicked(content.text); }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Clicked(text) ? !value : value; }
-		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Drawn(text); return value; }
+		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Clicked(text) ? !value : value; }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
 		public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return text; }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }

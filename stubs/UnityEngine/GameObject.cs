@@ -116,7 +116,7 @@ namespace UnityEngine
 		// on a placeholder a missing concrete component is added, as the prefab would have held it
 		internal bool CanAddPlaceholder(Type type)
 		{
-			return isPlaceholder && !isSceneRoot && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters;
+			return isPlaceholder && !isSceneRoot && !StandIn.SceneOnlyScripts.Contains(type.Name) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters;
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
