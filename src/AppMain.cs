@@ -28,6 +28,7 @@ public class AppMain : MonoBehaviour
 		OtherMain,
 		RaidListMain,
 		EquipmentEdit,
+		PlayerStatus,
 		Exit,
 		None,
 	}

@@ -41,6 +41,7 @@ public class CommonButton : MonoBehaviour
 		}
 		behavior = Behavior.Enable;
 		isDisable = false;
+		SetCollider(true);
 	}
 
 	public void Disable()
@@ -50,7 +51,17 @@ public class CommonButton : MonoBehaviour
 		}
 		behavior = Behavior.Disable;
 		isDisable = true;
+		SetCollider(false);
 		Release();
+	}
+
+	// A disabled button's collider is off: callers read GetComponent<Collider>().enabled as the button's state.
+	private void SetCollider(bool enabled)
+	{
+		Collider c = GetComponent<Collider>();
+		if (c != null) {
+			c.enabled = enabled;
+		}
 	}
 
 	public void Hide()

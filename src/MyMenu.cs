@@ -36,4 +36,18 @@ public class MyMenu : MonoBehaviour
 		isShown = false;
 		gameObject.SetActive(false);
 	}
+
+	/// <summary>
+	/// The bar's profile button: the player's status screen, kept in the history as the main screens are.
+	/// Its equip sets (raid sets and the quest set) are fetched first: nothing else loads the raid sets.
+	/// </summary>
+	public void OnClickStatus()
+	{
+		WebAPIProcess.GetInstance().Begin(new WebAPI.Users.Equips.Get());
+		WebAPI.Users.QuestEquip.Get questEquip = new WebAPI.Users.QuestEquip.Get();
+		questEquip.onFinished = (WebAPI.Base api) => {
+			AppMain.GetInstance().ChangeScene(AppMain.Scene.PlayerStatus, AppMain.SceneOption.KeepAlive, true, null);
+		};
+		WebAPIProcess.GetInstance().Begin(questEquip);
+	}
 }

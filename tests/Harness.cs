@@ -29,7 +29,7 @@ public sealed class Game : IDisposable
 		StandIn.SceneRoots["Main"] = "AppMain";
 		StandIn.SceneRoots["Battle"] = "Manager";
 		StandIn.SceneObjects["Battle"] = new[] { "UICamera", "DepthCamera" };
-		StandIn.SceneOnlyScripts.UnionWith(new[] { "SpineChara", "Rapture" });	// scripts the battle adds to its units (a unit prefab holds none)
+		StandIn.SceneOnlyScripts.UnionWith(new[] { "SpineChara", "Rapture", "UnitShake", "UnitPetrify" });	// scripts the battle adds to its units (a unit prefab holds none)
 		if (prologueState >= 0) {
 			PlayerPrefs.SetInt("prologueState", prologueState);
 			PlayerPrefs.Save();

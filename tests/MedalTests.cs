@@ -26,7 +26,7 @@ public static class MedalTestsPrefabs
 	}
 
 	// the stat table's five rows: life, attack, intelligence, defense, agility
-	static void StatusRows(GameObject prefab)
+	public static void StatusRows(GameObject prefab)
 	{
 		StatusView view = prefab.GetComponent<StatusView>();
 		view.objArray = Enumerable.Range(0, 5).Select(i => Child(view, "Row" + i)).ToArray();
@@ -315,6 +315,149 @@ public class MedalTests
 			g.Frames(2);
 			Assert.Equal((int)PlayerPrefsState.ChangingSoul1_1, PlayerPrefs.GetInt("prologueState", -1));
 			Assert.Contains("無事獲得できたみたいね！", g.Screen);
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+}
+
+/// J10–J11: the player's profile (equip sets, status) and spending status points (PP), opened by the menu bar's
+/// profile button from the world map of a player past the tutorial. The server's player has two equip sets and 2 PP.
+public class MedalJ10PlayerStatusTests
+{
+	static PlayerStatus Open(Game g)
+	{
+		// what the profile prefab's inspector arrays hold: the stat table's rows, the four medal buttons
+		PlayerStatus prefab = MedalTestsPrefabs.Prefab<PlayerStatus>("Prefabs/Scenes/PlayerStatus");
+		MedalTestsPrefabs.StatusRows(prefab.prefabStatusView);
+		MedalTestsPrefabs.StatusRows(prefab.prefabMedalAbility.GetComponent<AbilityWindow>().prefabStatusView);
+		prefab.buttonObjArray = Enumerable.Range(0, 4).Select(i => MedalTestsPrefabs.Child(prefab, "Buttons/" + i)).ToArray();
+		prefab.equipmentQuestTab = new PlayerStatus.TabData { back = MedalTestsPrefabs.Child(prefab, "TabQuest").GetComponent<UISprite>(), label = MedalTestsPrefabs.Child(prefab, "TabQuest/Label").GetComponent<UILabel>() };
+		prefab.equipmentRaidTab = new PlayerStatus.TabData { back = MedalTestsPrefabs.Child(prefab, "TabRaid").GetComponent<UISprite>(), label = MedalTestsPrefabs.Child(prefab, "TabRaid/Label").GetComponent<UILabel>() };
+		// the world map never shows the menu bar (only PlayerStatus, ItemListMain, FriendList, RaidStartMain do): shown here
+		MyMenu.GetInstance().Show();
+		StandIn.QueueTap("MyMenu.OnClickStatus");
+		PlayerStatus p = g.WaitFor<PlayerStatus>();
+		g.RunUntil(() => !AppMain.GetInstance().isSceneChanging);
+		// the placeholder prefab's window templates are children of the screen: only the screen's copies are live
+		p.prefabStatusUpWindow.SetActive(false);
+		p.prefabMedalAbility.SetActive(false);
+		g.Frames(2);
+		return p;
+	}
+
+	static string Label(Game g, string path)
+	{
+		string line = g.Screen.Split('\n').First(l => l.Contains(path + ": "));
+		return line.Substring(line.IndexOf(": ") + 2);
+	}
+
+	[Fact]
+	public void MedalJ10ProfileShowsTheEquipSetsAndPagesThroughThem()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			PlayerStatus p = Open(g);
+			Assert.True(g.Requested("GET /api/users/user-1/equips/1") && g.Requested("GET /api/users/user-1/equips"), g.Log);
+			Assert.Equal("プレイヤー", p.playerName.text);
+			Assert.Equal("LV.5", p.playerLevel.text);
+			Assert.Equal("300 / 720", p.expLabel.text);
+			Assert.Equal("PP:2", p.statusUpLabel.text);
+			// the quest set (medals 1, 2, 3) first: main in full, subs a tenth; life 100 + 160 + 14 + 13
+			Assert.Equal(new[] { "Lv.5", "Lv.3", "Lv.2" }, g.Screen.Split('\n').Where(l => l.Contains("questObj/EquipmentObj/")).Select(l => l.Substring(l.IndexOf(": ") + 2)));
+			Assert.Equal("287", Label(g, "statusViewObj/prefabStatusView/Row0/Total"));
+			Assert.Equal("火", p.attributeLabel.text);
+			// the raid tab: set 1 of 2 (the saved equipId)
+			StandIn.QueueTap("PlayerStatus.OnClickRaid");
+			g.Frames(2);
+			Assert.Equal("装備セット1/2", Label(g, "equipmentScrollView/EquipmentObj/Page"));
+			Assert.Equal("tab_active", p.equipmentRaidTab.back.spriteName);
+			Assert.True(p.nextPageButton.gameObject.activeSelf && !p.backPageButton.gameObject.activeSelf);
+			// set 2 (medals 1, 3): life 100 + 160 + 13; it becomes the active set
+			StandIn.QueueTap("PlayerStatus.OnClickNextPage");
+			g.Frames(2);
+			Assert.Equal("273", Label(g, "statusViewObj/prefabStatusView/Row0/Total"));
+			Assert.Equal(2L, AppData.GetInstance().userData.equipId);
+			Assert.True(!p.nextPageButton.gameObject.activeSelf && p.backPageButton.gameObject.activeSelf);
+			// paging stops at the last set, and goes back
+			StandIn.QueueTap("PlayerStatus.OnClickNextPage");
+			g.Frames(2);
+			Assert.Equal(2L, AppData.GetInstance().userData.equipId);
+			StandIn.QueueTap("PlayerStatus.OnClickBackPage");
+			g.Frames(2);
+			Assert.Equal("287", Label(g, "statusViewObj/prefabStatusView/Row0/Total"));
+			Assert.Equal(1L, AppData.GetInstance().userData.equipId);
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	static StatusUpWindow OpenStatusUp(Game g)
+	{
+		Open(g);
+		StandIn.QueueTap("PlayerStatus.OnClickBasicStatusUp");
+		g.Frames(2);
+		StatusUpWindow w = Game.Find<StatusUpWindow>();
+		Assert.True(w.commonWindow.isOpen);
+		Assert.Equal("PP:2", w.statusUpPointLabel.text);
+		return w;
+	}
+
+	[Fact]
+	public void MedalJ11StatusPointsRaiseBaseStatsUntilNoneAreLeft()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			StatusUpWindow w = OpenStatusUp(g);
+			UserData user = AppData.GetInstance().userData;
+			StandIn.QueueTap("StatusUpWindow.OnClickPlus", w.attackStatusData);
+			StandIn.QueueTap("StatusUpWindow.OnClickPlus", w.attackStatusData);
+			g.Frames(3);
+			Assert.Equal("12", w.attackStatusData.label.text);
+			Assert.Equal("PP:0", w.statusUpPointLabel.text);
+			// no points left: every plus is off, and a plus changes nothing
+			Assert.True(w.lifeStatusData.plusButton.isDisable && w.attackStatusData.plusButton.isDisable);
+			StandIn.QueueTap("StatusUpWindow.OnClickPlus", w.lifeStatusData);
+			g.Frames(2);
+			Assert.Equal("100", w.lifeStatusData.label.text);
+			// a point taken back goes to another stat
+			StandIn.QueueTap("StatusUpWindow.OnClickMinus", w.attackStatusData);
+			g.Frames(2);
+			Assert.False(w.lifeStatusData.plusButton.isDisable);
+			StandIn.QueueTap("StatusUpWindow.OnClickPlus", w.lifeStatusData);
+			g.Frames(2);
+			Assert.Equal("11", w.attackStatusData.label.text);
+			Assert.Equal("101", w.lifeStatusData.label.text);
+			Assert.True(w.lifeStatusData.plusButton.isDisable && !w.attackStatusData.minusButton.isDisable);
+			int sent = g.Server.Requests.Count;
+			StandIn.QueueTap("StatusUpWindow.OnClickOk");
+			g.Frames(2);
+			Assert.False(w.commonWindow.isOpen);
+			Assert.Equal(new[] { 101, 11, 0 }, new[] { user.life, user.attack, user.statusAddPoint });
+			// the profile shows the new base stats (no request saves them: the code sends none)
+			Assert.Equal("PP:0", Game.Find<PlayerStatus>().statusUpLabel.text);
+			Assert.Equal("288", Label(g, "statusViewObj/prefabStatusView/Row0/Total"));
+			Assert.Equal("44", Label(g, "statusViewObj/prefabStatusView/Row1/Total"));
+			Assert.Equal(sent, g.Server.Requests.Count);
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void MedalJ11BackKeyCancelsPendingPointsAndKeepsTheProfile()
+	{
+		using (Game g = WorldMapTestsPath.ToMap()) {
+			StatusUpWindow w = OpenStatusUp(g);
+			StandIn.QueueTap("StatusUpWindow.OnClickPlus", w.lifeStatusData);
+			g.Frames(2);
+			Assert.True(w.lifeStatusData.minusButton.isDisable == false && w.attackStatusData.minusButton.isDisable);
+			StandIn.QueueKey(KeyCode.Escape);
+			g.Frames(2);
+			Assert.False(w.commonWindow.isOpen);
+			Assert.Equal("100", w.lifeStatusData.label.text);
+			Assert.Equal("PP:2", w.statusUpPointLabel.text);
+			Assert.Equal(100, AppData.GetInstance().userData.life);
+			Assert.Equal(2, AppData.GetInstance().userData.statusAddPoint);
+			Assert.NotNull(Game.Find<PlayerStatus>());
+			// the next back key leaves the profile for the world map
+			StandIn.QueueKey(KeyCode.Escape);
+			g.WaitFor<WorldMap>();
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}

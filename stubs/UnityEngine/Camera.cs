@@ -42,6 +42,7 @@ namespace UnityEngine
 				// every Unity scene has one: made on first use, pixel-perfect (1 unit = 1 screen pixel) at z = -10
 				GameObject cam = new GameObject("Main Camera");
 				cam.tag = "MainCamera";
+				cam.isPlaceholder = true;	// as the scene file holds it: GetComponent finds its image effects (MotionBlur...)
 				cam.transform.position = new Vector3(0f, 0f, -10f);
 				Camera made = cam.AddComponent<Camera>();
 				made.orthographicSize = Screen.height / 2f;
