@@ -80,6 +80,7 @@ public class BattleTests
 			Assert.True(g.RunUntil(() => Game.Find<Result>() != null, 9000), g.Log);
 			BattleResult r = AppData.GetInstance().battleResult;
 			Assert.Equal(10 + 10 + 10 + 15, r.exp);	// the four enemies' exp
+			Assert.Equal(20 + 20 + 20 + 30, r.gold);	// and their gold
 			Assert.Equal(3, r.rating);
 			Assert.Equal(new long[] { 1, 2, 3 }, r.userMedalIds);
 			Assert.Equal(new long[] { 1, 2 }, r.enemyGroupIds);
