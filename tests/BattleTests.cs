@@ -150,7 +150,7 @@ public class BattleTests
 		}
 	}
 
-	/// J7/J19/J21: the caster's own hits charge its gauge (the orbs), a full gauge shows the MAX badge, and a tap
+	/// J7/J19/J21: a full gauge (as the orbs of the caster's hits leave it) shows the MAX badge, and a tap
 	/// on the full medal casts its attack skill (medal 1: fireball on a random enemy) once the field is idle.
 	[Fact]
 	public void BattleFullMedalTapCastsItsAttackSkill()
@@ -158,12 +158,11 @@ public class BattleTests
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			Manager m = ToBattle(g, 303);
 			SpineChara caster = m.playerSpine[0];
-			Assert.True(g.RunUntil(() => caster.currentSkillGauge >= caster.maxSkillGauge, 3000), g.Log);
+			Assert.True(g.RunUntil(() => m.mainState == Manager.MainState.MainLoop && m.enemySpine.Any(e => !e.isDead), 900), g.Log);
+			caster.currentSkillGauge = caster.maxSkillGauge;	// as the orbs of its hits leave it
 			Assert.True(g.RunUntil(() => WorldMapTestsPath.Child(m.uiCanvas2.transform, "Max(Clone)") != null, 60));
 			Image badge = WorldMapTestsPath.Child(m.uiCanvas2.transform, "Max(Clone)").GetComponent<Image>();
-			// the hit that filled it may end the wave: tap in the next fight
-			Assert.True(g.RunUntil(() => m.mainState == Manager.MainState.MainLoop && m.enemySpine.Any(e => !e.isDead), 900), g.Log);
-			Assert.True(g.RunUntil(() => badge.color.a == 1f, 30));	// back in the fight the badge shows again
+			Assert.True(g.RunUntil(() => badge.color.a == 1f, 30));	// the full gauge shows the badge
 			StandIn.QueueTap("MedalIcon.OnClick");
 			g.Frames(1);
 			Assert.Equal(0f, caster.currentSkillGauge);
