@@ -26,10 +26,7 @@ public sealed class Game : IDisposable
 		Server.Log = false;
 		Server.Start();
 		Environment.SetEnvironmentVariable("GAME_API_URL", Server.Url);
-		StandIn.SceneRoots["Main"] = "AppMain";
-		StandIn.SceneRoots["Battle"] = "Manager";
-		StandIn.SceneObjects["Battle"] = new[] { "UICamera", "DepthCamera" };
-		StandIn.SceneOnlyScripts.UnionWith(new[] { "SpineChara", "Rapture", "UnitShake", "UnitPetrify" });	// scripts the battle adds to its units (a unit prefab holds none)
+		Player.SetupScenes();
 		if (prologueState >= 0) {
 			PlayerPrefs.SetInt("prologueState", prologueState);
 			PlayerPrefs.Save();

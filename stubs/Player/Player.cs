@@ -1,12 +1,11 @@
 // Stand-in for the Unity player: sets persistentDataPath and the server URL, fills the scene table, loads the first
-// scene "Main", runs frames (each 1/30 s of game time) until a frame count or until the game quits, applies the taps
+// scene ("Main", or the one --scene names), runs frames (each 1/30 s of game time) until a frame count or until the game quits, applies the taps
 // given on the command line or in a script file, prints every log line as it happens and at the end the screen as text.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -19,24 +18,26 @@ public static class Player
 		public string action;
 	}
 
-	const string Usage = "usage: Player [--data DIR] [--api-url URL | --server] [--frames N] [--script FILE] [--at FRAME:ACTION]...\n"
-		+ "  ACTION: tap Type.Method[ arg] | text VALUE | gui TEXT | key KEYCODE | drag X1,Y1 X2,Y2[ HOLD] | screen";
+	const string Usage = "usage: Player [--data DIR] [--api-url URL | --server] [--frames N] [--scene NAME] [--development] [--script FILE] [--at FRAME:ACTION]...\n"
+		+ "  ACTION: tap Type.Method[@PATH][ ARG[,ARG]...] | text VALUE | gui TEXT | key KEYCODE | drag X1,Y1 X2,Y2[ HOLD] | hold X,Y FRAMES[ FINGERS] | screen";
 
 	public static int Main(string[] args)
 	{
-		string data = null, apiUrl = null;
+		string data = null, apiUrl = null, scene = "Main";
 		bool server = false;
 		int frames = 1800;
 		List<Scheduled> actions = new List<Scheduled>();
 		for (int i = 0; i < args.Length; i++) {
 			string a = args[i];
 			if (a.StartsWith(AppMain.API_URL_ARG, StringComparison.Ordinal)) { apiUrl = a.Substring(AppMain.API_URL_ARG.Length); continue; }
-			if (i + 1 >= args.Length && a != "--server") { Console.Error.WriteLine(Usage); return 2; }
+			if (i + 1 >= args.Length && a != "--server" && a != "--development") { Console.Error.WriteLine(Usage); return 2; }
 			switch (a) {
 			case "--data": data = args[++i]; break;
 			case "--api-url": apiUrl = args[++i]; break;
 			case "--server": server = true; break;
 			case "--frames": frames = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
+			case "--scene": scene = args[++i]; break;
+			case "--development": StandIn.DebugBuild = true; break;	// Unity's "Development Build"
 			case "--at": actions.Add(ParseAction(args[++i], ':')); break;
 			case "--script":
 				foreach (string line in File.ReadAllLines(args[++i])) {
@@ -62,14 +63,10 @@ public static class Player
 		}
 		if (apiUrl != null) Environment.SetEnvironmentVariable(AppMain.API_URL_ENV, apiUrl);
 
-		StandIn.SceneRoots["Main"] = "AppMain";
-		StandIn.SceneRoots["Battle"] = "Manager";
-		StandIn.SceneObjects["Battle"] = new[] { "UICamera", "DepthCamera" };
-		StandIn.SceneOnlyScripts.UnionWith(new[] { "SpineChara", "Rapture", "UnitShake", "UnitPetrify" });	// scripts the battle adds to its units (a unit prefab holds none)
-		typeof(AppData).Assembly.GetTypes();	// the game's types, for FindType (scene roots, taps)
+		SetupScenes();
 		StandIn.Logged += line => Console.WriteLine("[f" + Time.frameCount.ToString("D4") + "] " + line);
 
-		StandIn.LoadScene("Main");
+		StandIn.LoadScene(scene);
 		int next = 0;
 		while (Time.frameCount < frames && !StandIn.QuitRequested) {
 			// the actions for frame F are applied just before it runs (queued input is read at its start)
@@ -85,6 +82,17 @@ public static class Player
 		Console.WriteLine("exceptions: " + StandIn.Exceptions.Count);
 		if (srv != null) srv.Stop();
 		return 0;
+	}
+
+	/// The scene table, as Unity's build settings hold it: a scene named like its root script needs no entry
+	/// (ControlScript, the SPFX demo viewer; AppDebugScene, the movie test screen).
+	public static void SetupScenes()
+	{
+		StandIn.SceneRoots["Main"] = "AppMain";
+		StandIn.SceneRoots["Battle"] = "Manager";
+		StandIn.SceneObjects["Battle"] = new[] { "UICamera", "DepthCamera" };
+		StandIn.SceneOnlyScripts.UnionWith(new[] { "SpineChara", "Rapture", "UnitShake", "UnitPetrify" });	// scripts the battle adds to its units (a unit prefab holds none)
+		typeof(AppData).Assembly.GetTypes();	// the game's types, for FindType (scene roots, taps)
 	}
 
 	/// One frame. The game's requests are real HTTP (HttpWebRequest) checked once a frame against a timeout in game
@@ -110,14 +118,18 @@ public static class Player
 		switch (verb) {
 		case "tap":
 			int sp = rest.IndexOf(' ');
-			string handler = sp < 0 ? rest : rest.Substring(0, sp);
-			StandIn.QueueTap(handler, TapArgs(handler, sp < 0 ? null : rest.Substring(sp + 1)));
+			StandIn.QueueTap(sp < 0 ? rest : rest.Substring(0, sp), sp < 0 ? new object[0] : rest.Substring(sp + 1).Split(','));
 			break;
 		case "text":
 			UIInput input = StandIn.FindActive<UIInput>();
 			if (input == null) { StandIn.Log("text: no active UIInput"); break; }
 			StandIn.Log("text: " + rest);
-			input.value = rest;
+			// typed as a player types: the old text deleted, then each character through the input's validator
+			input.value = "";
+			foreach (char c in rest) {
+				char typed = input.onValidate != null ? input.onValidate(input.value, input.value.Length, c) : c;
+				if (typed != '\0') input.value += typed;
+			}
 			break;
 		case "gui": StandIn.QueueGuiClick(rest); break;
 		case "key": StandIn.QueueKey((KeyCode)Enum.Parse(typeof(KeyCode), rest)); break;
@@ -125,24 +137,16 @@ public static class Player
 			string[] p = rest.Split(' ');
 			StandIn.QueueDrag(Point(p[0]), Point(p[1]), p.Length > 2 ? int.Parse(p[2], CultureInfo.InvariantCulture) : 1);
 			break;
+		case "hold":
+			string[] h = rest.Split(' ');
+			int fingers = h.Length > 2 ? int.Parse(h[2], CultureInfo.InvariantCulture) : 1;
+			StandIn.QueueTouch(Point(h[0]), TouchPhase.Began, fingers);
+			for (int i = int.Parse(h[1], CultureInfo.InvariantCulture); i > 0; i--) StandIn.QueueTouch(Point(h[0]), TouchPhase.Stationary, fingers);
+			StandIn.QueueTouch(Point(h[0]), TouchPhase.Ended, fingers);
+			break;
 		case "screen": Console.Write(ScreenText()); break;
 		default: StandIn.Log("unknown action: " + action); break;
 		}
-	}
-
-	// One argument, converted to the handler's parameter type (int, enum, string...).
-	static object[] TapArgs(string handler, string arg)
-	{
-		if (arg == null) return new object[0];
-		int dot = handler.LastIndexOf('.');
-		Type type = dot < 0 ? null : StandIn.FindType(handler.Substring(0, dot));
-		MethodInfo m = type == null ? null : type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-			.FirstOrDefault(x => x.Name == handler.Substring(dot + 1) && x.GetParameters().Length == 1);
-		if (m == null) return new object[] { arg };
-		Type pt = m.GetParameters()[0].ParameterType;
-		if (pt.IsEnum) return new object[] { Enum.Parse(pt, arg) };
-		if (pt == typeof(string) || !typeof(IConvertible).IsAssignableFrom(pt)) return new object[] { arg };
-		return new object[] { Convert.ChangeType(arg, pt, CultureInfo.InvariantCulture) };
 	}
 
 	static Vector3 Point(string s)
@@ -160,22 +164,17 @@ public static class Player
 		AppMain app = UnityEngine.Object.FindObjectOfType<AppMain>();
 		if (app != null) sb.AppendLine("sub-scene: " + app.GetScene());
 		foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
-			if (l.enabled && !string.IsNullOrEmpty(l.text)) sb.AppendLine("label " + PathOf(l.transform) + ": " + OneLine(l.text));
+			if (l.enabled && !string.IsNullOrEmpty(l.text)) sb.AppendLine("label " + StandIn.PathOf(l.transform) + ": " + OneLine(l.text));
 		foreach (UnityEngine.UI.Text t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
-			if (t.enabled && !string.IsNullOrEmpty(t.text)) sb.AppendLine("text " + PathOf(t.transform) + ": " + OneLine(t.text));
+			if (t.enabled && !string.IsNullOrEmpty(t.text)) sb.AppendLine("text " + StandIn.PathOf(t.transform) + ": " + OneLine(t.text));
+		foreach (CommonButton b in UnityEngine.Object.FindObjectsOfType<CommonButton>())
+			if (b.behavior == CommonButton.Behavior.Disable) sb.AppendLine("button " + StandIn.PathOf(b.transform) + ": disabled");
 		foreach (CommonWindow w in UnityEngine.Object.FindObjectsOfType<CommonWindow>())
 			sb.AppendLine("window: " + w.name);
 		foreach (string g in StandIn.GuiTexts)
 			if (!string.IsNullOrEmpty(g)) sb.AppendLine("gui: " + OneLine(g));
 		sb.AppendLine("----");
 		return sb.ToString();
-	}
-
-	static string PathOf(Transform t)
-	{
-		string path = t.name;
-		for (Transform p = t.parent; p != null; p = p.parent) path = p.name + "/" + path;
-		return path;
 	}
 
 	static string OneLine(string s) { return s.Replace("\r", "").Replace("\n", "\\n"); }
