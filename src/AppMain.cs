@@ -29,6 +29,9 @@ public class AppMain : MonoBehaviour
 		RaidListMain,
 		EquipmentEdit,
 		PlayerStatus,
+		ItemListMain,
+		FriendList,
+		RaidStartMain,
 		Exit,
 		None,
 	}
@@ -187,7 +190,7 @@ public class AppMain : MonoBehaviour
 		ChangePrevScene(count, false);
 	}
 
-	/// <summary>Goes back one step; keepAlive keeps the current screen (hidden) for its next opening.</summary>
+	/// <summary>Goes back one step; keepAlive hides the current screen instead of destroying it (it opens anew when next opened).</summary>
 	public void ChangePrevScene(bool keepAlive)
 	{
 		ChangePrevScene(1, keepAlive);
@@ -205,7 +208,8 @@ public class AppMain : MonoBehaviour
 		}
 		int index = Mathf.Max(sceneHistory.Count - Mathf.Max(count, 1), 0);
 		Scene target = sceneHistory[index];
-		sceneHistory.RemoveRange(index, sceneHistory.Count - index);
+		// The target stays in the history until it opens (OpenScene goes back to it).
+		sceneHistory.RemoveRange(index + 1, sceneHistory.Count - index - 1);
 		StartCoroutine(ChangeSceneCoroutine(target, TransitionData.DEFAULT_SCENE_OUT, TransitionData.DEFAULT_SCENE_IN, keepAlive, false, false, false, null));
 	}
 
@@ -295,8 +299,10 @@ public class AppMain : MonoBehaviour
 				obj.SetActive(false);
 			}
 		} else {
+			// Gone before the next screen opens, as a screen kept alive is hidden before it: what its closing
+			// does (the menu bar hidden) comes before what the next screen's opening does.
 			if (obj != null) {
-				Destroy(obj);
+				DestroyImmediate(obj);
 			}
 			sceneObjects.Remove(currentScene);
 		}
@@ -314,6 +320,12 @@ public class AppMain : MonoBehaviour
 			sceneHistory.RemoveRange(index, sceneHistory.Count - index);
 		}
 		GameObject obj = GetSceneObject(scene);
+		// A screen kept hidden but out of the history (left with ChangePrevScene(true)) opens anew, set up as its
+		// caller asks (the medal details of another medal); one in the history is gone back to as it was.
+		if (obj != null && index < 0) {
+			DestroyImmediate(obj);
+			obj = null;
+		}
 		if (obj != null) {
 			obj.SetActive(true);
 		} else {

@@ -1005,6 +1005,7 @@ public class MedalDetailMain : MonoBehaviour
 	private void OnEnable()
 	{
 		AppMain app = AppMain.GetInstance ();
+		MyMenu.GetInstance().Show();
 		// The first enable comes before Start, which reads the medal and draws the screen.
 		if( userMedalData == null )
 		{

@@ -354,6 +354,7 @@ public class MedalListMain : MonoBehaviour {
     #region レベル情報
 
     private void OnEnable() {
+        MyMenu.GetInstance().Show();
         AppMain.GetInstance().AddEscape(OnClickBack);
         // The screen is kept alive while the detail scene is open. Rebuilding the current page on
         // return refreshes what the detail scene may have changed. On the first enable, before

@@ -7,6 +7,8 @@ public class MyMenu : MonoBehaviour
 
 	public bool isShown = false;
 
+	private PresentWindow presentWindow = null;
+
 	public static MyMenu GetInstance()
 	{
 		if (instance == null) {
@@ -49,5 +51,39 @@ public class MyMenu : MonoBehaviour
 			AppMain.GetInstance().ChangeScene(AppMain.Scene.PlayerStatus, AppMain.SceneOption.KeepAlive, true, null);
 		};
 		WebAPIProcess.GetInstance().Begin(questEquip);
+	}
+
+	/// <summary>The bar's item button: the item list, with the items fetched first.</summary>
+	public void OnClickItem()
+	{
+		WebAPI.UserItem.Get items = new WebAPI.UserItem.Get();
+		items.onFinished = (WebAPI.Base api) => {
+			AppMain.GetInstance().ChangeScene(AppMain.Scene.ItemListMain, AppMain.SceneOption.KeepAlive, true, null);
+		};
+		WebAPIProcess.GetInstance().Begin(items);
+	}
+
+	public void OnClickFriend()
+	{
+		AppMain.GetInstance().ChangeScene(AppMain.Scene.FriendList, AppMain.SceneOption.KeepAlive, true, null);
+	}
+
+	public void OnClickRaid()
+	{
+		AppMain.GetInstance().ChangeScene(AppMain.Scene.RaidStartMain, AppMain.SceneOption.KeepAlive, true, null);
+	}
+
+	/// <summary>The bar's present button: the present box over the current screen, its presents fetched first.</summary>
+	public void OnClickPresent()
+	{
+		WebAPI.Users.PresentBoxes.Get presents = new WebAPI.Users.PresentBoxes.Get();
+		presents.onFinished = (WebAPI.Base api) => {
+			if (presentWindow == null) {
+				presentWindow = AppMain.GetInstance().ResourceLoad("Prefabs/PresentWindow").Clone<PresentWindow>(gameObject);
+			}
+			presentWindow.Show(null, Vector3.zero);
+		};
+		// the busy view only for a reply slower than a window's opening
+		WebAPIProcess.GetInstance().Begin(presents, TransitionData.DEFAULT_SCENE_IN.duration);
 	}
 }

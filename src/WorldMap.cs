@@ -609,6 +609,7 @@ public class WorldMap : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
+		MyMenu.GetInstance().Show();
 		AdManager.GetInstance().InitAdColony( 1 );
 		
 		// usersmypage.

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// A parameterless callback kept in lists (tween finished, input changed), run by Execute.
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();

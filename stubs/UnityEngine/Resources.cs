@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Resources (reads StandIn.ResourcesPath/<path>.<txt|csv|json|xml|bytes>;
-// anything else is a placeholder asset, see DESIGN.md) and TextAsset.
+// anything else is a placeholder asset, see DESIGN.md, with what <path>.prefab holds) and TextAsset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,7 +76,12 @@ namespace UnityEngine
 				o = t;
 			}
 			else
+			{
 				o = StandIn.MakePlaceholderAsset(systemTypeInstance, LastPart(path));
+				// what the prefab holds beyond its placeholder: the project's prefab file
+				string prefab = typed + ".prefab";
+				if (File.Exists(prefab) && (o is GameObject || o is Component)) PrefabFile.Apply(o as GameObject ?? ((Component)o).gameObject, File.ReadAllText(prefab));
+			}
 			loaded[key] = o;
 			return o;
 		}

@@ -149,7 +149,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>TextAsset: the bytes; Texture/Texture2D: a texture sized from the PNG header; GameObject: the placeholder
-		/// prefab Resources.Load would give for that name; any other type: a blank placeholder asset named name.</summary>
+		/// prefab Resources.Load would give for that name, with what the bytes hold when they are a prefab file; any other type: a blank placeholder asset named name.</summary>
 		public Object LoadAsset(string name, Type type)
 		{
 			if (destroyed) return null;
@@ -160,7 +160,12 @@ namespace UnityEngine
 			else if (type.IsAssignableFrom(typeof(Texture2D)))
 				asset = Texture2D.FromImageBytes(m_Bytes, name);
 			else if (type == typeof(GameObject))
-				return StandIn.MakePlaceholderPrefab(name);
+			{
+				// a prefab's bundle: the placeholder, with what the bundle's prefab file holds
+				GameObject prefab = StandIn.MakePlaceholderPrefab(name);
+				if (m_Bytes.Length > 0 && m_Bytes[0] == '{') PrefabFile.Apply(prefab, TextAsset.FromBytes(m_Bytes).text);
+				return prefab;
+			}
 			else
 				return StandIn.MakePlaceholderAsset(type, name);
 			asset.name = name;
