@@ -110,7 +110,6 @@ public class AppMain : MonoBehaviour
 			Destroy(instance.gameObject);
 		}
 		instance = this;
-		TransitionManager.GetInstance().Reset();
 		DontDestroyOnLoad(gameObject);
 		if (GetComponent<FelloPush>() == null) {
 			gameObject.AddComponent<FelloPush>();
@@ -249,7 +248,6 @@ public class AppMain : MonoBehaviour
 	private IEnumerator ChangeSceneCoroutine(Scene scene, TransitionData outData, TransitionData inData, bool keepCurrent, bool recordCurrent, bool touchDisable, bool unloadAssets, OnChangeSceneBefore onBefore)
 	{
 		isSceneChanging = true;
-		TransitionManager.GetInstance().Begin();
 		if (touchDisable) {
 			TouchDisable();
 		}
@@ -275,7 +273,6 @@ public class AppMain : MonoBehaviour
 		if (touchDisable) {
 			TouchEnable();
 		}
-		TransitionManager.GetInstance().End();
 		sceneOpening = false;
 		isSceneChanging = false;
 		if (changeAfterOpening != null) {
@@ -341,7 +338,6 @@ public class AppMain : MonoBehaviour
 	private IEnumerator LoadLevelCoroutine(string levelName, TransitionData outData, TransitionData inData)
 	{
 		isSceneChanging = true;
-		TransitionManager.GetInstance().Begin();
 		if (outData != null) {
 			yield return new WaitForSeconds(outData.deray + outData.duration);
 		}
@@ -364,7 +360,6 @@ public class AppMain : MonoBehaviour
 		if (inData != null) {
 			yield return new WaitForSeconds(inData.deray + inData.duration);
 		}
-		TransitionManager.GetInstance().End();
 		isSceneChanging = false;
 	}
 

@@ -27,12 +27,4 @@ public class QuestSelect1 : MonoBehaviour
 			instance = null;
 		}
 	}
-
-	/// <summary>A tap on the overlay's background.</summary>
-	public void OnClick()
-	{
-		if (eventListener.onClick != null) {
-			eventListener.onClick(eventListener.gameObject);
-		}
-	}
 }

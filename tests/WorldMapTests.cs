@@ -229,7 +229,7 @@ public class WorldMapTests
 			UILabel text = meta.transform.Find("Background/Text").GetComponent<UILabel>();
 			Assert.Equal("さぁ、次に進みましょう。", text.text);
 			Assert.False(WorldMapTestsPath.Area(1).transform.Find("Point").GetComponent<BoxCollider>().enabled);
-			for (int i = 0; i < 4; i++) { StandIn.QueueTap("QuestSelect1.OnClick"); g.Frames(2); }
+			for (int i = 0; i < 4; i++) { StandIn.QueueTap("UIEventListener.OnClick@QuestSelect1(Clone)/eventListener"); g.Frames(2); }
 			Assert.Equal("さぁ。次に進むわよ。", text.text);
 			StandIn.QueueTap("WorldMap.OnClickArea", WorldMapTestsPath.Area(2));
 			QuestSelect qs = g.WaitFor<QuestSelect>();
