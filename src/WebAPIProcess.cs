@@ -276,9 +276,9 @@ public class WebAPIProcess : MonoBehaviour {
 					this.isForceUpdate = true;
 					this.forceUpdateWindow.Show(this.panel.sortingOrder+20, // mask
 												this.panel.sortingOrder+20); // root
-					// キューをすべてクリアして完全に受付を閉ざす
+					// キューをすべてクリアする (受付は続ける): the head goes with it, and the queue waits idle for the
+					// next request (no success branch).
 					this.apiList.Clear();
-					// The head went with the queue: wait idle for the next request (no success branch).
 					continue;
 				}
 				// マスター最新か
@@ -287,9 +287,8 @@ public class WebAPIProcess : MonoBehaviour {
 					this.isMasterUpdate = true;
 					this.masterUpdateWindow.Show(this.panel.sortingOrder+20, // mask
 												 this.panel.sortingOrder+20); // root
-				    // キューをすべてクリアして完全に受付を閉ざす
+				    // キューをすべてクリアする (受付は続ける): the update button's Server.Post is then the next request sent.
 				    this.apiList.Clear();
-					// As above: the update button's Server.Post is then the next request sent.
 					continue;
 				}
 				// AccessToken 取得
