@@ -277,8 +277,6 @@ public class AutoUniteWindow : MonoBehaviour
 		UserMedalData materialUserMedal = this.materialUserMedals.First.Value;
 		UniteData uniteData = this.uniteDataList.First.Value;
 		this.targetUserMedal = materialUserMedal;
-		// The medal united into is the player's own medal of the same master medal, when there is one.
-		foreach (UserMedalData owned in this.appData.userMedals.Values) if (owned.masterMedal.id == materialUserMedal.masterMedal.id && owned.id != materialUserMedal.id) this.targetUserMedal = owned;
 		this.menuMedal.gameObject.SetActive(false);
 
 		// Each effect is stopped and given a play count before its delayed start, so a repeat

@@ -66,8 +66,7 @@ public class QuestSelect : MonoBehaviour {
 		appData = AppData.GetInstance();
 
 		// The loading view opened here is closed when the last reward icon of a quest finishes
-		// loading, when a quest's reward list is cut short, or by RefreshItems when no quest has
-		// item rewards.
+		// loading, or when a quest's reward list is cut short.
 		WebAPIProcess.GetInstance().EnableLoadingView();
 	}
 
@@ -291,10 +290,6 @@ public class QuestSelect : MonoBehaviour {
 			questInfo.name = q.id.ToString();
 			questInfo.SetActive(true);
 			itemList.Add(item);
-		}
-		// With no item icon to load, nothing else closes the loading view.
-		if (!masterQuests.Exists(x => x.items.Length > 0)) {
-			WebAPIProcess.GetInstance().DisableLoadingView();
 		}
 
 		scrollView.ResetPosition();

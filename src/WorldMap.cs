@@ -142,14 +142,12 @@ public class WorldMap : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Spawns the login bonus only when the MyPage result flagged it, once per flag (the next MyPage
-	/// result sets it again). OnClickInformation also calls this directly when there is no web view,
-	/// so the bonus still appears.
+	/// Spawns the login bonus only when the MyPage result flagged it. OnClickInformation also calls
+	/// this directly when there is no web view, so the bonus still appears.
 	/// </summary>
 	public void OnCloseNotifyWindow()
 	{
 		if(this.isLoginBonusHourlies){
-			this.isLoginBonusHourlies = false;
 			loginBonus = (GameObject)Instantiate(AppMain.GetInstance().ResourceLoad("Prefabs/LoginBonus"));
 			loginBonus.transform.parent = loginBonusPanel.gameObject.transform;
 			loginBonus.transform.SetScale( 1f, 1f, 1f );

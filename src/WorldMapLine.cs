@@ -64,9 +64,8 @@ public class WorldMapLine : MonoBehaviour {
 		else	 this.length = this.hight;
 		
 		// Number of gaps along the longer axis, counted in sprite widths; e.g. a distance of 300
-		// with width 20 gives 15 gaps and 16 dots. At least one gap, so points closer than a
-		// sprite width still get a dot at each end instead of a 0/0 step.
-		return  Mathf.Max(1, this.length / this.sprite.width);
+		// with width 20 gives 15 gaps and 16 dots.
+		return  this.length / this.sprite.width;
 	}
 	
 	private void DrawLine(int pointCount)

@@ -19,7 +19,7 @@ namespace GameServer
 
 		readonly List<Route> routes = new List<Route>();
 
-		// data/*.json
+		// data/*.json; player and world are the run's state, which the requests change as the server would
 		JsonData system, masters, player, world, assets;
 
 		void LoadData()
@@ -33,7 +33,8 @@ namespace GameServer
 
 		JsonData ReadJson(string file)
 		{
-			return JsonMapper.ToObject(File.ReadAllText(Path.Combine(dataDir, file)));
+			string path = overrideDir != null && File.Exists(Path.Combine(overrideDir, file)) ? Path.Combine(overrideDir, file) : Path.Combine(dataDir, file);
+			return JsonMapper.ToObject(File.ReadAllText(path));
 		}
 
 		void On(string method, string pattern, Func<Match, JsonData, object> handler)
@@ -80,7 +81,7 @@ namespace GameServer
 				foreach (string table in masters.Keys)
 				{
 					JsonData o = Obj();
-					o[table] = masters[table];
+					o[table] = Clone(masters[table]);
 					r.Add(o);
 				}
 				return r;
@@ -110,92 +111,127 @@ namespace GameServer
 				r["present_count"] = player["presents"].Count;
 				return r;
 			});
+			// the hourly bonus is claimed: its medals are given, and it is not offered again
 			On("GET", U + "/mypages/login_bonus", (m, b) => {
 				JsonData r = Obj();
+				JsonData medals = Arr();
+				if (player["login_bonus_hourlies"].Count > 0)
+					foreach (long id in Ids(player["login_bonus_medal_ids"])) medals.Add(GiveMedal(id));
+				player["login_bonus_hourlies"] = Arr();
 				r["user"] = User(m.Groups["key"].Value);
 				r["items"] = Clone(player["items"]);
-				r["medals"] = Clone(player["login_bonus_medals"]);
+				r["medals"] = medals;
 				return r;
 			});
 
-			// areas and quests
+			// areas and quests (an area or quest not in the data is an error answer)
 			On("GET", U + "/areas", (m, b) => Clone(world["areas"]));
 			On("GET", U + "/areas/materials/{item}", (m, b) => {
+				// the areas whose quests drop that item
 				JsonData r = Arr();
 				foreach (JsonData area in world["areas"])
 				{
+					if (!Quests(Id(area["id"])).Exists(q => Ids(q["items"]).Contains(N(m, "item")))) continue;
 					JsonData o = Obj();
-					o["id"] = area["id"];
-					o["name"] = area["name"];
+					o["id"] = Clone(area["id"]);
+					o["name"] = Clone(area["name"]);
 					r.Add(o);
 				}
 				return r;
 			});
-			On("GET", U + "/areas/{a}/quests", (m, b) => Quests(N(m, "a")));
-			On("GET", U + "/areas/{a}/quests/{q}", (m, b) => BattleData(N(m, "q")));
-			On("GET", U + "/areas/{a}/quests/{q}/enemies", (m, b) => BattleData(N(m, "q"))["enemies"]);
-			On("GET", U + "/areas/{a}/quests/{q}/enemy_groups", (m, b) => BattleData(N(m, "q"))["enemy_groups"]);
+			On("GET", U + "/areas/{a}/quests", (m, b) => QuestList(N(m, "a")));
+			On("GET", U + "/areas/{a}/quests/{q}", (m, b) => BattleData(N(m, "a"), N(m, "q")));
+			On("GET", U + "/areas/{a}/quests/{q}/enemies", (m, b) => Part(BattleData(N(m, "a"), N(m, "q")), "enemies"));
+			On("GET", U + "/areas/{a}/quests/{q}/enemy_groups", (m, b) => Part(BattleData(N(m, "a"), N(m, "q")), "enemy_groups"));
 			On("POST", U + "/areas/{a}/quests/{q}/battles/start", (m, b) => {
+				JsonData quest = Quest(N(m, "a"), N(m, "q"));
+				if (quest == null) return null;
+				// the quest's stamina is spent; its rates are the quest's own
+				JsonData user = player["user"];
+				user["stamina"] = Math.Max(0, Int(user["stamina"]) - Int(quest["stamina"]));
 				JsonData r = Obj();
-				r["exp_rate"] = 1;
-				r["drop_medal_rate"] = 1;
+				r["exp_rate"] = Clone(quest["exp_rate"]);
+				r["drop_medal_rate"] = Clone(quest["drop_medal_rate"]);
 				return r;
 			});
 			On("POST", U + "/areas/{a}/quests/{q}/battles/success", (m, b) => BattleSuccess(N(m, "a"), N(m, "q"), b));
-			On("POST", U + "/areas/{a}/quests/{q}/battles/fail", (m, b) => Obj());
+			On("POST", U + "/areas/{a}/quests/{q}/battles/fail", (m, b) => Quest(N(m, "a"), N(m, "q")) == null ? null : Obj());
 
-			// medals
+			// medals (a medal the player does not own is an error answer)
 			On("GET", U + "/medals", (m, b) => Clone(player["medals"]));
-			On("GET", U + "/medals/{id}", (m, b) => Medal(N(m, "id")));
+			On("GET", U + "/medals/{id}", (m, b) => Clone(Entry(player["medals"], N(m, "id"))));
 			On("POST", U + "/medals/{id}/abilities", (m, b) => LearnAbility(N(m, "id"), b));
 			On("POST", U + "/medals/{id}/skills/{skill}", (m, b) => {
-				JsonData medal = Medal(N(m, "id"));
+				JsonData medal = Entry(player["medals"], N(m, "id"));
+				if (medal == null) return null;
 				medal["current_skill_id"] = N(m, "skill");
-				return medal;
+				return Clone(medal);
 			});
 			On("POST", U + "/medals/{id}/rank_up", (m, b) => {
+				JsonData medal = Entry(player["medals"], N(m, "id"));
+				if (medal == null) return null;
+				// one rank up, for the materials the master data asks at the medal's rank
+				int rarity = Int(medal["rarity"]);
+				JsonData rankUp = Entry(masters["medal_rank_up"], Id(medal["master_medal_id"]), "master_medal_id");
+				if (rankUp != null && rarity - 1 < rankUp["materials"].Count && rankUp["materials"][rarity - 1] != null)
+					foreach (JsonData material in rankUp["materials"][rarity - 1]) AddItem(Id(material[0]), -Int(material[1]));
+				medal["rarity"] = rarity + 1;
 				JsonData r = Obj();
-				// the medal one rank up (kept, so the later medal list shows it too)
-				// (a new entry in the list: LitJson keeps a list's JSON text until the list itself changes)
-				JsonData list = player["medals"];
-				for (int i = 0; i < list.Count; i++)
-				{
-					if (Id(list[i]["id"]) != N(m, "id")) continue;
-					JsonData o = Clone(list[i]);
-					o["rarity"] = (int)Id(o["rarity"]) + 1;
-					list[i] = o;
-				}
-				r["medal"] = Medal(N(m, "id"));
+				r["medal"] = Clone(medal);
 				r["items"] = Clone(player["items"]);
 				return r;
 			});
 
 			// items, formations, presents, equips, gacha, ads
 			On("GET", U + "/items", (m, b) => Clone(player["items"]));
-			On("POST", U + "/items/sell", (m, b) => ItemsSpent(m, b, (int)Id(b["amount"]), true));
-			On("POST", U + "/items/use", (m, b) => ItemsSpent(m, b, 1, false));
+			On("POST", U + "/items/sell", (m, b) => {
+				// a sale pays the item's disposal price
+				int amount = Int(b["amount"]);
+				AddItem(Id(b["item_id"]), -amount);
+				player["user"]["gold"] = Int(player["user"]["gold"]) + amount * Int(Entry(masters["item"], Id(b["item_id"]))["disposal_price"]);
+				return UserAndItems(m);
+			});
+			On("POST", U + "/items/use", (m, b) => {
+				AddItem(Id(b["item_id"]), -1);
+				return UserAndItems(m);
+			});
 			On("GET", U + "/formations", (m, b) => Clone(player["formations"]));
 			On("GET", U + "/present_boxes", (m, b) => Clone(player["presents"]));
 			On("POST", U + "/present_boxes", (m, b) => {
-				// "items"/"medals" are left out: the client applies the presents itself (webapi.md I9).
+				// the presents named leave the box for the player's data; "items"/"medals" are left out of the
+				// reply: the client applies the presents itself (webapi.md I9)
+				JsonData kept = Arr();
+				List<long> ids = Has(b, "present_box_ids") ? Ids(b["present_box_ids"]) : new List<long>();
+				foreach (JsonData present in player["presents"])
+				{
+					if (ids.Contains(Id(present["id"]))) Receive(present);
+					else kept.Add(present);
+				}
+				player["presents"] = kept;
 				JsonData r = Obj();
 				r["user"] = User(m.Groups["key"].Value);
 				return r;
 			});
 			On("GET", U + "/equips", (m, b) => Clone(player["equips"]));
-			On("GET", U + "/equips/{id}", (m, b) => {
-				JsonData equip = Clone(player["equips"][0]);
-				equip["id"] = N(m, "id");
-				return equip;
+			On("GET", U + "/equips/{id}", (m, b) => Clone(Entry(player["equips"], N(m, "id"))));
+			On("POST", U + "/equips/{id}", (m, b) => {
+				JsonData equip = Entry(player["equips"], N(m, "id"));
+				if (equip == null) return null;
+				foreach (string k in new[] { "main_medal_id", "sub_medal_1_id", "sub_medal_2_id", "sub_medal_3_id" })
+				{
+					if (Has(b, k)) equip[k] = Id(b[k]);
+				}
+				return Obj();
 			});
-			On("POST", U + "/equips/{id}", (m, b) => Obj());
 			On("POST", U + "/gachas/{g}/draw", (m, b) => {
+				JsonData gacha = Entry(player["gachas"], N(m, "g"));
+				if (gacha == null) return null;
 				JsonData r = Obj();
 				r["type"] = 0;
-				r["user"] = User(m.Groups["key"].Value);
 				JsonData medals = Arr();
-				medals.Add(Clone(player["medals"][0]));
+				medals.Add(GiveMedal(Id(gacha["master_medal_id"])));
 				r["medals"] = medals;
+				r["user"] = User(m.Groups["key"].Value);
 				r["items"] = Clone(player["items"]);
 				return r;
 			});
@@ -213,9 +249,9 @@ namespace GameServer
 
 			// master data by table (the "mock" hosts of the uncalled classes lead here too)
 			On("GET", "/api/areas", (m, b) => Clone(world["areas"]));
-			On("GET", "/api/areas/{a}", (m, b) => Find(world["areas"], N(m, "a")));
-			On("GET", "/api/areas/{a}/quests", (m, b) => Quests(N(m, "a")));
-			On("GET", "/api/areas/{a}/quests/{q}", (m, b) => Find(world["quests"], N(m, "q")));
+			On("GET", "/api/areas/{a}", (m, b) => Clone(Entry(world["areas"], N(m, "a"))));
+			On("GET", "/api/areas/{a}/quests", (m, b) => QuestList(N(m, "a")));
+			On("GET", "/api/areas/{a}/quests/{q}", (m, b) => Clone(Quest(N(m, "a"), N(m, "q"))));
 			string[,] tables = {
 				{ "/api/items", "item" }, { "/api/abilities", "ability" }, { "/api/ability_tree", "ability_group" },
 				{ "/api/medals", "medal" }, { "/api/medal_level_ups", "medal_level_up" }, { "/api/medal_rank_ups", "medal_rank_up" },
@@ -242,14 +278,16 @@ namespace GameServer
 			On("GET", "/{rev}/android/{bundle}", (m, b) => BundleBytes(m.Groups["bundle"].Value));
 		}
 
-		// ---- replies built from the data ----
+		// ---- the player's data and the replies built from it ----
 
-		/// <summary>The player, named by the key the request used, with a stamina recovery time from now.</summary>
+		static readonly string[] Stats = { "life", "attack", "defense", "agility", "intelligence" };
+
+		/// <summary>The player, named by the key the request used; stamina is full again 120 s a missing point from now.</summary>
 		JsonData User(string key)
 		{
 			JsonData user = Clone(player["user"]);
 			if (!string.IsNullOrEmpty(key)) user["identity_key"] = key;
-			int missing = Math.Max(0, (int)Id(user["stamina_max"]) - (int)Id(user["stamina"]));
+			int missing = Math.Max(0, Int(user["stamina_max"]) - Int(user["stamina"]));
 			user["stamina_recover_time"] = DateTime.UtcNow.AddSeconds(missing * 120).ToString("yyyyMMddHHmmss");
 			return user;
 		}
@@ -262,77 +300,130 @@ namespace GameServer
 			return r;
 		}
 
-		/// <summary>The player and items after the request's item_id lost that many (a sale also pays its disposal price).</summary>
-		JsonData ItemsSpent(Match m, JsonData b, int amount, bool sold)
+		/// <summary>The player's items of that master item change by amount.</summary>
+		void AddItem(long masterItemId, int amount)
 		{
-			JsonData r = UserAndItems(m);
-			foreach (JsonData item in r["items"])
-				if (Id(item["master_item_id"]) == Id(b["item_id"])) item["amount"] = (int)Id(item["amount"]) - amount;
-			if (sold) r["user"]["gold"] = (int)Id(r["user"]["gold"]) + amount * (int)Id(Find(masters["item"], Id(b["item_id"]))["disposal_price"]);
+			JsonData item = Entry(player["items"], masterItemId, "master_item_id");
+			if (item != null)
+			{
+				item["amount"] = Int(item["amount"]) + amount;
+				return;
+			}
+			item = Obj();
+			item["master_item_id"] = masterItemId;
+			item["amount"] = amount;
+			player["items"].Add(item);
+		}
+
+		/// <summary>A present received: its medal, items, gold, rings or jewels go to the player.</summary>
+		void Receive(JsonData present)
+		{
+			string[] keys = { null, null, null, "gold", "ring", "paid_point", "paid_point" };
+			int type = Int(present["type"]), amount = Int(present["amount"]);
+			if (type == 1) for (int i = 0; i < amount; i++) GiveMedal(Id(present["medal_id"]));
+			else if (type == 2) AddItem(Id(present["item_id"]), amount);
+			else if (type < keys.Length && keys[type] != null) player["user"][keys[type]] = Int(player["user"][keys[type]]) + amount;
+		}
+
+		/// <summary>
+		/// A medal of that master medal given to the player (a drop, a bonus, a present, a gacha). The player's own medal of
+		/// that master medal, if there is one, takes it in (a unite): the reply names that medal after it, with "unite"
+		/// holding its values before and the gains the data gives ("unites"). Otherwise the data's new medal of that master
+		/// medal ("medals", unite count 0) joins the player's medals, with a "unite" of no gains.
+		/// </summary>
+		JsonData GiveMedal(long masterMedalId)
+		{
+			JsonData owned = Entry(player["medals"], masterMedalId, "master_medal_id");
+			JsonData gains = owned != null ? Entry(world["unites"], masterMedalId, "master_medal_id") : null;
+			if (owned == null)
+			{
+				owned = Clone(Entry(world["medals"], masterMedalId, "master_medal_id"));
+				long id = 0;
+				foreach (JsonData medal in player["medals"]) id = Math.Max(id, Id(medal["id"]));
+				owned["id"] = id + 1;
+				player["medals"].Add(owned);
+			}
+			JsonData unite = Obj();
+			unite["unite_count"] = Int(owned["unite_count"]);
+			unite["unite_count_add"] = gains == null ? 0 : Int(gains["unite_count_add"]);
+			owned["unite_count"] = Int(owned["unite_count"]) + Int(unite["unite_count_add"]);
+			foreach (string k in Stats)
+			{
+				unite[k] = Int(owned[k]) + Int(owned["unite_" + k]);
+				unite[k + "_add"] = gains == null ? 0 : Int(gains[k + "_add"]);
+				owned["unite_" + k] = Int(owned["unite_" + k]) + Int(unite[k + "_add"]);
+			}
+			JsonData r = Clone(owned);
+			r["unite"] = unite;
 			return r;
 		}
 
-		/// <summary>The player's medal with that id, or the first one renamed to it.</summary>
-		JsonData Medal(long id)
-		{
-			JsonData medal = Find(player["medals"], id);
-			if (medal == null)
-			{
-				medal = Clone(player["medals"][0]);
-				medal["id"] = id;
-			}
-			return medal;
-		}
-
 		/// <summary>Sets the learned bit (rank, group_index, ability_index word, learned_bit) and spends the ability's
-		/// AP (its consume_point, found through the master medal's ability groups); the medal is kept and returned.</summary>
+		/// AP (its consume_point, found through the master medal's ability groups).</summary>
 		JsonData LearnAbility(long id, JsonData body)
 		{
-			JsonData list = player["medals"];
-			for (int i = 0; i < list.Count; i++)
-			{
-				if (Id(list[i]["id"]) != id) continue;
-				JsonData medal = Clone(list[i]);
-				int rank = (int)Id(body["rank"]), group = (int)Id(body["group_index"]), word = (int)Id(body["ability_index"]);
-				long bit = Id(body["learned_bit"]);
-				JsonData words = medal["learned_abilities"][rank][group];
-				while (words.Count <= word) words.Add(0);
-				words[word] = Id(words[word]) | bit;
-				int index = word * 32;
-				while ((1L << (index % 32)) != bit) index++;
-				JsonData groupIds = Find(masters["medal"], Id(medal["master_medal_id"]))["ability_groups"][rank];
-				JsonData abilityGroup = Find(masters["ability_group"], Id(groupIds[group]));
-				JsonData ability = Find(masters["ability"], Id(abilityGroup["master_ability_ids"][index]));
-				medal["ability_point"] = (int)Id(medal["ability_point"]) - (int)Id(ability["consume_point"]);
-				list[i] = medal;
-				return Clone(medal);
-			}
-			return Medal(id);
+			JsonData medal = Entry(player["medals"], id);
+			if (medal == null) return null;
+			int rank = Int(body["rank"]), group = Int(body["group_index"]), word = Int(body["ability_index"]);
+			long bit = Id(body["learned_bit"]);
+			JsonData words = medal["learned_abilities"][rank][group];
+			while (words.Count <= word) words.Add(0);
+			words[word] = Id(words[word]) | bit;
+			int index = word * 32;
+			while ((1L << (index % 32)) != bit) index++;
+			JsonData groupIds = Entry(masters["medal"], Id(medal["master_medal_id"]))["ability_groups"][rank];
+			JsonData abilityGroup = Entry(masters["ability_group"], Id(groupIds[group]));
+			JsonData ability = Entry(masters["ability"], Id(abilityGroup["master_ability_ids"][index]));
+			medal["ability_point"] = Int(medal["ability_point"]) - Int(ability["consume_point"]);
+			return Clone(medal);
 		}
 
-		static JsonData Find(JsonData list, long id)
+		/// <summary>The entry of a list whose key (by default "id") has that id: the data itself, not a copy; or null.</summary>
+		static JsonData Entry(JsonData list, long id, string key = "id")
 		{
 			foreach (JsonData o in list)
 			{
-				if (Id(o["id"]) == id) return Clone(o);
+				if (Has(o, key) && Id(o[key]) == id) return o;
 			}
 			return null;
 		}
 
-		JsonData Quests(long areaId)
+		/// <summary>The quests of an area, as data entries.</summary>
+		List<JsonData> Quests(long areaId)
 		{
-			JsonData r = Arr();
+			List<JsonData> r = new List<JsonData>();
 			foreach (JsonData quest in world["quests"])
 			{
-				if (Id(quest["area_id"]) == areaId) r.Add(Clone(quest));
+				if (Id(quest["area_id"]) == areaId) r.Add(quest);
 			}
 			return r;
 		}
 
-		/// <summary>The enemy tables a quest needs: its groups, their enemies, formations and AIs.</summary>
-		JsonData BattleData(long questId)
+		/// <summary>An area's quest list, or null for an area not in the data.</summary>
+		JsonData QuestList(long areaId)
 		{
-			JsonData quest = Find(world["quests"], questId) ?? world["quests"][0];
+			if (Entry(world["areas"], areaId) == null) return null;
+			JsonData r = Arr();
+			foreach (JsonData quest in Quests(areaId)) r.Add(Clone(quest));
+			return r;
+		}
+
+		/// <summary>The quest of that area with that id (the data itself), or null.</summary>
+		JsonData Quest(long areaId, long questId)
+		{
+			return Quests(areaId).Find(q => Id(q["id"]) == questId);
+		}
+
+		static JsonData Part(JsonData d, string key)
+		{
+			return d == null ? null : d[key];
+		}
+
+		/// <summary>The enemy tables a quest needs: its groups, their enemies, formations and AIs; null for a quest not in the data.</summary>
+		JsonData BattleData(long areaId, long questId)
+		{
+			JsonData quest = Quest(areaId, questId);
+			if (quest == null) return null;
 			List<long> groupIds = new List<long>();
 			GroupIds(quest["group_ids"], groupIds);
 			List<long> enemyIds = new List<long>();
@@ -398,54 +489,39 @@ namespace GameServer
 			return ids;
 		}
 
-		/// <summary>The quest success reply: echoes what the client sent, with "areaId"/"questId" from the URL
-		/// (camelCase, as BattleResult reads them), a new medal per dropped master medal id, the formations and areas.</summary>
+		/// <summary>The quest success: the player gains the reported exp, gold, items and medals (GiveMedal) and the quest
+		/// its record. The reply echoes what the client sent, with "areaId"/"questId" from the URL (camelCase, as
+		/// BattleResult reads them), the medals given, the formations the quest teaches and the areas.</summary>
 		JsonData BattleSuccess(long areaId, long questId, JsonData body)
 		{
+			JsonData quest = Quest(areaId, questId);
+			if (quest == null) return null;
 			JsonData r = Obj();
 			r["areaId"] = areaId;
 			r["questId"] = questId;
-			r["rating"] = Has(body, "rating") ? (int)Id(body["rating"]) : 1;
-			r["exp"] = Has(body, "exp") ? (int)Id(body["exp"]) : 0;
-			r["gold"] = Has(body, "gold") ? (int)Id(body["gold"]) : 0;
+			r["rating"] = Has(body, "rating") ? Int(body["rating"]) : 1;
+			r["exp"] = Has(body, "exp") ? Int(body["exp"]) : 0;
+			r["gold"] = Has(body, "gold") ? Int(body["gold"]) : 0;
 			foreach (string k in new[] { "user_medal_ids", "enemy_group_ids", "item_ids", "medal_ids" })
 			{
 				JsonData ids = Arr();
 				if (Has(body, k)) foreach (long id in Ids(body[k])) ids.Add(id);
 				r[k] = ids;
 			}
+			JsonData user = player["user"];
+			user["exp"] = Int(user["exp"]) + Int(r["exp"]);
+			user["gold"] = Int(user["gold"]) + Int(r["gold"]);
+			foreach (long id in Ids(r["item_ids"])) AddItem(id, 1);
 			JsonData medals = Arr();
-			long newId = 1000;
-			foreach (JsonData masterMedalId in r["medal_ids"])
-			{
-				JsonData medal = Clone(player["medals"][0]);
-				medal["id"] = newId++;
-				medal["master_medal_id"] = Id(masterMedalId);
-				medal["unite_count"] = 0;
-				// a medal the player owns already is united into it: the reply names the new count and the owned
-				// medal's values before the unite with each gain (10 %, at least 1)
-				foreach (JsonData owned in player["medals"])
-				{
-					if (Id(owned["master_medal_id"]) != Id(masterMedalId)) continue;
-					JsonData unite = Obj();
-					unite["unite_count"] = owned["unite_count"];
-					unite["unite_count_add"] = 1;
-					foreach (string k in new[] { "life", "attack", "defense", "agility", "intelligence" })
-					{
-						unite[k] = owned[k];
-						unite[k + "_add"] = Math.Max(1, (int)Id(owned[k]) / 10);
-					}
-					medal["unite_count"] = (int)Id(owned["unite_count"]) + 1;
-					medal["unite"] = unite;
-				}
-				medals.Add(medal);
-			}
+			foreach (long id in Ids(r["medal_ids"])) medals.Add(GiveMedal(id));
 			r["medals"] = medals;
+			quest["play_count"] = Int(quest["play_count"]) + 1;
+			quest["evaluation"] = Math.Max(Int(quest["evaluation"]), Int(r["rating"]));
+			quest["is_clear"] = true;
 			// the formations the quest teaches (its "formation_ids"), from the player's data
 			JsonData formations = Arr();
-			JsonData quest = Find(world["quests"], questId);
-			if (quest != null && Has(quest, "formation_ids"))
-				foreach (long id in Ids(quest["formation_ids"])) formations.Add(Clone(Find(player["formations"], id)));
+			if (Has(quest, "formation_ids"))
+				foreach (long id in Ids(quest["formation_ids"])) formations.Add(Clone(Entry(player["formations"], id)));
 			r["formations"] = formations;
 			r["areas"] = Clone(world["areas"]);
 			return r;

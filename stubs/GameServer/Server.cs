@@ -1,7 +1,8 @@
 // Stand-in for the game's server (API server and asset server), which is not rebuilt: a small
 // HTTP program on 127.0.0.1 that answers every route src/WebAPI calls from the JSON files under
-// data/ (filling in the ids a request names), serves the asset package list and bundle files, and
-// can answer a chosen error once for tests. No game rules beyond what a reply needs.
+// data/ (filling in the ids a request names), keeps the player's state for the run as the requests
+// change it, serves the asset package list and bundle files, and answers chosen errors (from the
+// command line or a test). No game rules beyond what a reply needs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,7 +33,8 @@ namespace GameServer
 			public int times;
 		}
 
-		string dataDir;
+		/// <summary>The data files (data/ beside the program); a file in overrideDir takes the place of its namesake.</summary>
+		string dataDir, overrideDir;
 		HttpListener listener;
 		Thread thread;
 		readonly object sync = new object();
@@ -40,9 +42,12 @@ namespace GameServer
 		readonly List<string> requests = new List<string>();
 		readonly Dictionary<string, string> lastBodies = new Dictionary<string, string>();
 
+		/// <summary>The server on data/ beside the program; dataDir, when given, holds files that replace their namesakes
+		/// (e.g. a system.json in maintenance or asking for an update).</summary>
 		public Server(string dataDir = null)
 		{
-			this.dataDir = dataDir ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+			this.dataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+			overrideDir = dataDir;
 			LoadData();
 			SetupRoutes();
 		}
@@ -75,16 +80,27 @@ namespace GameServer
 			listener = null;
 		}
 
-		/// <summary>The next request whose path contains pathContains is answered once with HTTP 200 {"errorCode": errorCode}.</summary>
-		public void FailNext(string pathContains, int errorCode)
+		/// <summary>The next `times` requests whose path contains pathContains are answered with HTTP 200 {"errorCode": errorCode}.</summary>
+		public void FailNext(string pathContains, int errorCode, int times = 1)
 		{
-			lock (sync) failures.Add(new Failure { path = pathContains, errorCode = errorCode, times = 1 });
+			lock (sync) failures.Add(new Failure { path = pathContains, errorCode = errorCode, times = times });
 		}
 
 		/// <summary>The next `times` requests whose path contains pathContains are answered with that HTTP status (e.g. 500).</summary>
 		public void FailNextStatus(string pathContains, int httpStatus, int times = 1)
 		{
 			lock (sync) failures.Add(new Failure { path = pathContains, status = httpStatus, times = times });
+		}
+
+		/// <summary>A failure given on the command line, "PATH:CODE[:TIMES]": the next TIMES (1) requests whose path contains
+		/// PATH are answered with CODE, an HTTP status when it is from 400 to 599, else an errorCode (10 maintenance,
+		/// 11 new master data, 12 forced update, 100 expired token, any other an error).</summary>
+		public void Fail(string spec)
+		{
+			string[] p = spec.Split(':');
+			int code = int.Parse(p[1]), times = p.Length > 2 ? int.Parse(p[2]) : 1;
+			if (code >= 400 && code < 600) FailNextStatus(p[0], code, times);
+			else FailNext(p[0], code, times);
 		}
 
 		/// <summary>The last body sent to a path, as a dictionary (objects, lists, long, double, string, bool).</summary>
@@ -141,6 +157,8 @@ namespace GameServer
 				if (body.Length > 0) lastBodies[path] = body;
 				failure = failures.Find(f => path.Contains(f.path));
 				if (failure != null && --failure.times <= 0) failures.Remove(failure);
+				// system.json "maintenance": every API request is answered as in maintenance
+				if (failure == null && path.StartsWith("/api/") && Has(system, "maintenance") && (bool)system["maintenance"]) failure = new Failure { errorCode = 10 };
 			}
 
 			int status = 200;
@@ -199,17 +217,21 @@ namespace GameServer
 			if (Log) Console.WriteLine(method + " " + path + " " + status);
 		}
 
-		/// <summary>Start from the command line: GameServer.exe [--port N] [--data DIR]; serves until killed.</summary>
+		/// <summary>Start from the command line: GameServer.exe [--port N] [--data DIR] [--fail PATH:CODE[:TIMES]]...;
+		/// serves until killed. DIR holds data files that replace the default ones (see Fail for the failures).</summary>
 		public static void Main(string[] args)
 		{
 			int port = 0;
 			string data = null;
+			List<string> fails = new List<string>();
 			for (int i = 0; i < args.Length - 1; i++)
 			{
 				if (args[i] == "--port") port = int.Parse(args[i + 1]);
 				if (args[i] == "--data") data = args[i + 1];
+				if (args[i] == "--fail") fails.Add(args[i + 1]);
 			}
 			Server server = new Server(data);
+			foreach (string spec in fails) server.Fail(spec);
 			server.Start(port);
 			Console.WriteLine("GameServer listening on " + server.Url);
 			Thread.Sleep(Timeout.Infinite);
@@ -253,9 +275,33 @@ namespace GameServer
 			return d;
 		}
 
+		/// <summary>A deep copy, built node by node: LitJson keeps a node's JSON text until that node itself changes, so a
+		/// copy through ToJson could miss a change made deeper down.</summary>
 		static JsonData Clone(JsonData d)
 		{
-			return d == null ? null : JsonMapper.ToObject(d.ToJson());
+			if (d == null) return null;
+			if (d.IsObject)
+			{
+				JsonData o = Obj();
+				foreach (string k in d.Keys) o[k] = Clone(d[k]);
+				return o;
+			}
+			if (d.IsArray)
+			{
+				JsonData a = Arr();
+				foreach (JsonData x in d) a.Add(Clone(x));
+				return a;
+			}
+			if (d.IsInt) return new JsonData((int)d);
+			if (d.IsLong) return new JsonData((long)d);
+			if (d.IsDouble) return new JsonData((double)d);
+			if (d.IsBoolean) return new JsonData((bool)d);
+			return new JsonData((string)d);
+		}
+
+		static int Int(JsonData d)
+		{
+			return (int)Id(d);
 		}
 
 		static long Id(JsonData d)

@@ -26,6 +26,8 @@ public static class Player
 	{
 		string data = null, apiUrl = null;
 		bool server = false;
+		List<string> fails = new List<string>();	// --fail PATH:CODE[:TIMES], given to the server --server starts
+		string serverData = null;
 		int frames = 1800;
 		List<Scheduled> actions = new List<Scheduled>();
 		for (int i = 0; i < args.Length; i++) {
@@ -36,6 +38,8 @@ public static class Player
 			case "--data": data = args[++i]; break;
 			case "--api-url": apiUrl = args[++i]; break;
 			case "--server": server = true; break;
+			case "--fail": fails.Add(args[++i]); break;
+			case "--server-data": serverData = args[++i]; break;
 			case "--frames": frames = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
 			case "--at": actions.Add(ParseAction(args[++i], ':')); break;
 			case "--script":
@@ -55,7 +59,8 @@ public static class Player
 		Console.WriteLine("data: " + data);
 		GameServer.Server srv = null;
 		if (server) {
-			srv = new GameServer.Server();
+			srv = new GameServer.Server(serverData);
+			foreach (string spec in fails) srv.Fail(spec);
 			srv.Start();
 			apiUrl = srv.Url;
 			Console.WriteLine("server: " + srv.Url);
