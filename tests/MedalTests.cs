@@ -58,11 +58,12 @@ public class MedalTests
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			MedalListMain list = OpenList(g);
-			Assert.Contains("titleLabel: 所持数 3個", g.Screen);
+			Assert.Contains("titleLabel: 所持数 22個", g.Screen);
 			Assert.Contains("sortLabel: (レベル)", g.Screen);
-			Assert.Equal(new[] { "Lv.5", "Lv.3", "Lv.2" }, Values(g));
-			// one page: no arrow
-			Assert.False(list.leftArrowButton.gameObject.activeSelf || list.rightArrowButton.gameObject.activeSelf);
+			Assert.Equal(new[] { "Lv.5", "Lv.3", "Lv.2" }, Values(g).Take(3));
+			// two pages of 20: the right arrow only
+			Assert.False(list.leftArrowButton.gameObject.activeSelf);
+			Assert.True(list.rightArrowButton.gameObject.activeSelf);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}

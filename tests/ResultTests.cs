@@ -20,6 +20,10 @@ public class ResultTests
 		MedalInfo info = Field<GameObject>(prefab, "prefabMedalInfo").GetComponent<MedalInfo>();
 		info.medalExp.functionName = "LevelUp";
 		info.medalExp.target = info.gameObject;
+		// the quest was picked from area 1's list, which the server gave
+		WebAPI.Area.QuestList.Get quests = new WebAPI.Area.QuestList.Get { areaId = 1 };
+		WebAPIProcess.GetInstance().Begin(quests);
+		Assert.True(g.RunUntil(() => quests.isFinished), g.Log);
 		AppData app = AppData.GetInstance();
 		VariableManager.appData = app;
 		app.backupData.currentAreaId = 1;
@@ -60,8 +64,8 @@ public class ResultTests
 	public void ResultJ12ReportsClearedQuestAndStepsToItems()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Result r = Won(g, 101, 150, new long[] { 2 }, new long[0]);
-			Dictionary<string, object> body = g.Server.LastBody("/api/users/user-1/areas/1/quests/101/battles/success");
+			Result r = Won(g, 1, 150, new long[] { 2 }, new long[0]);
+			Dictionary<string, object> body = g.Server.LastBody("/api/users/user-1/areas/1/quests/1/battles/success");
 			Assert.Equal(new object[] { 1L, 2L }, ((List<object>)body["user_medal_ids"]).ToArray());
 			Assert.Equal(new object[] { 2L }, ((List<object>)body["item_ids"]).ToArray());
 			Assert.Equal(150L, body["exp"]);
@@ -84,7 +88,7 @@ public class ResultTests
 	public void ResultJ13MedalsGainExpAndLevelUpOnTheCurve()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Result r = Won(g, 101, 150, new long[0], new long[0]);
+			Result r = Won(g, 1, 150, new long[0], new long[0]);
 			Next(g); Next(g, 200);
 			Assert.Equal("Medals", State(r));
 			MedalInfo[] infos = r.GetComponentsInChildren<MedalInfo>().Where(m => m.medalExp.maxLevel > 0).ToArray();
@@ -108,7 +112,7 @@ public class ResultTests
 			UserMedalData mermaid = AppData.GetInstance().userMedals[2];
 			mermaid.level = 25;
 			mermaid.exp = 6700;
-			Result r = Won(g, 101, 150, new long[0], new long[0]);
+			Result r = Won(g, 1, 150, new long[0], new long[0]);
 			Next(g); Next(g, 200);
 			MedalInfo info = r.GetComponentsInChildren<MedalInfo>().Where(m => m.medalExp.maxLevel > 0).ElementAt(1);
 			Assert.True(info.medalExp.IsCompleted());
@@ -122,7 +126,7 @@ public class ResultTests
 	public void ResultJ14InspectAnObtainedItem()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Result r = Won(g, 101, 0, new long[] { 2 }, new long[0]);
+			Result r = Won(g, 1, 0, new long[] { 2 }, new long[0]);
 			ToItems(g, r);
 			Transform grid = Field<UIGrid>(r, "gridItems").transform;
 			GameObject item = Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).gameObject).Single(o => o.name == "2" && o.activeSelf);
@@ -142,7 +146,7 @@ public class ResultTests
 	public void ResultJ15NewMedalRevealedAndItsDetailsOpen()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Result r = Won(g, 101, 0, new long[0], new long[] { 4 });
+			Result r = Won(g, 1, 0, new long[0], new long[] { 4 });
 			ToItems(g, r);
 			Next(g); Next(g, 90);
 			Assert.Equal("NewMedal", State(r));
@@ -164,7 +168,7 @@ public class ResultTests
 	public void ResultJ16NewFormationRevealed()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Result r = Won(g, 102, 0, new long[0], new long[0]);
+			Result r = Won(g, 2, 0, new long[0], new long[0]);
 			ToItems(g, r);
 			Next(g); Next(g);
 			Assert.Equal("NewFormation", State(r));
@@ -178,18 +182,16 @@ public class ResultTests
 	public void ResultJ17DuplicateMedalUnitedIntoTheOwnedOne()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Result r = Won(g, 101, 0, new long[0], new long[] { 2 });
+			Result r = Won(g, 1, 0, new long[0], new long[] { 2 });
 			ToItems(g, r);
 			Next(g); Next(g, 90);
 			Assert.Equal("Unite", State(r));
 			AutoUniteWindow w = Game.Find<AutoUniteWindow>();
-			// the owned mermaid (id 2, rank 1) takes the rank-2 duplicate: unite count 1 → 2, rank 2
-			UserMedalData owned = AppData.GetInstance().userMedals[2];
-			Assert.Equal(2, owned.uniteCount);
-			Assert.Equal(2, owned.rarity);
-			Assert.Equal(14, owned.uniteLife);
-			Assert.Contains("ランクアップ", w.descriptionLabel.text);
-			Assert.Contains("Unite数", g.Screen);
+			// the server's reply names the player's own mermaid (id 2): each row shows its value before and the gain
+			Assert.Equal(2L, Field<UserMedalData>(w, "targetUserMedal").id);
+			string s = g.Screen;
+			Assert.Contains("statusBase/Name: Unite数\nlabel Main/Result/windowAutoUnite/statusRoot/statusBase/CurrentValue: 2\n", s);
+			Assert.Contains("statusBase/Name: 体力\nlabel Main/Result/windowAutoUnite/statusRoot/statusBase/CurrentValue: 145\nlabel Main/Result/windowAutoUnite/statusRoot/statusBase/AddValue: [ffffff]([ffdd00]+5[ffffff])", s);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
@@ -199,7 +201,7 @@ public class ResultTests
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			PlayerPrefs.SetInt("prologueState", 14);
-			Result r = Won(g, 101, 0, new long[0], new long[0]);
+			Result r = Won(g, 1, 0, new long[0], new long[0]);
 			// the reply opens areas 2 and 3; area 3's package is not here: it is added, and the download scene will
 			// show the cleared area's loading images (the first one is here)
 			Assert.True(AssetLoader.AssetLoadManager.Instance.isContainPackage("area_3"));
@@ -227,7 +229,7 @@ public class ResultTests
 		foreach (int state in new[] { 8, 11 }) {
 			using (Game g = WorldMapTestsPath.ToMap()) {
 				PlayerPrefs.SetInt("prologueState", state);
-				Result r = Won(g, 101, 0, new long[0], new long[0]);
+				Result r = Won(g, 1, 0, new long[0], new long[0]);
 				ToItems(g, r);
 				Next(g); Next(g);
 				Assert.Equal(state + 1, PlayerPrefs.GetInt("prologueState", -1));

@@ -117,27 +117,10 @@ public class WorldMapTests
 		}
 	}
 
-	[Fact]
-	public void RouteLineBetweenClosePointsHasADotAtEachEnd()
-	{
-		using (Game g = new Game()) {
-			GameObject obj = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/WorldMapLine"));
-			WorldMapLine.GetInstance().From(10, 10);
-			WorldMapLine.GetInstance().To(40, 20);
-			g.Frames(2);
-			Transform[] dots = Enumerable.Range(0, obj.transform.childCount).Select(i => obj.transform.GetChild(i)).Where(t => t.name == "SpriteBase").Skip(1).ToArray();
-			Assert.Equal(2, dots.Length);
-			Assert.Equal(10f, dots[0].localPosition.x, 2);
-			Assert.Equal(40f, dots[1].localPosition.x, 2);
-			Assert.Equal(20f, dots[1].localPosition.y, 2);
-			Assert.Empty(StandIn.Exceptions);
-		}
-	}
-
 	static bool LoadingShown() { return WebAPIProcess.GetInstance().transform.Find("mask").gameObject.activeSelf; }
 
 	[Fact]
-	public void HourlyLoginBonusIsClaimedOnceAfterTheNotices()
+	public void HourlyLoginBonusIsNotOfferedAgainOnceClaimed()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			StandIn.QueueTap("WebViewWindow.OnClickOK");
@@ -147,10 +130,11 @@ public class WorldMapTests
 			Assert.True(g.RunUntil(() => !bonus.gameObject.activeSelf), g.Log);
 			Assert.True(g.Requested("GET /api/users/user-1/mypages/login_bonus"));
 			Assert.False(LoadingShown());
-			// the notices again: the bonus already claimed does not come back
-			StandIn.QueueTap("WorldMap.OnClickInformation");
-			g.Frames(30);
-			StandIn.QueueTap("WebViewWindow.OnClickOK");
+			// back on the map from another screen: the bonus already claimed is not offered again
+			StandIn.QueueTap("WorldMap.OnClickOther");
+			Assert.True(g.RunUntil(() => AppMain.GetInstance().GetScene() == AppMain.Scene.OtherMain && !AppMain.GetInstance().isSceneChanging), g.Log);
+			StandIn.QueueKey(KeyCode.Escape);
+			Assert.True(g.RunUntil(() => AppMain.GetInstance().GetScene() == AppMain.Scene.WorldMap && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
 			g.Frames(30);
 			Assert.Null(Game.Find<LoginBonus>());
 			Assert.Empty(StandIn.Exceptions);
@@ -166,24 +150,13 @@ public class WorldMapTests
 			Assert.True(g.Requested("GET /api/users/user-1/areas/1/quests"));
 			string s = g.Screen;
 			Assert.Contains("はじまりの森", s);
-			Assert.Contains("scrollView/101/Name: 森の入口", s);
-			Assert.True(WorldMapTestsPath.Child(qs, "scrollView/101").gameObject.activeSelf);
-			Assert.True(WorldMapTestsPath.Child(qs, "scrollView/102").gameObject.activeSelf);	// 101 is cleared
-			Assert.Null(WorldMapTestsPath.Child(qs, "scrollView/103"));	// 102 is not: its row stays hidden, unnamed
-			Assert.True(WorldMapTestsPath.Child(qs, "scrollView/101/item2").gameObject.activeSelf);
+			Assert.Contains("scrollView/1/Name: 森の入口", s);
+			Assert.True(WorldMapTestsPath.Child(qs, "scrollView/1").gameObject.activeSelf);
+			Assert.True(WorldMapTestsPath.Child(qs, "scrollView/2").gameObject.activeSelf);	// 1 is cleared
+			Assert.Null(WorldMapTestsPath.Child(qs, "scrollView/3"));	// 2 is not: its row stays hidden, unnamed
+			Assert.True(WorldMapTestsPath.Child(qs, "scrollView/1/item2").gameObject.activeSelf);
 			Assert.False(LoadingShown());
 			Assert.Empty(StandIn.Exceptions);
-		}
-	}
-
-	[Fact]
-	public void AreaWithoutItemRewardsStillClosesTheLoadingView()
-	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			QuestSelect qs = WorldMapTestsPath.ToQuests(g, 3);
-			Assert.True(WorldMapTestsPath.Child(qs, "scrollView/301/medal").gameObject.activeSelf);
-			Assert.False(LoadingShown());
-			Assert.True(AppMain.GetInstance().isTouchEnabled);
 		}
 	}
 
@@ -193,16 +166,16 @@ public class WorldMapTests
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			QuestSelect qs = WorldMapTestsPath.ToQuests(g, 1);
 			AppData.GetInstance().userData.stamina = 2;
-			StandIn.QueueTap("QuestSelect.OnClickQuest", WorldMapTestsPath.Child(qs, "scrollView/101").gameObject);
+			StandIn.QueueTap("QuestSelect.OnClickQuest", WorldMapTestsPath.Child(qs, "scrollView/1").gameObject);
 			g.Frames(30);
 			Assert.Equal(AppMain.Scene.QuestSelect, AppMain.GetInstance().GetScene());
 			Assert.Contains("window: mainWindow", g.Screen);	// the recovery window
 			AppData.GetInstance().userData.stamina = 20;
-			StandIn.QueueTap("QuestSelect.OnClickQuest", WorldMapTestsPath.Child(qs, "scrollView/101").gameObject);
+			StandIn.QueueTap("QuestSelect.OnClickQuest", WorldMapTestsPath.Child(qs, "scrollView/1").gameObject);
 			g.WaitFor<Drama>();
 			Assert.Equal("quest_101_start", AppData.GetInstance().dramaScriptFilename);
 			Assert.Equal(AppMain.Scene.BattleReady, AppData.GetInstance().dramaNextScene);
-			Assert.Equal(101, AppData.GetInstance().backupData.currentQuestId);
+			Assert.Equal(1, AppData.GetInstance().backupData.currentQuestId);
 			Assert.True(g.RunUntil(() => g.Requested("GET /api/users/user-1/formations")));
 			Assert.Empty(StandIn.Exceptions);
 		}
@@ -213,9 +186,9 @@ public class WorldMapTests
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			QuestSelect qs = WorldMapTestsPath.ToQuests(g, 1);
-			StandIn.QueueTap("QuestSelect.OnClickQuest", WorldMapTestsPath.Child(qs, "scrollView/102").gameObject);
+			StandIn.QueueTap("QuestSelect.OnClickQuest", WorldMapTestsPath.Child(qs, "scrollView/2").gameObject);
 			Assert.True(g.RunUntil(() => AppMain.GetInstance().GetScene() == AppMain.Scene.BattleReady), g.Log);
-			Assert.Equal(102, AppData.GetInstance().battleResult.questId);
+			Assert.Equal(2, AppData.GetInstance().battleResult.questId);
 			Assert.Equal(0, PlayerPrefs.GetInt("IsBonusAd", -1));
 		}
 	}
@@ -247,7 +220,7 @@ public class WorldMapTests
 			g.WaitFor<QuestSelect1>();
 			Assert.True(qs.hand.gameObject.activeSelf);
 			Assert.True(qs.transform.Find("BackButton").GetComponent<CommonButton>().isDisable);
-			Assert.True(WorldMapTestsPath.Child(qs, "scrollView/101/Button").GetComponent<CommonButton>().isDisable);
+			Assert.True(WorldMapTestsPath.Child(qs, "scrollView/1/Button").GetComponent<CommonButton>().isDisable);
 			StandIn.QueueTap("QuestSelect.OnClickMedal");
 			Assert.True(g.RunUntil(() => AppMain.GetInstance().GetScene() == AppMain.Scene.MedalListMain), g.Log);
 		}

@@ -170,11 +170,19 @@ namespace GameServer
 			On("POST", U + "/medals/{id}/rank_up", (m, b) => {
 				JsonData medal = Entry(player["medals"], N(m, "id"));
 				if (medal == null) return null;
-				// one rank up, for the materials the master data asks at the medal's rank
+				// one rank up, for the materials the master data asks at the medal's rank (refused when they are short)
 				int rarity = Int(medal["rarity"]);
 				JsonData rankUp = Entry(masters["medal_rank_up"], Id(medal["master_medal_id"]), "master_medal_id");
-				if (rankUp != null && rarity - 1 < rankUp["materials"].Count && rankUp["materials"][rarity - 1] != null)
-					foreach (JsonData material in rankUp["materials"][rarity - 1]) AddItem(Id(material[0]), -Int(material[1]));
+				JsonData materials = rankUp != null && rarity - 1 < rankUp["materials"].Count ? rankUp["materials"][rarity - 1] : null;
+				if (materials != null)
+				{
+					foreach (JsonData material in materials)
+					{
+						JsonData item = Entry(player["items"], Id(material[0]), "master_item_id");
+						if (item == null || Int(item["amount"]) < Int(material[1])) return null;
+					}
+					foreach (JsonData material in materials) AddItem(Id(material[0]), -Int(material[1]));
+				}
 				medal["rarity"] = rarity + 1;
 				JsonData r = Obj();
 				r["medal"] = Clone(medal);

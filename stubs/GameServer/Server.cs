@@ -190,7 +190,7 @@ namespace GameServer
 				if (reply == null)
 				{
 					if (status == 200) status = 404;
-					bytes = Encoding.UTF8.GetBytes("{\"error\":\"no route\"}");
+					bytes = Encoding.UTF8.GetBytes("{\"error\":\"not found\"}");
 				}
 				else if (reply is byte[])
 				{
