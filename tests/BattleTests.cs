@@ -305,7 +305,7 @@ public class BattleTests
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			Manager m = ToBattle(g, 303);
-			Assert.Equal("1%UP!!", WorldMapTestsPath.Child(m.uiCanvas2.transform, "Reward_base(Clone)/TextValue").GetComponent<Text>().text);
+			Assert.Equal("10%UP!!", WorldMapTestsPath.Child(m.uiCanvas2.transform, "Reward_base(Clone)/TextValue").GetComponent<Text>().text);	// quest 303's medal drop rate in the data
 			Text counter = WorldMapTestsPath.Child(m.depthCanvasBG.transform, "GoldItemView(Clone)/textItem").GetComponent<Text>();
 			Assert.Equal("0", counter.text);
 			Assert.True(g.RunUntil(() => counter.text == "2", 6000), g.Log);	// the first wave's two slimes

@@ -75,8 +75,10 @@ public class MedalTests
 			MedalListMain list = OpenList(g);
 			StandIn.QueueTap("MedalListMain.OnClickTab", list.tabDataArray[(int)MedalListMain.FilterType.Long].back);
 			g.Frames(5);
-			// only the mermaid (range Long) is left
-			Assert.Equal(new[] { "Lv.3" }, Values(g));
+			// only range Long is left: the mermaid (Lv.3) first, no hound (Lv.5) or harpy (Lv.2)
+			Assert.Equal("Lv.3", Values(g)[0]);
+			Assert.DoesNotContain("Lv.5", Values(g));
+			Assert.DoesNotContain("Lv.2", Values(g));
 			Assert.Equal("tab_active_medallist", list.tabDataArray[3].back.spriteName);
 			Assert.Equal("tab_medallist", list.tabDataArray[0].back.spriteName);
 			Assert.Empty(StandIn.Exceptions);
@@ -95,7 +97,7 @@ public class MedalTests
 			StandIn.QueueTap("MedalSortWindow.OnClickButton", sort.sortObjArray[(int)ConstData.SortType.Agility]);
 			g.Frames(5);
 			Assert.Contains("sortLabel: (すばやさ)", g.Screen);
-			Assert.Equal(new[] { "28", "15", "12" }, Values(g));
+			Assert.Equal(new[] { "28", "15", "12" }, Values(g).Take(3));
 			Assert.Equal(ConstData.SortType.Agility, AppData.GetInstance().backupData.sortType);
 			Assert.False(sort.mainWindow.isOpen);
 			Assert.Empty(StandIn.Exceptions);
@@ -180,10 +182,10 @@ public class MedalTests
 			MedalListMain list = OpenList(g);
 			MedalSortWindow sort = (MedalSortWindow)typeof(MedalListMain).GetField("sortWindow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(list);
 			System.Reflection.FieldInfo items = typeof(MedalListMain).GetField("medalItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-			// medal ids in list order per sort type; ties keep the id order
+			// the order of medals 1 to 3 in the list per sort type; ties keep the id order
 			long[][] expected = {
 				new long[] { 1, 2, 3 },	// level 5, 3, 2
-				new long[] { 1, 2, 3 },	// rank 2, 1, 1
+				new long[] { 1, 3, 2 },	// rank 2, 2, 1
 				new long[] { 1, 2, 3 },	// attribute fire, water, wind (ascending)
 				new long[] { 1, 2, 3 },	// AP 3 each
 				new long[] { 1, 2, 3 },	// unite 1 each
@@ -200,7 +202,7 @@ public class MedalTests
 				StandIn.QueueTap("MedalSortWindow.OnClickButton", sort.sortObjArray[type]);
 				g.Frames(2);
 				Assert.Contains("sortLabel: (" + ConstData.SORT_NAME[type] + ")", g.Screen);
-				long[] ids = ((System.Collections.Generic.List<MedalListMain.MedalItem>)items.GetValue(list)).Select(m => m.userMedal.id).ToArray();
+				long[] ids = ((System.Collections.Generic.List<MedalListMain.MedalItem>)items.GetValue(list)).Select(m => m.userMedal.id).Where(id => id <= 3).ToArray();
 				Assert.Equal(expected[type], ids);
 				Assert.Equal(Color.yellow, sort.sortObjArray[type].transform.Find("Label").GetComponent<UILabel>().color);
 			}

@@ -75,7 +75,7 @@ public static class WorldMapTestsPath
 	{
 		StandIn.QueueTap("WorldMap.OnClickArea", Area(areaId));
 		QuestSelect qs = g.WaitFor<QuestSelect>();
-		Assert.True(g.RunUntil(() => !WebAPIProcess.GetInstance().IsBusy() && Child(qs, "scrollView/" + (areaId * 100 + 1)) != null), g.Log);
+		Assert.True(g.RunUntil(() => !WebAPIProcess.GetInstance().IsBusy() && Child(qs, "scrollView/" + (areaId == 1 ? 1 : areaId * 100 + 1)) != null), g.Log);	// the area's first quest
 		g.Frames(10);
 		return qs;
 	}
@@ -130,7 +130,9 @@ public class WorldMapTests
 			Assert.True(g.RunUntil(() => !bonus.gameObject.activeSelf), g.Log);
 			Assert.True(g.Requested("GET /api/users/user-1/mypages/login_bonus"));
 			Assert.False(LoadingShown());
-			// back on the map from another screen: the bonus already claimed is not offered again
+			// its medal's unite shown, back on the map from another screen: the bonus claimed is not offered again
+			StandIn.QueueTap("AutoUniteWindow.OnClickNext");
+			g.Frames(10);
 			StandIn.QueueTap("WorldMap.OnClickOther");
 			Assert.True(g.RunUntil(() => AppMain.GetInstance().GetScene() == AppMain.Scene.OtherMain && !AppMain.GetInstance().isSceneChanging), g.Log);
 			StandIn.QueueKey(KeyCode.Escape);
