@@ -21,7 +21,10 @@ public class BattleReady : MonoBehaviour
 		}
 	}
 
-	/// <summary>The start button: the quest party (equip slot 1), then the quest's enemy tables, then the battle.</summary>
+	/// <summary>
+	/// The start button: the medals when none are loaded, the quest party (equip slot 1), then the quest's enemy
+	/// tables, then the battle (the first real battle moves prologueState 7 to 8).
+	/// </summary>
 	public void OnClickBattleStart()
 	{
 		if (isStarting) {
@@ -29,6 +32,9 @@ public class BattleReady : MonoBehaviour
 		}
 		isStarting = true;
 		AppData appData = AppData.GetInstance();
+		if (appData.userMedals.Count == 0) {
+			WebAPIProcess.GetInstance().Begin(new WebAPI.Users.Medals.Get());
+		}
 		WebAPIProcess.GetInstance().Begin(new WebAPI.Users.QuestEquip.Get());
 		WebAPI.Area.QuestBattleData.Get api = new WebAPI.Area.QuestBattleData.Get();
 		api.areaId = (int)appData.battleResult.areaId;
@@ -36,6 +42,10 @@ public class BattleReady : MonoBehaviour
 		api.onFinished = delegate(WebAPI.Base api_) {
 			BuildBattleBridge(appData);
 			VariableManager.appData = appData;
+			if (PlayerPrefs.GetInt("prologueState", -1) == (int)PlayerPrefsState.BattleReady) {
+				PlayerPrefs.SetInt("prologueState", (int)PlayerPrefsState.SecondBattle);
+				PlayerPrefs.Save();
+			}
 			AppMain.GetInstance().ChangeScene("Battle", TransitionData.BATTLE_READY_OUT);
 		};
 		WebAPIProcess.GetInstance().Begin(api);

@@ -2457,6 +2457,7 @@ public class Drama : MonoBehaviour
             PlayerPrefs.SetInt("prologueState", 3);
             PlayerPrefs.Save();
 
+            VariableManager.appData = appData;
             AppMain.GetInstance().ChangeScene("Battle", TransitionData.BATTLE_READY_OUT, null);
         }
     }
