@@ -91,7 +91,7 @@ public static class Player
 		StandIn.SceneRoots["Main"] = "AppMain";
 		StandIn.SceneRoots["Battle"] = "Manager";
 		StandIn.SceneObjects["Battle"] = new[] { "UICamera", "DepthCamera" };
-		StandIn.SceneOnlyScripts.UnionWith(new[] { "SpineChara", "Rapture", "UnitShake", "UnitPetrify" });	// scripts the battle adds to its units (a unit prefab holds none)
+		StandIn.SceneOnlyScripts.UnionWith(new[] { "SpineChara", "Rapture", "UnitShake", "UnitPetrify", "HpGauge", "AtbGauge" });	// scripts the battle adds to its units (a unit prefab holds none)
 		typeof(AppData).Assembly.GetTypes();	// the game's types, for FindType (scene roots, taps)
 	}
 
