@@ -15,14 +15,16 @@ public sealed class Game : IDisposable
 	public readonly GameServer.Server Server;
 	public readonly string DataDir;
 
-	public Game(int prologueState = -1)
+	/// serverData and fails: the server stand-in's --data DIR and --fail PATH:CODE[:TIMES], as the start passes them.
+	public Game(int prologueState = -1, string serverData = null, params string[] fails)
 	{
 		StandIn.Reset();
 		ForgetSingletons();
 		DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(DataDir);
 		Application.persistentDataPath = DataDir;
-		Server = new GameServer.Server();
+		Server = new GameServer.Server(serverData);
+		foreach (string f in fails) Server.Fail(f);
 		Server.Log = false;
 		Server.Start();
 		Environment.SetEnvironmentVariable("GAME_API_URL", Server.Url);
@@ -56,6 +58,10 @@ public sealed class Game : IDisposable
 	}
 
 	public void Frames(int n) { for (int i = 0; i < n; i++) Step(); }
+
+	/// One action as a script gives it to the start ("tap WorldMap.OnClickArea objAreas/1", "text Alice", "key Escape"...),
+	/// applied before the next frame.
+	public void Do(string action) { Player.Apply(action); }
 
 	/// One frame, as the start runs it: at a device's pace while a request is out.
 	public static void Step() { Player.Step(); }

@@ -116,7 +116,8 @@ public static class Player
 		return new Scheduled { frame = int.Parse(s.Substring(0, k).Trim(), CultureInfo.InvariantCulture), action = s.Substring(k + 1).Trim() };
 	}
 
-	static void Apply(string action)
+	/// One action of a script (tap, text, gui, key, drag, hold, screen), as the start applies it.
+	public static void Apply(string action)
 	{
 		int k = action.IndexOf(' ');
 		string verb = k < 0 ? action : action.Substring(0, k), rest = k < 0 ? "" : action.Substring(k + 1).Trim();
