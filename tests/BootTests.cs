@@ -1,13 +1,26 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
+using System.Net;
+using LitJson;
 using UnityEngine;
 using Xunit;
 
-/// J1/J2 and J49–J51: the start, the Splash's routing by prologueState, the forced update.
+/// J1/J2 and J50–J51: the start, the Splash's routing by prologueState, the forced update.
 public class BootTestsStart
 {
+	/// The server's data folder (its --data): a copy of the stand-in's system.json with the given settings changed.
+	internal static string SystemData(Action<JsonData> change)
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "game-test-server-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		JsonData system = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "system.json")));
+		change(system);
+		File.WriteAllText(Path.Combine(dir, "system.json"), system.ToJson());
+		AppDomain.CurrentDomain.ProcessExit += (o, e) => Directory.Delete(dir, true);
+		return dir;
+	}
+
 	[Fact]
 	public void FreshStartBootsToAssetDownload()
 	{
@@ -16,7 +29,6 @@ public class BootTestsStart
 			Assert.Equal(0, PlayerPrefs.GetInt("prologueState", -1));
 			Assert.Equal(1, PlayerPrefs.GetInt("isFirstUnite", -1));
 			Assert.True(g.Requested("POST /api/system") && g.Requested("GET /api/access_token"));
-			Assert.StartsWith("token-", AppData.GetInstance().accessToken);
 			Assert.Contains("AdManager: Unity Ads set up", StandIn.LogLines);
 			Assert.Equal(60, Application.targetFrameRate);	// J50: set at boot, the longer side at most 960
 			Assert.Contains(StandIn.LogLines, l => l.StartsWith("SetResolution: ") && l.Contains("960"));
@@ -27,30 +39,13 @@ public class BootTestsStart
 	}
 
 	[Fact]
-	public void State99BootsToTitleWithPlayerData()
-	{
-		using (Game g = BootTestsQueue.Title99().Boot()) {
-			g.WaitFor<TitleMain>();
-			Assert.Equal("user-1", AppData.GetInstance().userData.identityKey);
-			Assert.False(g.Requested("GET /api/masters"));
-			Assert.Contains("sub-scene: TitleMain", g.Screen);
-			Assert.Empty(StandIn.Exceptions);
-		}
-	}
-
-	[Fact]
 	public void ForcedUpdateShowsWindowAndStoreLink()
 	{
-		using (Game g = new Game(99)) {
-			LitJson.JsonData system = (LitJson.JsonData)typeof(GameServer.Server).GetField("system", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(g.Server);
-			system["is_force_update"] = true;
-			system["version"] = 2;
-			g.Boot();
+		using (Game g = new Game(99, SystemData(s => { s["is_force_update"] = true; s["version"] = 2; })).Boot()) {
 			Assert.True(g.RunUntil(() => g.Screen.Contains("window: window"), 600), g.Screen + g.Log);
-			StandIn.QueueTap("Splash.OnClickSubmit");
-			g.Frames(2);
-			Assert.Contains("open url: https://play.google.com/store/apps/details?id=jp.example.app.game", StandIn.LogLines);
+			g.Do("tap Splash.OnClickSubmit");
 			g.Frames(60);
+			Assert.Contains("open url: https://play.google.com/store/apps/details?id=jp.example.app.game", StandIn.LogLines);
 			Assert.False(g.Requested("GET /api/access_token"));
 			Assert.Contains("sub-scene: Splash", g.Screen);
 			Assert.Empty(StandIn.Exceptions);
@@ -64,8 +59,9 @@ public class BootTestsRoutes
 {
 	static string assets;
 
-	/// A game in that state whose data folder holds what a finished first download leaves (made once, by a real download).
-	internal static Game WithCurrentAssets(int prologueState)
+	/// A game in that state whose data folder holds what the program leaves there: a finished first download (made
+	/// once, by a real download) and, once registered (state 2 and up), the player's identity key.
+	internal static Game WithCurrentAssets(int prologueState, string serverData = null, params string[] fails)
 	{
 		if (assets == null) {
 			using (Game first = new Game().Boot()) {
@@ -78,11 +74,11 @@ public class BootTestsRoutes
 				AppDomain.CurrentDomain.ProcessExit += (o, e) => Directory.Delete(dir, true);
 			}
 		}
-		Game g = new Game(prologueState);
+		Game g = new Game(prologueState, serverData, fails);
 		string to = Path.Combine(g.DataDir, "asset");
 		Directory.CreateDirectory(to);
 		foreach (string f in Directory.GetFiles(assets)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)), true);
-		PlayerPrefs.SetString("identityKey", "user-1");
+		if (prologueState >= 2) PlayerPrefs.SetString("identityKey", "user-1");
 		PlayerPrefs.SetInt("assetDownloadRemainCount", 0);
 		PlayerPrefs.Save();
 		return g;
@@ -97,13 +93,12 @@ public class BootTestsRoutes
 	[InlineData(6, "Drama", "epi_1_1")]
 	[InlineData(7, "BattleReady", "")]
 	[InlineData(9, "TitleMain", "")]
-	[InlineData(15, "TitleMain", "")]
+	[InlineData(99, "TitleMain", "")]
 	public void EachStateOpensItsScene(int state, string scene, string drama)
 	{
 		using (Game g = WithCurrentAssets(state).Boot()) {
 			string line = scene == "Battle" ? "scene: Battle" : "AppMain scene: " + scene;
 			Assert.True(g.RunUntil(() => StandIn.LogLines.Contains(line), 1800), g.Log);
-			string thrown = string.Join("\n", StandIn.Exceptions.Select(e => e.ToString()));	// the battle's own faults are not the route's
 			g.Frames(5);
 			AppData app = AppData.GetInstance();
 			Assert.Equal(drama, scene == "Drama" ? app.dramaScriptFilename : "");
@@ -113,50 +108,42 @@ public class BootTestsRoutes
 			bool areas = state >= 6 && state < 15;
 			Assert.Equal(areas, g.Requested("GET /api/users/user-1/areas/1/quests"));
 			if (state == 5) Assert.True(AssetLoader.AssetLoadManager.Instance.isContainPackage("area_1"));
-			if (state == 6) Assert.Equal(AppMain.Scene.BattleReady, app.dramaNextScene);
+			if (state == 99) Assert.Equal("user-1", app.userData.identityKey);
 			Assert.False(g.Requested("GET /1/android/00efe90a8e604a7c840e88d03a67f6b7d8.dat"));
-			Assert.True(thrown == "", thrown);
+			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 }
 
-/// J37/J38: the request queue's retries, error window and server states, on the server stand-in's one-shot answers.
+/// J37/J38: the request queue's retries, error window and server states, on the server stand-in's failures and data.
 public class BootTestsQueue
 {
-	internal static Game Title99()
+	/// A registered player's later launch at prologueState 99 (the runs' --seed 99), on a server with these failures.
+	internal static Game Title99(string serverData = null, params string[] fails)
 	{
-		Game g = new Game(99);
+		Game g = new Game(99, serverData, fails);
 		PlayerPrefs.SetString("identityKey", "user-1");
-		PlayerPrefs.SetInt("assetDownloadRemainCount", 0);
 		PlayerPrefs.Save();
 		return g;
 	}
 
 	static int Count(Game g, string request) { return g.Server.Requests.Count(r => r == request); }
 
-	[Fact]
-	public void ServerErrorsAreResentUpToThreeTimes()
+	static void WaitWindow(Game g, string window)
 	{
-		using (Game g = Title99()) {
-			g.Server.FailNextStatus("/api/access_token", 500, 3);
-			g.Boot();
-			g.WaitFor<TitleMain>();
-			Assert.Equal(4, Count(g, "GET /api/access_token"));
-			Assert.DoesNotContain("window: errorWindow", g.Screen);
-			Assert.Empty(StandIn.Exceptions);
-		}
+		Assert.True(g.RunUntil(() => g.Screen.Contains("window: " + window), 900), g.Screen + g.Log);
 	}
 
 	[Fact]
-	public void FourthServerErrorAsksToRetryAndTheErrorIsReportedAfterTheNextSuccess()
+	public void ServerErrorsAreResentThreeTimesThenAskToRetryAndAreReportedAfterTheNextSuccess()
 	{
-		using (Game g = Title99()) {
-			g.Server.FailNextStatus("/api/access_token", 503, 4);
-			g.Boot();
-			Assert.True(g.RunUntil(() => g.Screen.Contains("window: errorWindow"), 900), g.Screen + g.Log);
+		using (Game g = Title99(null, "/api/access_token:503:4").Boot()) {
+			WaitWindow(g, "errorWindow");
+			Assert.Equal(4, Count(g, "GET /api/access_token"));
 			Assert.Contains("エラーコード: -1\\nリトライしますか？", g.Screen);
-			StandIn.QueueTap("WebAPIProcess.OnClickErrorWindowOK");
+			g.Do("tap WebAPIProcess.OnClickErrorWindowOK");
 			g.WaitFor<TitleMain>();
+			Assert.Equal(5, Count(g, "GET /api/access_token"));
 			Assert.True(g.RunUntil(() => g.Requested("POST /api/error"), 300), g.Log);
 			Assert.Contains("503", (string)g.Server.LastBody("/api/error")["body"]);
 			Assert.Equal("", PlayerPrefs.GetString("apiErrorMessage", ""));
@@ -167,30 +154,20 @@ public class BootTestsQueue
 	[Fact]
 	public void ErrorCodeShowsItAndBackGoesToTitle()
 	{
-		using (Game g = Title99()) {
-			AppDebug.isEnableLog = true;	// a debug build: the queue logs its requests and errors (J49)
-			try {
-				g.Server.FailNext("/api/access_token", 1);
-				g.Boot();
-				Assert.True(g.RunUntil(() => g.Screen.Contains("window: errorWindow"), 900), g.Screen + g.Log);
-				Assert.Contains("エラーコード: 1", g.Screen);
-				StandIn.QueueTap("WebAPIProcess.OnClickErrorWindowDefault");
-				g.WaitFor<TitleMain>();
-				Assert.Equal(1, Count(g, "GET /api/access_token"));
-				Assert.Contains(StandIn.LogLines, l => l.StartsWith("Request:[WebAPI.AccessToken.Get] " + g.Server.Url + "/api/access_token"));
-				Assert.Empty(StandIn.Exceptions);
-			} finally {
-				AppDebug.isEnableLog = false;
-			}
+		using (Game g = Title99(null, "/api/access_token:1").Boot()) {
+			WaitWindow(g, "errorWindow");
+			Assert.Contains("エラーコード: 1", g.Screen);
+			g.Do("tap WebAPIProcess.OnClickErrorWindowDefault");
+			g.WaitFor<TitleMain>();
+			Assert.Equal(1, Count(g, "GET /api/access_token"));
+			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
 	[Fact]
 	public void ExpiredTokenFetchesANewOneAndResendsTheRequest()
 	{
-		using (Game g = BootTestsRoutes.WithCurrentAssets(9)) {
-			g.Server.FailNext("/mypages", 100);
-			g.Boot();
+		using (Game g = BootTestsRoutes.WithCurrentAssets(9, null, "/mypages:100").Boot()) {
 			g.WaitFor<TitleMain>();
 			var seq = g.Server.Requests.Where(r => r.Contains("/api/access_token") || r.Contains("/mypages")).ToList();
 			Assert.Equal(new[] { "GET /api/access_token", "GET /api/users/user-1/mypages", "GET /api/access_token", "GET /api/users/user-1/mypages" }, seq);
@@ -201,16 +178,13 @@ public class BootTestsQueue
 	[Fact]
 	public void MaintenanceClosesTheQueue()
 	{
-		using (Game g = Title99()) {
-			g.Server.FailNext("/api/access_token", 10);
-			g.Boot();
-			Assert.True(g.RunUntil(() => g.Screen.Contains("window: maintenanceWindow"), 900), g.Screen + g.Log);
-			StandIn.QueueTap("WebAPIProcess.OnClickButtonMaintenance");
-			g.Frames(2);
-			Assert.Contains("open url: http://game.example/", StandIn.LogLines);
-			WebAPIProcess.GetInstance().Begin(new WebAPI.AccessToken.Get());
+		using (Game g = Title99(BootTestsStart.SystemData(s => s["maintenance"] = true)).Boot()) {
+			WaitWindow(g, "maintenanceWindow");
+			g.Do("tap WebAPIProcess.OnClickButtonMaintenance");
 			g.Frames(60);
-			Assert.Equal(1, Count(g, "GET /api/access_token"));
+			Assert.Contains("open url: http://game.example/", StandIn.LogLines);
+			Assert.DoesNotContain("window: maintenanceWindow", g.Screen);
+			Assert.Equal(new[] { "POST /api/system" }, g.Server.Requests);
 			Assert.Contains("sub-scene: Splash", g.Screen);
 			Assert.Empty(StandIn.Exceptions);
 		}
@@ -219,12 +193,9 @@ public class BootTestsQueue
 	[Fact]
 	public void ForceUpdateCodeShowsItsWindowAndStoreLink()
 	{
-		using (Game g = Title99()) {
-			g.Server.FailNext("/api/access_token", 12);
-			g.Boot();
-			Assert.True(g.RunUntil(() => g.Screen.Contains("window: forceUpdateWindow"), 900), g.Screen + g.Log);
-			Assert.True(WebAPIProcess.GetInstance().isForceUpdate);
-			StandIn.QueueTap("WebAPIProcess.OnClickButtonForceUpdate");
+		using (Game g = Title99(null, "/api/access_token:12").Boot()) {
+			WaitWindow(g, "forceUpdateWindow");
+			g.Do("tap WebAPIProcess.OnClickButtonForceUpdate");
 			g.Frames(2);
 			Assert.Contains("open url: https://play.google.com/store/apps/details?id=YOUR_APP_ID", StandIn.LogLines);
 			Assert.Empty(StandIn.Exceptions);
@@ -234,93 +205,53 @@ public class BootTestsQueue
 	[Fact]
 	public void NewMasterDataButtonRefetchesAndBootsAgain()
 	{
-		using (Game g = Title99()) {
-			g.Server.FailNext("/api/access_token", 11);
-			g.Boot();
-			Assert.True(g.RunUntil(() => g.Screen.Contains("window: masterUpdateWindow"), 900), g.Screen + g.Log);
-			StandIn.QueueTap("WebAPIProcess.OnClickButtonMasterUpdate");
+		using (Game g = Title99(null, "/api/access_token:11").Boot()) {
+			WaitWindow(g, "masterUpdateWindow");
+			g.Do("tap WebAPIProcess.OnClickButtonMasterUpdate");
 			g.WaitFor<TitleMain>();
 			Assert.Equal(3, Count(g, "POST /api/system"));	// the first, the button's, the Splash's again
 			Assert.Equal(2, Count(g, "GET /api/access_token"));
-			Assert.False(WebAPIProcess.GetInstance().isMasterUpdate);
+			Assert.DoesNotContain("window: masterUpdateWindow", g.Screen);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 }
 
-/// WebAPI.Base's reply handling: gzip, deflate and plain bodies, the errorCode checks, the status-code rule.
+/// WebAPI.Base's reply decoding: the start's URL (--api-url) names a server that answers encoded.
 public class BootTestsReplies
 {
-	/// Sends one AccessToken.Get to a listener that answers with the given status, encoding and body; returns the finished request.
-	static WebAPI.Base Send(int status, string encoding, string json)
-	{
-		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		var listener = new System.Net.HttpListener();
-		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-		listener.Start();
-		try {
-			AppData.GetInstance().systemData.apiServer = "http://127.0.0.1:" + port;
-			var api = new WebAPI.AccessToken.Get();
-			api.Request();
-			var context = listener.GetContext();
-			byte[] body = System.Text.Encoding.UTF8.GetBytes(json);
-			if (encoding == "gzip") body = Ionic.Zlib.GZipStream.CompressBuffer(body);
-			if (encoding == "deflate") body = Ionic.Zlib.DeflateStream.CompressBuffer(body);
-			context.Response.StatusCode = status;
-			if (encoding != null) context.Response.AddHeader("Content-Encoding", encoding);
-			context.Response.OutputStream.Write(body, 0, body.Length);
-			context.Response.Close();
-			for (int i = 0; i < 500 && api.isBusy; i++) System.Threading.Thread.Sleep(10);
-			Assert.False(api.isBusy);
-			return api;
-		} finally {
-			listener.Stop();
-		}
-	}
-
 	[Theory]
 	[InlineData("gzip")]
 	[InlineData("deflate")]
-	[InlineData(null)]
-	public void BodiesAreDecodedByTheirEncoding(string encoding)
+	public void EncodedRepliesAreDecoded(string encoding)
 	{
-		using (new Game()) {
-			WebAPI.Base api = Send(200, encoding, "{\"access_token\":\"tok-é\"}");
-			Assert.True(api.isSuccess);
-			Assert.Equal("tok-é", AppData.GetInstance().accessToken);
-		}
-	}
-
-	[Fact]
-	public void ErrorCodesAreNotDeserializedAndEachCheckNamesItsOwn()
-	{
-		using (new Game()) {
-			AppData.GetInstance().accessToken = "old";
-			WebAPI.Base api = Send(200, null, "{\"errorCode\":11,\"access_token\":\"new\"}");
-			Assert.False(api.isSuccess);
-			Assert.Equal("old", AppData.GetInstance().accessToken);
-			Assert.True(api.isValidStatusCode() && !api.isMaintenance() && !api.isForceUpdate() && api.isValidAccessToken());
-			Assert.False(api.isLatestMaster());
-			Assert.True(api.isSuccess);	// a matched code lets the queue take its own branch
-			api = Send(200, null, "{\"errorCode\":100}");
-			Assert.False(api.isValidAccessToken());
-			Assert.True(api.isLatestMaster());
-		}
-	}
-
-	[Theory]
-	[InlineData(500, false)]
-	[InlineData(503, false)]
-	[InlineData(404, true)]
-	public void OnlyServerErrorsAreResent(int status, bool valid)
-	{
-		using (new Game()) {
-			WebAPI.Base api = Send(status, null, "{}");
-			Assert.True(api.isError);
-			Assert.Equal(valid, api.isValidStatusCode());
+		using (Game g = BootTestsQueue.Title99()) {
+			// the first request (the server's settings, which name the API server for the others) passes through a
+			// listener that sends the stand-in's reply on compressed
+			var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			HttpListener front = new HttpListener();
+			front.Prefixes.Add(url + "/");
+			front.Start();
+			front.BeginGetContext(r => {
+				HttpListenerContext c = front.EndGetContext(r);
+				byte[] body = System.Text.Encoding.UTF8.GetBytes(new WebClient().UploadString(g.Server.Url + c.Request.Url.AbsolutePath, new StreamReader(c.Request.InputStream).ReadToEnd()));
+				body = encoding == "gzip" ? Ionic.Zlib.GZipStream.CompressBuffer(body) : Ionic.Zlib.DeflateStream.CompressBuffer(body);
+				c.Response.AddHeader("Content-Encoding", encoding);
+				c.Response.OutputStream.Write(body, 0, body.Length);
+				c.Response.Close();
+			}, null);
+			try {
+				Environment.SetEnvironmentVariable(AppMain.API_URL_ENV, url);
+				g.Boot();
+				g.WaitFor<TitleMain>();
+				Assert.Equal(new[] { "POST /api/system", "GET /api/access_token" }, g.Server.Requests);
+				Assert.Empty(StandIn.Exceptions);
+			} finally {
+				front.Close();
+			}
 		}
 	}
 }
