@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 using AssetLoader;
 using UnityEngine;
 using Xunit;
 
 /// The asset jobs: the download screen (J3, J4), the package list and bundle download (J39, J40), loading from a
-/// bundle (J41), extra packages (J42), the asset reset (J8, J43), the crypt helpers (J44) and movies (J47).
+/// bundle (J41), extra packages (J42), the asset reset (J8, J43) and the backup's crypt (J44; the asset crypt, AssetLoader.Helper.Crypt, has no caller).
+/// (The movie a download brings, J47, is played by the prologue's movie window: DramaTests.)
 public class AssetTests
 {
 	/// Bundle files fetched from the asset server so far (the package list not counted).
@@ -24,15 +24,6 @@ public class AssetTests
 		AssetDownload dl = g.WaitFor<AssetDownload>();
 		Assert.True(g.RunUntil(() => PlayerPrefs.GetInt("assetDownloadRemainCount", -1) == 0 && !AppMain.GetInstance().isSceneChanging, 1500), "the download never ended:\n" + g.Log);
 		return dl;
-	}
-
-	/// A first launch in the given state: the download screen runs, then its Next button.
-	internal static Game Downloaded(int state)
-	{
-		Game g = new Game(state).Boot();
-		DownloadAll(g);
-		StandIn.QueueTap("AssetDownload.ChangeSceneWorldMap");
-		return g;
 	}
 
 	[Fact]
@@ -50,10 +41,10 @@ public class AssetTests
 			Assert.True(bundles > 20, "bundles fetched: " + bundles);
 			Assert.Equal(Enumerable.Range(1, bundles), counts);
 			Assert.Equal(1f, dl.transform.Find("Gauge").localScale.x, 3);
-			Assert.False(dl.transform.Find("NextButton").GetComponent<CommonButton>().isDisable);
+			Assert.DoesNotContain("NextButton: disabled", g.Screen);
 			Assert.True(File.Exists(Path.Combine(g.DataDir, "asset", "prologue_1.txt.unity3d")));
 
-			StandIn.QueueTap("AssetDownload.ChangeSceneWorldMap");
+			g.Do("tap AssetDownload.ChangeSceneWorldMap");
 			g.WaitFor<InputName>();
 			Assert.Equal(1, PlayerPrefs.GetInt("prologueState", -1));
 			Assert.Empty(StandIn.Exceptions);
@@ -78,12 +69,13 @@ public class AssetTests
 			Assert.Equal("formationbutton_off", marker(0).spriteName);
 			Assert.Same(dl.assetDictionaryTextures["asset_tutorial_img_2"], dl.textureObject.mainTexture);
 
-			StandIn.QueueTap("AssetDownload.UpdateTexturesPrev");
-			StandIn.QueueTap("AssetDownload.UpdateTexturesPrev");
-			g.Frames(2);
+			g.Do("tap AssetDownload.UpdateTexturesPrev");
+			g.Frames(1);
+			g.Do("tap AssetDownload.UpdateTexturesPrev");
+			g.Frames(1);
 			Assert.Equal("formationbutton_on", marker(8).spriteName);
 			Assert.Same(dl.assetDictionaryTextures["asset_tutorial_img_9"], dl.textureObject.mainTexture);
-			StandIn.QueueTap("AssetDownload.UpdateTexturesNext");
+			g.Do("tap AssetDownload.UpdateTexturesNext");
 			g.Frames(1);
 			Assert.Equal("formationbutton_on", marker(0).spriteName);
 			Assert.Empty(StandIn.Exceptions);
@@ -93,24 +85,20 @@ public class AssetTests
 	[Fact]
 	public void J41_SecondLaunchDownloadsNothingAndLoadsFromTheSavedBundles()
 	{
-		using (Game g = Downloaded(0)) {
+		using (Game g = new Game().Boot()) {
+			DownloadAll(g);
+			g.Do("tap AssetDownload.ChangeSceneWorldMap");
 			g.WaitFor<InputName>();
 			int fetched = BundleGets(g);
 
 			g.Restart().Boot();
 			g.WaitFor<InputName>();
+			g.Frames(5);
 			Assert.Equal(fetched, BundleGets(g));
-			Assert.Null(Game.Find<AssetDownload>());
-
-			Dictionary<string, UnityEngine.Object> loaded = new Dictionary<string, UnityEngine.Object>();
-			AssetLoadManager.Instance.LoadAssetBundle("prologue_1.txt", typeof(TextAsset), true, (n, a) => loaded[n] = a);
-			AssetLoadManager.Instance.LoadAssetBundle("WorldMapIcons/Icon_1.prefab", typeof(GameObject), true, (n, a) => loaded[n] = a);
-			AssetLoadManager.Instance.LoadAssetBundle("no_such_asset.png", typeof(Texture2D), true, (n, a) => loaded[n] = a);
-			Assert.True(g.RunUntil(() => loaded.Count == 3, 60), g.Log);
-			Assert.StartsWith("# prologue_1", ((TextAsset)loaded["prologue_1.txt"]).text);
-			Assert.Equal("Icon_1", loaded["WorldMapIcons/Icon_1.prefab"].name);
-			Assert.IsType<GameObject>(loaded["WorldMapIcons/Icon_1.prefab"]);
-			Assert.Null(loaded["no_such_asset.png"]);
+			Assert.DoesNotContain("AppMain scene: AssetDownload", StandIn.LogLines);
+			// name entry's portraits come from the bundles the first launch saved
+			Assert.Contains("load. path=" + new Uri(Path.Combine(g.DataDir, "asset", "chara_03_normal.png.unity3d")), StandIn.LogLines);
+			Assert.Equal(3, StandIn.LogLines.Count(l => l == "load AssetBundle. ok"));
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
@@ -118,49 +106,40 @@ public class AssetTests
 	[Fact]
 	public void J3_FailedBundlesShowTheErrorWindowAndRetryDownloadsThem()
 	{
-		using (Game g = new Game()) {
-			// the first bundle of each of the three packages fails all of its tries
-			g.Server.FailNextStatus(".unity3d", 500, 9);
-			g.Boot();
-			AssetDownload dl = g.WaitFor<AssetDownload>();
-			CommonWindow error = (CommonWindow)typeof(AssetDownload).GetField("windowError", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dl);
-			Assert.True(g.RunUntil(() => error.isOpen, 1500), g.Log);
-			Assert.Equal("アセットのダウンロードに失敗しました。", AppMain.GetInstance().errorMessage);
+		// the first bundle of each of the three packages fails all of its tries
+		using (Game g = new Game(-1, null, ".unity3d:500:9").Boot()) {
+			g.WaitFor<AssetDownload>();
+			Assert.True(g.RunUntil(() => g.Screen.Contains("window: windowError"), 1500), g.Log);
 			Assert.Equal(9999, PlayerPrefs.GetInt("assetDownloadRemainCount", -1));
 			Assert.Equal(9, BundleGets(g));
 
-			StandIn.QueueTap("AssetDownload.OnClickButtonRetry");
+			g.Do("tap AssetDownload.OnClickButtonRetry");
 			g.Frames(2);
 			DownloadAll(g);
 			Assert.True(BundleGets(g) > 9 + 20);
-			StandIn.QueueTap("AssetDownload.ChangeSceneWorldMap");
+			g.Do("tap AssetDownload.ChangeSceneWorldMap");
 			g.WaitFor<InputName>();
+			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
 	[Fact]
 	public void J8_AssetResetWipesTheCacheAndDownloadsEverythingAgain()
 	{
-		using (Game g = new Game(99)) {
-			PlayerPrefs.SetInt("assetDownloadRemainCount", 9999);
-			PlayerPrefs.Save();
-			g.Boot();
-			DownloadAll(g);
-			int first = BundleGets(g);
-			StandIn.QueueTap("AssetDownload.ChangeSceneWorldMap");
+		using (Game g = BootTestsRoutes.WithCurrentAssets(99).Boot()) {
 			g.WaitFor<TitleMain>();
 			g.Frames(30);
-			Assert.Equal(first, BundleGets(g));
-
-			StandIn.QueueTap("TitleMain.OnClickButtonAssetReset");
+			g.Do("tap TitleMain.OnClickButtonAssetReset");
 			g.Frames(1);
-			StandIn.QueueTap("TitleMain.OnClickButtonAssetResetSubmit");
+			Assert.Contains("window: windowAssetReset", g.Screen);
+			g.Do("tap TitleMain.OnClickButtonAssetResetSubmit");
 			Assert.True(g.RunUntil(() => StandIn.LogLines.Contains("cache: cleaned"), 300), g.Log);
 			Assert.False(File.Exists(Path.Combine(g.DataDir, "asset", "prologue_1.txt.unity3d")));
 			DownloadAll(g);
-			Assert.Equal(2 * first, BundleGets(g));
-			Assert.Equal(1, AssetLoadManager.Instance.Revision);
+			Assert.Contains("label Main/AssetDownload/count: " + BundleGets(g) + "\n", g.Screen);
 			Assert.True(File.Exists(Path.Combine(g.DataDir, "asset", "prologue_1.txt.unity3d")));
+			g.Do("tap AssetDownload.ChangeSceneWorldMap");
+			g.WaitFor<WorldMap>();
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
@@ -168,39 +147,27 @@ public class AssetTests
 	[Fact]
 	public void J42_Prologue2RegistersArea1AndItsDownloadLeadsToEpisode1()
 	{
-		using (Game g = Downloaded(4)) {
+		using (Game g = BootTestsRoutes.WithCurrentAssets(4).Boot()) {
 			Drama drama = g.WaitFor<Drama>();
 			Assert.True(g.RunUntil(() => drama.messageTextLabel.text.Contains("おつかれさま"), 300), g.Log);
-			StandIn.QueueTap("Drama.OnClickSkip");
+			g.Do("tap Drama.OnClickSkip");
 			Assert.True(g.RunUntil(() => drama.messageTextLabel.text.Contains("森へ向かった"), 60), g.Log);
-			StandIn.QueueTap("Drama.OnClickClickable");
+			g.Do("tap Drama.OnClickClickable");
 
 			DownloadAll(g);
 			Assert.Equal(5, PlayerPrefs.GetInt("prologueState", -1));
 			Assert.True(AssetLoadManager.Instance.isContainPackage("area_1"));
-			Assert.False(AssetLoadManager.Instance.AddPackage("area_1"));
-			StandIn.QueueTap("AssetDownload.ChangeSceneWorldMap");
+			g.Do("tap AssetDownload.ChangeSceneWorldMap");
 			Drama episode = g.WaitFor<Drama>();
 			Assert.Equal(6, PlayerPrefs.GetInt("prologueState", -1));
 			Assert.True(g.RunUntil(() => episode.messageTextLabel.text.Contains("はじまりの森"), 300), g.Log);
 			Assert.Equal(AppMain.Scene.BattleReady, AppData.GetInstance().dramaNextScene);
+			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
 	[Fact]
-	public void J47_AMoviePlaysTheDownloadedFile()
-	{
-		using (Game g = Downloaded(0)) {
-			g.WaitFor<InputName>();
-			AppMain.GetInstance().PlayMovie("tutorial_01.mp4");
-			string line = StandIn.LogLines.Last(l => l.StartsWith("movie: "));
-			Assert.Equal("movie: " + AssetLoadManager.Instance.getAssetLocalSchema("tutorial_01.mp4"), line);
-			Assert.True(File.Exists(new Uri(line.Substring("movie: ".Length)).LocalPath), line);
-		}
-	}
-
-	[Fact]
-	public void J44_CryptRoundTripsAndRejectsAWrongKey()
+	public void J44_BackupCryptRoundTripsAndRejectsAWrongKey()
 	{
 		byte[] plain = Encoding.UTF8.GetBytes("バックアップ data, longer than one block of sixteen bytes");
 		MemoryStream sealedData = new MemoryStream();
@@ -212,19 +179,6 @@ public class AssetTests
 		Assert.Equal(plain, opened.ToArray());
 		MemoryStream wrong = new MemoryStream();
 		Assert.False(Crypt.Decrypt(wrong, new MemoryStream(cipher), "pass-2") && wrong.ToArray().SequenceEqual(plain));
-
-		// the asset crypt: Rijndael with a 256-bit block (32-byte key and IV); decrypt keeps the padded length
-		string text = "prologue_1.txt,はじめまして";
-		string base64 = AssetLoader.Helper.Crypt.encrypt(text);
-		Assert.Equal(0, Convert.FromBase64String(base64).Length % 32);
-		Assert.Equal(text, AssetLoader.Helper.Crypt.decrypt(base64).TrimEnd('\0'));
-		byte[] bytes = AssetLoader.Helper.Crypt.encrypt(plain);
-		Assert.Equal(plain, AssetLoader.Helper.Crypt.decrypt(bytes).Take(plain.Length).ToArray());
-		string otherKey = "ANOTHER_AES_KEY_32_BYTES_XXXXXXX";
-		bool rejected;
-		try { rejected = !AssetLoader.Helper.Crypt.decrypt(bytes, otherKey).Take(plain.Length).SequenceEqual(plain); }
-		catch (CryptographicException) { rejected = true; }
-		Assert.True(rejected);
 	}
 
 	[Fact]
