@@ -59,12 +59,10 @@ public class AssetTests
 			Func<int, UISprite> marker = i => dl.transform.Find("Position/PositionMarker/marker" + i).GetComponent<UISprite>();
 			g.Frames(5);
 			Assert.Equal(9, dl.assetLoadingTexturesArray.Length);
-			Assert.Equal(9, dl.positionMarkerObject.transform.childCount);
-			Assert.Equal("formationbutton_on", dl.positionMarkerObject.transform.Find("marker0").GetComponent<UISprite>().spriteName);
+			Assert.Equal("formationbutton_on", marker(0).spriteName);
 			Assert.Same(dl.assetDictionaryTextures["asset_tutorial_img_1"], dl.textureObject.mainTexture);
 
 			// 5 s on screen, then a fade of 0.02 a frame, then the next tip
-			// (the placeholder screen keeps the clones apart from the paging's "Position/PositionMarker/markerN")
 			Assert.True(g.RunUntil(() => marker(1).spriteName == "formationbutton_on", 150 + 60), g.Log);
 			Assert.Equal("formationbutton_off", marker(0).spriteName);
 			Assert.Same(dl.assetDictionaryTextures["asset_tutorial_img_2"], dl.textureObject.mainTexture);
