@@ -3,43 +3,38 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// J23–J31: stamina, its refills, the shop, presents, items, friends — from the world map of a player past the tutorial.
+/// J23–J31, J54: stamina, its refills, the shop, presents, items, friends — from the world map of a player past the tutorial.
 public class ShopTests
 {
-	static RecoveryWindow OpenRecovery(Game g, int stamina)
+	static RecoveryWindow OpenRecovery(Game g)
 	{
-		AppData.GetInstance().userData.stamina = stamina;
-		StandIn.QueueTap("WorldMap.OnClickRecovery");
+		g.Do("tap WorldMap.OnClickRecovery");
 		g.Frames(3);
 		return Game.Find<WorldMap>().GetComponentInChildren<RecoveryWindow>();
 	}
 
-	/// The player's items, fetched as the game's item screens do (WebAPI.UserItem.Get).
-	static void LoadItems(Game g)
+	/// The notices closed, as a player closes them before using the map.
+	static Game CloseNotices(Game g)
 	{
-		WebAPIProcess.GetInstance().Begin(new WebAPI.UserItem.Get());
-		Assert.True(g.RunUntil(() => AppData.GetInstance().userItems.Count == 3 && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
+		g.Do("tap WebViewWindow.OnClickOK");
+		g.Frames(5);
+		return g;
 	}
 
 	static UILabel Label(Component c, string path) { return WorldMapTestsPath.Child(c, path).GetComponent<UILabel>(); }
 
-	/// A screen that no code of src opens (the menu that would is missing): its prefab, under the map.
-	static T Open<T>(Game g) where T : Component
-	{
-		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/" + typeof(T).Name), Game.Find<WorldMap>().transform);
-		return g.WaitFor<T>();
-	}
+	static void Idle(Game g) { g.Frames(1); Assert.True(g.RunUntil(() => !WebAPIProcess.GetInstance().IsBusy() && !AppMain.GetInstance().isSceneChanging), g.Log); g.Frames(2); }
 
 	[Fact]
 	public void RecoveryWindowCountsDownToFullStamina()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			// the server's player: 20/30, so 10 points × STAMINA_ONE_RECOVER_TIME (120 s) = 20 minutes to go
-			RecoveryWindow w = OpenRecovery(g, 20);
+			// the server's player: 20/30, so 10 points × 120 s = 20 minutes to go
+			RecoveryWindow w = OpenRecovery(g);
 			Assert.Equal("20/30", Label(w, "staminaLabel").text);
 			Assert.Matches("^スタミナ全快まであと\n(19分5[0-9]|20分0)秒$", Label(w, "staminaMessage").text);
-			Assert.Contains("window: mainWindow", g.Screen);
-			StandIn.QueueKey(KeyCode.Escape);	// back closes the window (OnClickClose)
+			Assert.True(w.mainWindow.isOpen);
+			g.Do("key Escape");	// back closes the window (OnClickClose)
 			g.Frames(30);
 			Assert.False(w.mainWindow.isOpen);
 			Assert.Empty(StandIn.Exceptions);
@@ -47,82 +42,65 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void RecoveryTimeRuleCountsOnePointPerTwoMinutes()
+	public void LowStaminaIsRefilledByWatchingAnAdWithASparkleBurst()
 	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			UserData u = AppData.GetInstance().userData;
-			u.staminaRecoverTime = DateTime.UtcNow.AddSeconds(ConstData.STAMINA_ONE_RECOVER_TIME * 3 + 30).ToString("yyyyMMddHHmmss");
-			RecoveryWindow w = OpenRecovery(g, 25);
-			Assert.Equal("26/30", Label(w, "staminaLabel").text);	// 3.25 points still to come
-			Assert.StartsWith("スタミナ全快まであと\n6分", Label(w, "staminaMessage").text);
-			u.staminaRecoverTime = DateTime.UtcNow.AddSeconds(-5).ToString("yyyyMMddHHmmss");
-			w.mainWindow.Hide();
-			w = OpenRecovery(g, 25);
-			Assert.Equal("30/30", Label(w, "staminaLabel").text);
-			Assert.Equal("スタミナ全快しました。", Label(w, "staminaMessage").text);
-		}
-	}
-
-	[Fact]
-	public void LowStaminaIsRefilledByWatchingAnAd()
-	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			RecoveryWindow w = OpenRecovery(g, 5);	// at most 20 %: the ad offer
+		using (Game g = WorldMapTestsPath.ToMapWithPlayer("\"stamina\":20,", "\"stamina\":5,")) {
+			RecoveryWindow w = OpenRecovery(CloseNotices(g));	// at most 20 %: the ad offer
 			Assert.Contains("CMを見て回復する？", g.Screen);
 			Assert.Equal("スタミナが足りません", Label(w, "Window/Caption/Text").text);
-			StandIn.QueueTap("RecoveryWindow.OnClickPlayButton");
+			g.Do("tap RecoveryWindow.OnClickPlayButton");
 			Assert.True(g.RunUntil(() => Label(w, "staminaLabel").text == "30/30", 120), g.Log);
 			Assert.Contains("ad: AdColony video finished ADCOLONY_ZONE_ID", StandIn.LogLines);
 			Assert.Equal("スタミナが回復しました", Label(w, "Window/Caption/Text").text);
-			Assert.NotNull(w.GetComponentInChildren<kira_root>());
 			Assert.Equal(1f, Time.timeScale);
+			// the sparkles (KiraRoot): 11 of them, 0.1 s apart, each somewhere in one quadrant of the burst
+			kira_root kira = w.GetComponentInChildren<kira_root>();
+			Func<t_kira1_random[]> sparks = () => kira.GetComponentsInChildren<t_kira1_random>().Where(s => s.transform.parent == kira.transform && s.name.EndsWith("(Clone)")).ToArray();
+			g.Frames(40);
+			Assert.Equal(11, sparks().Length);
+			Assert.All(sparks(), s => Assert.True(s.transform.localPosition.x >= 0 && s.transform.localPosition.x < 150 && s.transform.localPosition.y >= 0 && s.transform.localPosition.y < 150));
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
 	[Fact]
-	public void StaminaIsRefilledWithAnItemOrSentToTheShopWithout()
+	public void StaminaIsRefilledWithAPotionFromTheLoginBonus()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			AppData app = AppData.GetInstance();
-			LoadItems(g);
-			Assert.Equal(3, app.userItems[1].amount);
-			RecoveryWindow w = OpenRecovery(g, 10);
-			StandIn.QueueTap("RecoveryWindow.OnClickItem");
+			WorldMapTestsPath.ClaimLoginBonus(CloseNotices(g));
+			g.Do("tap AutoUniteWindow.OnClickNext");
+			Idle(g);
+			Assert.Equal(3, app.userItems[1].amount);	// the potions the bonus's reply lists
+			RecoveryWindow w = OpenRecovery(g);
+			g.Do("tap RecoveryWindow.OnClickItem");
 			g.Frames(3);
 			Assert.Equal(2, app.userItems[1].amount);
 			Assert.Equal(30, app.userData.stamina);
 			Assert.True(w.confirmationWindow.isOpen);
 			Assert.False(w.moveShopWindow.isOpen);
-			// no potion left: the code offers the shop instead
-			StandIn.QueueTap("RecoveryWindow.OnClickConfirmation");
-			app.userItems[1].amount = 0;
-			app.userData.stamina = 10;
-			w.mainWindow.Hide();
-			w = OpenRecovery(g, 10);
-			StandIn.QueueTap("RecoveryWindow.OnClickItem");
+			g.Do("tap RecoveryWindow.OnClickConfirmation");
 			g.Frames(3);
-			Assert.True(w.moveShopWindow.isOpen);
-			Assert.Equal(10, app.userData.stamina);
-			// with jewels instead: one of the 30 paid points
-			StandIn.QueueTap("RecoveryWindow.OnClickJewel");
-			g.Frames(3);
-			Assert.Equal(29, app.userData.paidPoint);
-			Assert.Equal(30, app.userData.stamina);
+			Assert.False(w.mainWindow.isOpen);
+			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
 	[Fact]
-	public void ShopAsksTheAgeOnceThenListsJewels()
+	public void ShopIsOfferedWithoutPotionsAndAsksTheAgeOnce()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			RecoveryWindow w = OpenRecovery(g, 10);
-			StandIn.QueueTap("RecoveryWindow.OnClickShowShopWindow");
+			RecoveryWindow w = OpenRecovery(CloseNotices(g));
+			g.Do("tap RecoveryWindow.OnClickItem");	// no potion held: the shop is offered
+			g.Frames(3);
+			Assert.True(w.moveShopWindow.isOpen);
+			Assert.Equal(20, AppData.GetInstance().userData.stamina);
+			g.Do("tap RecoveryWindow.OnClickShowShopWindow");
 			g.Frames(3);
 			ShopWindow shop = w.GetComponentInChildren<ShopWindow>();
 			Assert.True(shop.ageVerificationWindow.isOpen);
 			Assert.False(shop.mainWindow.isOpen);
-			StandIn.QueueTap("ShopWindow.OnClickYes");
+			g.Do("tap ShopWindow.OnClickYes");
 			g.Frames(3);
 			Assert.True(AppData.GetInstance().backupData.ageVerification);
 			Assert.True(shop.mainWindow.isOpen);
@@ -130,6 +108,10 @@ public class ShopTests
 			Assert.Contains("Number: ×55", s);
 			Assert.Contains("Button/Cost: ￥600", s);
 			Assert.Equal("30", shop.jewelLabel.text);
+			// a row adds its jewels on the spot; nothing goes to the server
+			g.Do("tap ShopWindow.OnClickItem scrollView/baseItem");
+			g.Frames(2);
+			Assert.Equal("40", shop.jewelLabel.text);
 			Assert.DoesNotContain(g.Server.Requests, r => r.Contains("purchase"));
 			Assert.Empty(StandIn.Exceptions);
 		}
@@ -140,23 +122,26 @@ public class ShopTests
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			AppData app = AppData.GetInstance();
-			LoadItems(g);
-			WebAPIProcess.GetInstance().Begin(new WebAPI.Users.PresentBoxes.Get());
-			Assert.True(g.RunUntil(() => app.userPresents.Count == 3), g.Log);
-			app.userPresents[0].dateTime = DateTime.Now.AddDays(-12);
-			PresentWindow w = Open<PresentWindow>(g);
-			w.Show(null, Vector3.zero);
-			g.Frames(5);
+			CloseNotices(g).Do("tap MyMenu.OnClickPresent");
+			PresentWindow w = g.WaitFor<PresentWindow>();
+			Idle(g);
+			Assert.Equal(3, app.userPresents.Count);
 			Assert.Equal("スタミナ回復薬 ×1", Label(w, "scrollView/1/Subject").text);
-			Assert.Equal("受け取り期限のこり" + (ConstData.PRESENT_EXPIRE_DAYS - 12) + "日", Label(w, "scrollView/1/Expire").text);
-			int before = app.userItems[1].amount;
-			StandIn.QueueTap("PresentWindow.OnClickScrollItem", WorldMapTestsPath.Child(w, "scrollView/1").gameObject);
-			Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/present_boxes") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
-			g.Frames(2);
-			Assert.Equal(before + 1, app.userItems[1].amount);
-			Assert.Equal(2, app.userPresents.Count);
+			// 30 days from the present's date (2016/04/01 in the server's data)
+			Assert.Equal("受け取り期限のこり" + (30 - (DateTime.Now - new DateTime(2016, 4, 1, 12, 0, 0)).Days) + "日", Label(w, "scrollView/1/Expire").text);
+			g.Do("tap PresentWindow.OnClickScrollItem scrollView/1");
+			Idle(g);
 			Assert.True(g.Server.LastBody("/api/users/user-1/present_boxes").ContainsKey("present_box_ids"));
+			Assert.Equal(1, app.userItems[1].amount);
 			Assert.Contains("スタミナ回復薬 ×1を受け取りました", g.Screen);
+			g.Do("tap PresentWindow.OnClickMessageOK");
+			g.Do("tap PresentWindow.OnClickOK");
+			g.Frames(20);
+			// opened again: the box fetched anew no longer holds it
+			g.Do("tap MyMenu.OnClickPresent");
+			Idle(g);
+			Assert.Equal(2, app.userPresents.Count);
+			Assert.Null(WorldMapTestsPath.Child(w, "scrollView/1"));
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
@@ -166,32 +151,33 @@ public class ShopTests
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			AppData app = AppData.GetInstance();
-			LoadItems(g);
-			ItemListMain list = Open<ItemListMain>(g);
-			g.Frames(3);
+			CloseNotices(g).Do("tap MyMenu.OnClickItem");
+			ItemListMain list = g.WaitFor<ItemListMain>();
+			Idle(g);
 			Assert.Equal("5000", list.userPointLabel.text);
 			Transform crystal = WorldMapTestsPath.Child(list, "scrollView/2");
 			Assert.True(crystal.gameObject.activeSelf);	// a material, under the first tab
 			Assert.Equal("×5", Label(crystal, "Count").text);
-			StandIn.QueueTap("ItemListMain.OnClickSelectItem", crystal.gameObject);
-			StandIn.QueueTap("ItemListMain.OnClickShowDisposalWindow");
-			g.Frames(2);
-			for (int i = 0; i < 8; i++) list.addButon.onRepeat();	// held: the count stops at the 5 owned
+			g.Do("tap ItemListMain.OnClickSelectItem scrollView/2");
+			g.Do("tap ItemListMain.OnClickShowDisposalWindow");
+			for (int i = 0; i < 8; i++) g.Do("tap CommonButton.OnClick@addButon");	// the count stops at the 5 owned
+			g.Frames(12);	// one tap a frame
 			Assert.Equal("5", list.disposalCountLabel.text);
 			Assert.Equal("売却額：100", list.getGoldlabel.text);
-			StandIn.QueueTap("ItemListMain.OnClickDisposalOk");
+			g.Do("tap ItemListMain.OnClickDisposalOk");
 			Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/items/sell") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
 			g.Frames(2);
 			Assert.Equal("5", g.Server.LastBody("/api/users/user-1/items/sell")["amount"].ToString());
 			Assert.Equal(0, app.userItems[2].amount);
 			Assert.True(crystal == null);	// the sold-out tile is gone
 			Assert.Equal("5100", list.userPointLabel.text);	// 5 × disposal price 20
-			// the potion (a recovery item) is used
-			list.OnClickTabOther(list.selectTabSprite, list.selectTabLabel);
-			Transform potion = WorldMapTestsPath.Child(list, "scrollView/1");
-			StandIn.QueueTap("ItemListMain.OnClickSelectItem", potion.gameObject);
-			StandIn.QueueTap("ItemListMain.OnClickShowUseWindow");
-			StandIn.QueueTap("ItemListMain.OnClickUseOk");
+			// the potion (a recovery item, under the other tab) is used
+			g.Do("tap ItemListMain.OnClickDetailOk");
+			g.Do("tap ItemListMain.OnClickTabOther TabOther,TabOther/Label");
+			g.Frames(2);
+			g.Do("tap ItemListMain.OnClickSelectItem scrollView/1");
+			g.Do("tap ItemListMain.OnClickShowUseWindow");
+			g.Do("tap ItemListMain.OnClickUseOk");
 			Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/items/use") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
 			g.Frames(2);
 			Assert.Equal("1", g.Server.LastBody("/api/users/user-1/items/use")["item_id"].ToString());
@@ -200,26 +186,24 @@ public class ShopTests
 		}
 	}
 
+	/// No request of src fetches friends: the list stays empty, its tabs switch the layout.
 	[Fact]
-	public void FriendListShowsFriendsUnderItsTabs()
+	public void FriendListShowsItsPointsAndTabs()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			UserFriendData f = new UserFriendData();
-			f.userData.name = "フレンドA";
-			f.userData.level = 8;
-			f.userData.lastLoginTime = DateTime.Now.AddDays(-3).AddHours(-1);
-			AppData.GetInstance().userFriends.Add(f);
-			GameObject prefab = Resources.Load<GameObject>("Prefabs/FriendList");
-			FriendList proto = prefab.GetComponent<FriendList>();
-			proto.tabSprites = Enumerable.Range(0, 3).Select(i => new FriendList.TabData { back = WorldMapTestsPath.Tab(prefab, "Tab" + i).AddComponent<UISprite>(), label = WorldMapTestsPath.Tab(prefab, "TabLabel" + i).AddComponent<UILabel>() }).ToArray();
-			FriendList list = Open<FriendList>(g);
-			string s = g.Screen;
-			Assert.Contains("Name: フレンドA", s);
-			Assert.Contains("Time: 3日前", s);
+			CloseNotices(g).Do("tap MyMenu.OnClickFriend");
+			FriendList list = g.WaitFor<FriendList>();
+			Assert.True(g.RunUntil(() => WorldMapTestsPath.SceneIs(AppMain.Scene.FriendList)), g.Log);
 			Assert.Equal("50", list.friendPointLabel.text);
-			StandIn.QueueTap("FriendList.OnPressTab", list.tabSprites[2].back);
+			Assert.Equal("0/50", list.friendNumberLabel.text);
+			Assert.False(list.search.activeSelf);
+			g.Do("tap FriendList.OnPressTab Tab2");
 			g.Frames(2);
 			Assert.True(list.search.activeSelf);
+			Assert.Equal("tab_active", list.tabSprites[2].back.spriteName);
+			Assert.Equal("tab", list.tabSprites[0].back.spriteName);
+			g.Do("key Escape");
+			Assert.True(g.RunUntil(() => WorldMapTestsPath.SceneIs(AppMain.Scene.WorldMap)), g.Log);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -8,20 +9,26 @@ public static class WorldMapTestsPath
 {
 	/// The program's path for a player who has registered (identityKey saved) at this prologueState:
 	/// title tap → asset download → its Next button. Ends on the screen the game routes to.
-	public static Game Start(int state)
+	public static Game Start(int state) { return Start(state, null); }
+
+	/// The same with the server stand-in on a data folder of its own (its --data DIR).
+	public static Game Start(int state, string serverData)
 	{
-		Game g = new Game(state);
+		Game g = new Game(state, serverData);
 		PlayerPrefs.SetString("identityKey", "user-1");
 		PlayerPrefs.Save();
-		WireQuestSelectPrefab();
-		g.Boot();
-		// the screens on the way (title, download) are left as a player would: tap, then Next
+		return Enter(g.Boot());
+	}
+
+	/// The title and download screens left as a player leaves them (tap, then Next), until the map or a quest list.
+	public static Game Enter(Game g)
+	{
 		for (int i = 0; i < 3; i++) {
 			Assert.True(g.RunUntil(() => !AppMain.GetInstance().isSceneChanging && (Game.Find<TitleMain>() != null
 				|| Game.Find<AssetDownload>() != null && StandIn.LogLines.Any(l => l.StartsWith("Finish Update Package Asset. result=True")))), g.Log);
-			if (Game.Find<TitleMain>() != null) StandIn.QueueTap("TitleMain.OnClick");
+			if (Game.Find<TitleMain>() != null) g.Do("tap TitleMain.OnClick");
 			else {
-				StandIn.QueueTap("AssetDownload.ChangeSceneWorldMap");
+				g.Do("tap AssetDownload.ChangeSceneWorldMap");
 				StandIn.LogLines.Clear();
 			}
 			if (g.RunUntil(() => Game.Find<WorldMap>() != null || Game.Find<QuestSelect>() != null, 600)) break;
@@ -30,30 +37,27 @@ public static class WorldMapTestsPath
 	}
 
 	/// The world map of a player past the tutorial, with its first requests answered.
-	public static Game ToMap()
+	public static Game ToMap() { return ToMap(null); }
+
+	public static Game ToMap(string serverData)
 	{
-		Game g = Start(99);
+		Game g = Start(99, serverData);
 		g.WaitFor<WorldMap>();
 		Assert.True(g.RunUntil(() => g.Requested("GET /api/users/user-1/medals") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
 		g.Frames(40);
 		return g;
 	}
 
-	/// The two difficulty tabs that QuestSelect's prefab holds in its arrays (a placeholder's arrays are empty).
-	static void WireQuestSelectPrefab()
+	/// The server's data with the player's file changed in one place (a data folder as the server's --data takes it;
+	/// the server reads it when it starts, so it goes once the game is made).
+	public static Game ToMapWithPlayer(string from, string to)
 	{
-		GameObject prefab = Resources.Load<GameObject>("Prefabs/Scenes/QuestSelect");
-		QuestSelect qs = prefab.GetComponent<QuestSelect>();
-		qs.difficultyButtons = new[] { Tab(prefab, "NormalTab").AddComponent<UISprite>(), Tab(prefab, "HardTab").AddComponent<UISprite>() };
-		qs.difficultyButtonLabels = new[] { Tab(prefab, "NormalLabel").AddComponent<UILabel>(), Tab(prefab, "HardLabel").AddComponent<UILabel>() };
-	}
-
-	/// A child of a prefab, for the objects its inspector arrays hold.
-	public static GameObject Tab(GameObject prefab, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(prefab.transform, false);
-		return go;
+		string dir = Path.Combine(Path.GetTempPath(), "game-test-server-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		string player = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "player.json"));
+		Assert.Contains(from, player);
+		File.WriteAllText(Path.Combine(dir, "player.json"), player.Replace(from, to));
+		try { return ToMap(dir); } finally { Directory.Delete(dir, true); }
 	}
 
 	/// A child by name, without the placeholder's Find making one.
@@ -73,12 +77,23 @@ public static class WorldMapTestsPath
 
 	public static QuestSelect ToQuests(Game g, long areaId)
 	{
-		StandIn.QueueTap("WorldMap.OnClickArea", Area(areaId));
+		g.Do("tap WorldMap.OnClickArea objAreas/" + areaId);
 		QuestSelect qs = g.WaitFor<QuestSelect>();
 		Assert.True(g.RunUntil(() => !WebAPIProcess.GetInstance().IsBusy() && Child(qs, "scrollView/" + (areaId == 1 ? 1 : areaId * 100 + 1)) != null), g.Log);	// the area's first quest
 		g.Frames(10);
 		return qs;
 	}
+
+	/// The hourly login bonus (shown once the notices close) claimed with its button, its unite window up.
+	public static void ClaimLoginBonus(Game g)
+	{
+		LoginBonus bonus = g.WaitFor<LoginBonus>();
+		Assert.True(g.RunUntil(() => bonus.transform.Find("Background/SubmitButton").gameObject.activeSelf));
+		g.Do("tap LoginBonus.OnClickSubmit");
+		Assert.True(g.RunUntil(() => !bonus.gameObject.activeSelf), g.Log);
+	}
+
+	public static bool SceneIs(AppMain.Scene scene) { return AppMain.GetInstance().GetScene() == scene && !AppMain.GetInstance().isSceneChanging; }
 }
 
 public class WorldMapTests
@@ -114,6 +129,7 @@ public class WorldMapTests
 			Assert.Equal(150f, dots[1].localPosition.x, 2);
 			Assert.Equal(-200f, dots[4].localPosition.x, 2);
 			Assert.Equal(100f, dots[4].localPosition.y, 2);
+			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
@@ -123,20 +139,18 @@ public class WorldMapTests
 	public void HourlyLoginBonusIsNotOfferedAgainOnceClaimed()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			StandIn.QueueTap("WebViewWindow.OnClickOK");
-			LoginBonus bonus = g.WaitFor<LoginBonus>();
-			Assert.True(g.RunUntil(() => bonus.transform.Find("Background/SubmitButton").gameObject.activeSelf));
-			StandIn.QueueTap("LoginBonus.OnClickSubmit");
-			Assert.True(g.RunUntil(() => !bonus.gameObject.activeSelf), g.Log);
+			g.Do("tap WebViewWindow.OnClickOK");
+			WorldMapTestsPath.ClaimLoginBonus(g);
 			Assert.True(g.Requested("GET /api/users/user-1/mypages/login_bonus"));
 			Assert.False(LoadingShown());
+			Assert.Contains("prefabUniteWindow/statusRoot/statusBase/Name: Unite数", g.Screen);
 			// its medal's unite shown, back on the map from another screen: the bonus claimed is not offered again
-			StandIn.QueueTap("AutoUniteWindow.OnClickNext");
+			g.Do("tap AutoUniteWindow.OnClickNext");
 			g.Frames(10);
-			StandIn.QueueTap("WorldMap.OnClickOther");
-			Assert.True(g.RunUntil(() => AppMain.GetInstance().GetScene() == AppMain.Scene.OtherMain && !AppMain.GetInstance().isSceneChanging), g.Log);
-			StandIn.QueueKey(KeyCode.Escape);
-			Assert.True(g.RunUntil(() => AppMain.GetInstance().GetScene() == AppMain.Scene.WorldMap && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
+			g.Do("tap WorldMap.OnClickOther");
+			Assert.True(g.RunUntil(() => WorldMapTestsPath.SceneIs(AppMain.Scene.OtherMain)), g.Log);
+			g.Do("key Escape");
+			Assert.True(g.RunUntil(() => WorldMapTestsPath.SceneIs(AppMain.Scene.WorldMap) && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
 			g.Frames(30);
 			Assert.Null(Game.Find<LoginBonus>());
 			Assert.Empty(StandIn.Exceptions);
@@ -144,7 +158,7 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void AreaOpensItsQuestsWithLockedOnesHidden()
+	public void AreaOpensItsQuestsWithLockedOnesHiddenUnderTwoTabs()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			QuestSelect qs = WorldMapTestsPath.ToQuests(g, 1);
@@ -158,22 +172,34 @@ public class WorldMapTests
 			Assert.Null(WorldMapTestsPath.Child(qs, "scrollView/3"));	// 2 is not: its row stays hidden, unnamed
 			Assert.True(WorldMapTestsPath.Child(qs, "scrollView/1/item2").gameObject.activeSelf);
 			Assert.False(LoadingShown());
+			// the difficulty tabs: the one tapped is drawn active, above the other
+			g.Do("tap QuestSelect.OnClickDifficultyButton HardTab");
+			g.Frames(1);
+			Assert.Equal(new[] { 1, 3 }, qs.difficultyButtons.Select(b => b.depth));
+			g.Do("tap QuestSelect.OnClickDifficultyButton NormalTab");
+			g.Frames(1);
+			Assert.Equal(new[] { 3, 1 }, qs.difficultyButtons.Select(b => b.depth));
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
 	[Fact]
-	public void QuestIsRefusedWithoutStaminaAndStartsWithIt()
+	public void QuestIsRefusedWithoutStaminaAndStartsOnceRefilledWithAJewel()
 	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			QuestSelect qs = WorldMapTestsPath.ToQuests(g, 1);
-			AppData.GetInstance().userData.stamina = 2;
-			StandIn.QueueTap("QuestSelect.OnClickQuest", WorldMapTestsPath.Child(qs, "scrollView/1").gameObject);
+		using (Game g = WorldMapTestsPath.ToMapWithPlayer("\"stamina\":20,", "\"stamina\":4,")) {
+			WorldMapTestsPath.ToQuests(g, 1);
+			g.Do("tap QuestSelect.OnClickQuest scrollView/1");
 			g.Frames(30);
 			Assert.Equal(AppMain.Scene.QuestSelect, AppMain.GetInstance().GetScene());
-			Assert.Contains("window: mainWindow", g.Screen);	// the recovery window
-			AppData.GetInstance().userData.stamina = 20;
-			StandIn.QueueTap("QuestSelect.OnClickQuest", WorldMapTestsPath.Child(qs, "scrollView/1").gameObject);
+			RecoveryWindow w = Game.Find<QuestSelect>().GetComponentInChildren<RecoveryWindow>();
+			Assert.True(w.mainWindow.isOpen);
+			// one of the 30 jewels refills the stamina (on the device only), then the quest starts
+			g.Do("tap RecoveryWindow.OnClickJewel");
+			g.Frames(3);
+			Assert.Equal(29, AppData.GetInstance().userData.paidPoint);
+			g.Do("tap RecoveryWindow.OnClickConfirmation");
+			g.Frames(3);
+			g.Do("tap QuestSelect.OnClickQuest scrollView/1");
 			g.WaitFor<Drama>();
 			Assert.Equal("quest_101_start", AppData.GetInstance().dramaScriptFilename);
 			Assert.Equal(AppMain.Scene.BattleReady, AppData.GetInstance().dramaNextScene);
@@ -187,11 +213,12 @@ public class WorldMapTests
 	public void QuestWithoutDramaGoesStraightToBattleReady()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			QuestSelect qs = WorldMapTestsPath.ToQuests(g, 1);
-			StandIn.QueueTap("QuestSelect.OnClickQuest", WorldMapTestsPath.Child(qs, "scrollView/2").gameObject);
+			WorldMapTestsPath.ToQuests(g, 1);
+			g.Do("tap QuestSelect.OnClickQuest scrollView/2");
 			Assert.True(g.RunUntil(() => AppMain.GetInstance().GetScene() == AppMain.Scene.BattleReady), g.Log);
 			Assert.Equal(2, AppData.GetInstance().battleResult.questId);
 			Assert.Equal(0, PlayerPrefs.GetInt("IsBonusAd", -1));
+			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
@@ -204,10 +231,10 @@ public class WorldMapTests
 			UILabel text = meta.transform.Find("Background/Text").GetComponent<UILabel>();
 			Assert.Equal("さぁ、次に進みましょう。", text.text);
 			Assert.False(WorldMapTestsPath.Area(1).transform.Find("Point").GetComponent<BoxCollider>().enabled);
-			for (int i = 0; i < 4; i++) { StandIn.QueueTap("UIEventListener.OnClick@QuestSelect1(Clone)/eventListener"); g.Frames(2); }
+			for (int i = 0; i < 4; i++) { g.Do("tap UIEventListener.OnClick@QuestSelect1(Clone)/Background"); g.Frames(2); }
 			Assert.Equal("さぁ。次に進むわよ。", text.text);
-			StandIn.QueueTap("WorldMap.OnClickArea", WorldMapTestsPath.Area(2));
-			QuestSelect qs = g.WaitFor<QuestSelect>();
+			g.Do("tap WorldMap.OnClickArea objAreas/2");
+			g.WaitFor<QuestSelect>();
 			Assert.Equal(99, PlayerPrefs.GetInt("prologueState"));
 			Assert.Equal(2, AppData.GetInstance().backupData.currentAreaId);
 			Assert.Empty(StandIn.Exceptions);
@@ -223,8 +250,9 @@ public class WorldMapTests
 			Assert.True(qs.hand.gameObject.activeSelf);
 			Assert.True(qs.transform.Find("BackButton").GetComponent<CommonButton>().isDisable);
 			Assert.True(WorldMapTestsPath.Child(qs, "scrollView/1/Button").GetComponent<CommonButton>().isDisable);
-			StandIn.QueueTap("QuestSelect.OnClickMedal");
+			g.Do("tap QuestSelect.OnClickMedal");
 			Assert.True(g.RunUntil(() => AppMain.GetInstance().GetScene() == AppMain.Scene.MedalListMain), g.Log);
+			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
@@ -232,12 +260,12 @@ public class WorldMapTests
 	public void MainScreensChangeAndBackKeyReturns()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			StandIn.QueueTap("WorldMap.OnClickOther");
-			Assert.True(g.RunUntil(() => AppMain.GetInstance().GetScene() == AppMain.Scene.OtherMain && !AppMain.GetInstance().isSceneChanging), g.Log);
-			StandIn.QueueKey(KeyCode.Escape);
-			Assert.True(g.RunUntil(() => AppMain.GetInstance().GetScene() == AppMain.Scene.WorldMap && !AppMain.GetInstance().isSceneChanging), g.Log);
+			g.Do("tap WorldMap.OnClickOther");
+			Assert.True(g.RunUntil(() => WorldMapTestsPath.SceneIs(AppMain.Scene.OtherMain)), g.Log);
+			g.Do("key Escape");
+			Assert.True(g.RunUntil(() => WorldMapTestsPath.SceneIs(AppMain.Scene.WorldMap)), g.Log);
 			Assert.NotNull(Game.Find<WorldMap>());
-			StandIn.QueueTap("WorldMap.OnClickCommunity");
+			g.Do("tap WorldMap.OnClickCommunity");
 			g.Frames(2);
 			Assert.Contains("open url: https://web.lobi.co/game/lostchild", StandIn.LogLines);
 			Assert.Empty(StandIn.Exceptions);
@@ -245,15 +273,18 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void RaidStartChoosesSoloOrEveryone()
+	public void RaidStartFromTheMenuBarGoesToTheRaidList()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/RaidStartMain"));
+			g.Do("tap WebViewWindow.OnClickOK");
+			g.Frames(5);
+			g.Do("tap MyMenu.OnClickRaid");
 			RaidStartMain raid = g.WaitFor<RaidStartMain>();
-			g.Frames(2);
+			Assert.True(g.RunUntil(() => WorldMapTestsPath.SceneIs(AppMain.Scene.RaidStartMain)), g.Log);
 			Assert.Equal("3", raid.battlePointLabel.text);
+			Assert.Contains("prefabPlayerInfoView/nameLabel: プレイヤー", g.Screen);
 			Assert.True(MyMenu.GetInstance().isShown);
-			StandIn.QueueTap("RaidStartMain.OnClickJoinBattle");
+			g.Do("tap RaidStartMain.OnClickJoinBattle");
 			Assert.True(g.RunUntil(() => AppMain.GetInstance().GetScene() == AppMain.Scene.RaidListMain), g.Log);
 			Assert.False(AppData.GetInstance().subjugationIsStartWithOnPerson);
 			Assert.Empty(StandIn.Exceptions);
