@@ -164,7 +164,7 @@ public class OtherTestsDebug
 		}
 	}
 
-	[Fact(Skip = "the start's scene AppDebugScene holds no confirm windows (a scene root's fields of the game's types stay empty, stubs/UnityEngine/StandIn.cs PlaceholderReference): its Movie buttons throw")]
+	[Fact]
 	public void DebugSceneMovieButtonsConfirmThenPlayOrOpen()
 	{
 		using (Game g = new Game()) {

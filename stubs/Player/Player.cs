@@ -96,7 +96,9 @@ public static class Player
 		StandIn.SceneRoots["Main"] = "AppMain";
 		StandIn.SceneRoots["Battle"] = "Manager";
 		StandIn.SceneObjects["Battle"] = new[] { "UICamera", "DepthCamera" };
-		StandIn.SceneOnlyScripts.UnionWith(new[] { "SpineChara", "Rapture", "UnitShake", "UnitPetrify", "HpGauge", "AtbGauge" });	// scripts the battle adds to its units (a unit prefab holds none)
+		// scripts the battle adds to its units (a unit prefab holds none) and to its manager (Manager.goldItemView...)
+		StandIn.SceneOnlyScripts.UnionWith(new[] { "SpineChara", "Rapture", "UnitShake", "UnitPetrify", "HpGauge", "AtbGauge",
+			"GoldItemView", "Pause", "Speed", "InputManagerTerrain", "FormationBase", "DrawTerrainCellExtend", "AssetBGFile", "Resident", "MedalTapEffect" });
 		typeof(AppData).Assembly.GetTypes();	// the game's types, for FindType (scene roots, taps)
 	}
 
