@@ -14,14 +14,10 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		internal string m_Name;
-		internal float m_NormalizedTime;
 
 		/// <summary>True for the state's short name or its "Base Layer." path.</summary>
 		public bool IsName(string name) { return name == m_Name || name == "Base Layer." + m_Name; }
 		public int fullPathHash { get { return Animator.StringToHash("Base Layer." + m_Name); } }
-		public int shortNameHash { get { return Animator.StringToHash(m_Name); } }
-		public float normalizedTime { get { return m_NormalizedTime; } }
-		public float length { get { return Animator.StateLength; } }
 	}
 
 	public class Animator : Behaviour
@@ -64,7 +60,6 @@ namespace UnityEngine
 			Advance();
 			var info = new AnimatorStateInfo();
 			info.m_Name = m_State;
-			info.m_NormalizedTime = m_StateTime / StateLength;
 			return info;
 		}
 

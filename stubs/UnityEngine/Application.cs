@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Application — paths, platform (Android), Quit, OpenURL (logged),
 // scene loading by name, and the log callbacks.
-using System;
 using System.IO;
 
 namespace UnityEngine
@@ -12,9 +11,7 @@ namespace UnityEngine
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
 		static string persistentPath;
-		static string cachePath;
 		static LogCallback registered;
-		public static event LogCallback logMessageReceived;
 
 		/// Set by the start or a test to a folder of this machine (default: a folder under the system's temp folder).
 		public static string persistentDataPath
@@ -22,21 +19,10 @@ namespace UnityEngine
 			get { return persistentPath ?? (persistentPath = Path.Combine(Path.GetTempPath(), "unity-standin-persistent")); }
 			set { persistentPath = value; PlayerPrefs.Reset(); }
 		}
-		public static string temporaryCachePath
-		{
-			get { return cachePath ?? Path.Combine(persistentDataPath, "cache"); }
-			set { cachePath = value; }
-		}
-		public static string dataPath { get { return AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'); } }
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static bool isPlaying { get { return true; } }
 		public static string version = "1.0.0";
 		public static string bundleIdentifier = "com.example.game";
 		public static int targetFrameRate = 30;
-		public static bool runInBackground;
 		public static string loadedLevelName { get { return StandIn.loadedLevelName; } }
 
 		public static void Quit()
@@ -47,7 +33,6 @@ namespace UnityEngine
 		}
 		public static void OpenURL(string url) { StandIn.Log("open url: " + url); }
 
-		public static void LoadLevel(string name) { StandIn.RequestScene(name, null); }
 		public static AsyncOperation LoadLevelAsync(string name)
 		{
 			AsyncOperation op = new AsyncOperation();
@@ -56,19 +41,15 @@ namespace UnityEngine
 		}
 
 		public static void RegisterLogCallback(LogCallback handler) { registered = handler; }
-		public static void RegisterLogCallbackThreaded(LogCallback handler) { registered = handler; }
 
 		internal static void Raise(string condition, string stackTrace, LogType type)
 		{
 			if (registered != null) registered(condition, stackTrace, type);
-			LogCallback e = logMessageReceived;
-			if (e != null) e(condition, stackTrace, type);
 		}
 
 		internal static void ResetCallbacks()
 		{
 			registered = null;
-			logMessageReceived = null;
 		}
 	}
 }

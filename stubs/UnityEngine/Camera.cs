@@ -2,7 +2,6 @@
 // mappings (orthographic: the view spans 2*orthographicSize high and aspect times that wide around the camera's
 // position; perspective: the usual pinhole with fieldOfView). Nothing is drawn.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -15,11 +14,9 @@ namespace UnityEngine
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
-		public float depth;
 		public int cullingMask = -1;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public RenderTexture targetTexture;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
 		public float aspect { get { return pixelWidth / (float)pixelHeight; } }
@@ -47,18 +44,6 @@ namespace UnityEngine
 				Camera made = cam.AddComponent<Camera>();
 				made.orthographicSize = Screen.height / 2f;
 				return made;
-			}
-		}
-		public static Camera current { get { return main; } }
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> list = new List<Camera>();
-				foreach (GameObject go in StandIn.sceneObjects)
-					if (go.activeInHierarchy)
-						foreach (Component c in go.components) { Camera cam = c as Camera; if (cam != null && cam.enabled) list.Add(cam); }
-				return list.ToArray();
 			}
 		}
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): the things a coroutine can yield — YieldInstruction, Coroutine,
-// WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction, AsyncOperation.
+// WaitForSeconds, WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -29,8 +29,6 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -42,9 +40,7 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public bool allowSceneActivation { get; set; }
-		public int priority { get; set; }
 		public AsyncOperation() { allowSceneActivation = true; }
 	}
 }

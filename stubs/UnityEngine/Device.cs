@@ -38,7 +38,6 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static string deviceModel { get { return "StandIn"; } }
-		public static string deviceUniqueIdentifier { get { return "standin-device-0001"; } }
 		public static string operatingSystem { get { return "StandIn OS"; } }
 		public static string processorType { get { return "StandIn CPU"; } }
 		public static int processorCount { get { return 4; } }

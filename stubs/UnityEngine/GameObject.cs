@@ -22,10 +22,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object", true) { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool inScene)
 		{
 			this.name = name;
@@ -59,7 +55,6 @@ namespace UnityEngine
 				return true;
 			}
 		}
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
 		public void SetActive(bool value)
 		{
@@ -69,8 +64,6 @@ namespace UnityEngine
 			bool now = activeInHierarchy;
 			if (was != now) StandIn.ActiveChanged(this, now);
 		}
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		// ---- components ----
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -126,18 +119,6 @@ namespace UnityEngine
 			if (c == null && CanAddPlaceholder(type)) c = AddComponent(type, true);
 			return c;
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components)
-				for (Type t = c.GetType(); t != null; t = t.BaseType)
-					if (t.Name == type || t.FullName == type) return c;
-			if (isPlaceholder)
-			{
-				Type t = StandIn.FindType(type);
-				if (t != null && CanAddPlaceholder(t)) return AddComponent(t, true);
-			}
-			return null;
-		}
 
 		public T[] GetComponents<T>() { return Convert<T>(GetComponents(typeof(T))); }
 		public Component[] GetComponents(Type type)
@@ -148,8 +129,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			Component c = FindInChildren(type, includeInactive);
@@ -170,8 +149,6 @@ namespace UnityEngine
 		}
 
 		public T[] GetComponentsInChildren<T>() { return Convert<T>(GetComponentsInChildren(typeof(T), false)); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Convert<T>(GetComponentsInChildren(typeof(T), includeInactive)); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> list = new List<Component>();
@@ -185,17 +162,6 @@ namespace UnityEngine
 			foreach (Transform child in transformCache.children) child.owner.CollectInChildren(type, includeInactive, list);
 		}
 
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = transformCache; t != null; t = t.parentTransform)
-			{
-				Component c = t.owner.Find(type);
-				if (c != null) return c;
-			}
-			if (CanAddPlaceholder(type)) return AddComponent(type, true);
-			return null;
-		}
 		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
 		public T[] GetComponentsInParent<T>(bool includeInactive)
 		{
@@ -213,9 +179,6 @@ namespace UnityEngine
 		}
 
 		// ---- messages ----
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
@@ -232,20 +195,12 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
 		{
 			if (!activeInHierarchy) return;
 			SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
 			foreach (Transform child in transformCache.children.ToArray())
 				child.owner.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-		}
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			for (Transform t = transformCache; t != null; t = t.parentTransform)
-				t.owner.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// ---- find ----
@@ -268,20 +223,6 @@ namespace UnityEngine
 			foreach (GameObject go in StandIn.sceneObjects)
 				if (go.name == name && go.activeInHierarchy) return go;
 			return null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in StandIn.sceneObjects)
-				if (go.tag == tag && go.activeInHierarchy) return go;
-			return null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in StandIn.sceneObjects)
-				if (go.tag == tag && go.activeInHierarchy) list.Add(go);
-			return list.ToArray();
 		}
 	}
 }

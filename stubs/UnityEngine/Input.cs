@@ -27,8 +27,6 @@ namespace UnityEngine
 		static bool down, held, up;
 		internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
-		public static bool multiTouchEnabled { get; set; }
-
 		// start of a frame: no touch and no key unless this frame's event says so
 		internal static void BeginFrame()
 		{
@@ -61,10 +59,6 @@ namespace UnityEngine
 			t.fingerId = index;
 			return t;
 		}
-		public static Touch[] touches { get { return touching ? new[] { current } : new Touch[0]; } }
-		public static bool anyKeyDown { get { return keysDown.Count > 0 || down; } }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
 	}
 }

@@ -18,9 +18,7 @@ namespace UnityEngine
 		public string name { get { return GetName(); } set { SetName(value); } }
 		internal virtual string GetName() { return objectName; }
 		internal virtual void SetName(string value) { objectName = value; }
-		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return instanceId; }
 		public override int GetHashCode() { return instanceId; }
 		public override bool Equals(object other)
 		{
@@ -42,11 +40,8 @@ namespace UnityEngine
 
 		// ---- destroy ----
 		public static void Destroy(Object obj) { StandIn.ScheduleDestroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { StandIn.ScheduleDestroy(obj, t); }
 		public static void DestroyObject(Object obj) { StandIn.ScheduleDestroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { StandIn.ScheduleDestroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { StandIn.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { StandIn.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject;
@@ -85,14 +80,9 @@ namespace UnityEngine
 		// ---- instantiate ----
 		public static Object Instantiate(Object original) { return Clone(original, null, false, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, false, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, true, position, rotation); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, parent, instantiateInWorldSpace, null, null); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, false, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, true, position, rotation); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null, null); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, worldPositionStays, null, null); }
 
 		internal virtual void ResetForClone() { instanceId = ++nextId; destroyed = false; }
 
@@ -270,7 +260,4 @@ namespace UnityEngine
 			return v;
 		}
 	}
-
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

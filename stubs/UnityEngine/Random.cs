@@ -4,12 +4,7 @@ namespace UnityEngine
 	public static class Random
 	{
 		const int DefaultSeed = 0;
-		static int s_Seed = DefaultSeed;
 		static System.Random s_Rng = new System.Random(DefaultSeed);
-
-		/// <summary>Restarts the sequence from the given seed (the stand-in starts from seed 0).</summary>
-		public static void InitState(int seed) { s_Seed = seed; s_Rng = new System.Random(seed); }
-		public static int seed { get { return s_Seed; } set { InitState(value); } }
 
 		/// <summary>A value in [0, 1], both ends included.</summary>
 		public static float value { get { return (float)(s_Rng.Next(0, 0x1000001) / (double)0x1000000); } }

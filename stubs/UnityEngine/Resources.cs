@@ -10,19 +10,16 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		string textValue;
-		byte[] bytesValue;
 
 		public TextAsset() : this("") { }
 		public TextAsset(string text)
 		{
 			textValue = text ?? "";
-			bytesValue = Encoding.UTF8.GetBytes(textValue);
 		}
-		/// Stand-in extra: a TextAsset holding these bytes (text is their UTF-8 decoding).
+		/// Stand-in extra: a TextAsset of these bytes (text is their UTF-8 decoding).
 		public static TextAsset FromBytes(byte[] bytes)
 		{
 			TextAsset t = new TextAsset();
-			t.bytesValue = bytes;
 			t.textValue = DecodeUtf8(bytes);
 			return t;
 		}
@@ -32,7 +29,6 @@ namespace UnityEngine
 			return Encoding.UTF8.GetString(b, start, b.Length - start);
 		}
 		public string text { get { return textValue; } }
-		public byte[] bytes { get { return bytesValue; } }
 		public override string ToString() { return textValue; }
 	}
 
@@ -86,36 +82,12 @@ namespace UnityEngine
 			return o;
 		}
 
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			Object[] all = LoadAll(path, typeof(T));
-			T[] r = new T[all.Length];
-			for (int i = 0; i < all.Length; i++) r[i] = (T)all[i];
-			return r;
-		}
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			List<Object> list = new List<Object>();
-			string dir = Path.Combine(StandIn.ResourcesPath, path);
-			if (Directory.Exists(dir))
-				foreach (string f in Directory.GetFiles(dir))
-				{
-					string ext = Path.GetExtension(f).ToLowerInvariant();
-					if (Array.IndexOf(textExtensions, ext) < 0) continue;
-					Object o = Load(path.TrimEnd('/') + "/" + Path.GetFileNameWithoutExtension(f), systemTypeInstance);
-					if (o != null) list.Add(o);
-				}
-			return list.ToArray();
-		}
-
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			AsyncOperation op = new AsyncOperation();
 			op.isDone = true;
 			return op;
 		}
-		public static void UnloadAsset(Object assetToUnload) { }
 
 		internal static void Reset() { loaded.Clear(); }
 	}

@@ -7,13 +7,10 @@ namespace UnityEngine
 		public static float deltaTime { get { return StandIn.deltaTime; } }
 		public static float unscaledTime { get { return (float)StandIn.unscaledTime; } }
 		public static float unscaledDeltaTime { get { return StandIn.frameCount > 0 ? StandIn.FrameTime : 0f; } }
-		public static float smoothDeltaTime { get { return StandIn.deltaTime; } }
 		public static float timeScale { get { return StandIn.timeScale; } set { StandIn.timeScale = value; } }
 		public static int frameCount { get { return StandIn.frameCount; } }
 		public static float realtimeSinceStartup { get { return (float)StandIn.unscaledTime; } }
 		public static float timeSinceLevelLoad { get { return (float)(StandIn.time - StandIn.levelLoadTime); } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return (float)StandIn.time; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 	}
 }

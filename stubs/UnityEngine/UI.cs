@@ -11,14 +11,7 @@ namespace UnityEngine.Events
 		readonly List<UnityAction> m_Listeners = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { m_Listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { m_Listeners.Remove(call); }
 		public void RemoveAllListeners() { m_Listeners.Clear(); }
-
-		/// <summary>Calls the listeners in the order they were added (what a click on the button does).</summary>
-		public void Invoke()
-		{
-			foreach (UnityAction call in m_Listeners.ToArray()) call();
-		}
 	}
 }
 

@@ -6,7 +6,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Text;
 using System.Threading;
 
 namespace UnityEngine
@@ -18,7 +17,6 @@ namespace UnityEngine
 		readonly ManualResetEvent m_Done = new ManualResetEvent(false);
 		bool m_Waited;
 		volatile int m_BytesDownloaded;
-		int m_ContentLength = -1;
 		byte[] m_Bytes;
 		string m_Error;
 		AssetBundle m_AssetBundle;
@@ -56,16 +54,7 @@ namespace UnityEngine
 
 		public string error { get { return isDone ? m_Error : null; } }
 		public byte[] bytes { get { return isDone ? m_Bytes : null; } }
-		public string text { get { byte[] b = bytes; return b == null ? null : TextOf(b); } }
 		public int bytesDownloaded { get { return m_BytesDownloaded; } }
-		public float progress
-		{
-			get
-			{
-				if (isDone) return 1f;
-				return m_ContentLength > 0 ? Math.Min(1f, m_BytesDownloaded / (float)m_ContentLength) : 0f;
-			}
-		}
 
 		/// <summary>The downloaded bytes as a stand-in bundle (null on error), named by the URL's file name.</summary>
 		public AssetBundle assetBundle
@@ -100,7 +89,6 @@ namespace UnityEngine
 				using (var response = (HttpWebResponse)request.GetResponse())
 				using (var stream = response.GetResponseStream())
 				using (var buffer = new MemoryStream()) {
-					m_ContentLength = (int)response.ContentLength;
 					var chunk = new byte[16384];
 					int n;
 					while ((n = stream.Read(chunk, 0, chunk.Length)) > 0) {
@@ -118,13 +106,6 @@ namespace UnityEngine
 				m_Error = e.Message;
 			}
 			m_Done.Set();
-		}
-
-		/// <summary>UTF-8 text of the bytes, without a byte order mark.</summary>
-		internal static string TextOf(byte[] b)
-		{
-			int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
-			return Encoding.UTF8.GetString(b, skip, b.Length - skip);
 		}
 	}
 
