@@ -21,9 +21,6 @@ public abstract class UITweener : MonoBehaviour
 	float mFactor;
 	float mDirection = 1f;
 
-	/// How far along the tween is, 0 (from) to 1 (to).
-	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
-
 	float now { get { return ignoreTimeScale ? Time.unscaledTime : Time.time; } }
 
 	void Update()
@@ -79,7 +76,6 @@ public abstract class UITweener : MonoBehaviour
 	}
 
 	public void PlayForward() { Play(true); }
-	public void PlayReverse() { Play(false); }
 
 	/// Back to the start of the current direction (waiting out the delay again), with that value applied.
 	public void ResetToBeginning()
