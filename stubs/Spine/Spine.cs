@@ -1,7 +1,7 @@
 // Stand-in for the Spine runtime (spine-csharp: Skeleton, AnimationState) as this game's version had it: keeps
 // the colour and flip a script sets and the animation set per track; no bones, no meshes. An animation lasts
-// AnimationState.Duration seconds of game time: a looping one raises Complete each cycle, a one-shot one raises
-// Complete and End, then the next queued animation of its track starts.
+// AnimationState.Duration seconds of game time: a one-shot one raises End, then the next queued animation of its
+// track starts.
 using System.Collections.Generic;
 
 namespace Spine
@@ -29,16 +29,14 @@ namespace Spine
 		public const float Duration = 1f;
 
 		public delegate void StartEndDelegate(AnimationState state, int trackIndex);
-		public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
 
 		public event StartEndDelegate End;
-		public event CompleteDelegate Complete;
 
 		public float TimeScale = 1f;
 
 		readonly List<TrackEntry> tracks = new List<TrackEntry>();
 
-		// what a track plays now (read by tests)
+		// what a track plays now
 		public TrackEntry GetCurrent(int trackIndex)
 		{
 			return trackIndex < tracks.Count ? tracks[trackIndex] : null;
@@ -83,19 +81,12 @@ namespace Spine
 				// the queued animation starts after its delay (or, with none, when this one has played once)
 				if (entry.next != null && entry.Time >= (entry.next.Delay > 0f ? entry.next.Delay : Duration))
 				{
-					if (entry.Time >= Duration && before < 1 && Complete != null) Complete(this, i, 1);
 					SetCurrent(i, entry.next);
 					continue;
 				}
 				int after = (int)(entry.Time / Duration);
-				if (after <= before || entry.ended) continue;
-				if (entry.Loop)
-				{
-					if (Complete != null) Complete(this, i, after);
-					continue;
-				}
+				if (after <= before || entry.ended || entry.Loop) continue;
 				entry.ended = true;
-				if (Complete != null) Complete(this, i, 1);
 				if (End != null) End(this, i);
 			}
 		}

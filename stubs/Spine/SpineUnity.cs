@@ -37,16 +37,6 @@ public class SkeletonAnimation : SkeletonRenderer
 	public Spine.AnimationState state = new Spine.AnimationState();
 	public float timeScale = 1f;
 
-	// the name of what track 0 plays
-	public string AnimationName
-	{
-		get
-		{
-			Spine.TrackEntry entry = state.GetCurrent(0);
-			return entry != null ? entry.AnimationName : null;
-		}
-	}
-
 	// rebuilds the skeleton from skeletonDataAsset: a fresh skeleton, no animation on any track; the state and
 	// its handlers stay
 	public void Reset()
