@@ -44,11 +44,6 @@ public class Script_SpriteStudio_PartsRoot : MonoBehaviour
 		playing = false;
 	}
 
-	public bool AnimationCheckPlay()
-	{
-		return playing;
-	}
-
 	void Update()
 	{
 		if (!playing) return;
