@@ -19,14 +19,19 @@ namespace GameServer
 
 		readonly List<Route> routes = new List<Route>();
 
-		// data/*.json; player and world are the run's state, which the requests change as the server would
-		JsonData system, masters, player, world, assets;
+		// data/*.json; the players and world are the run's state, which the requests change as the server would
+		JsonData system, masters, world, assets, newPlayer;
+		// the player a request names by its identity key: one registered in this run (from new_player.json), else
+		// player.json's (user-1)
+		JsonData player, firstPlayer;
+		readonly Dictionary<string, JsonData> players = new Dictionary<string, JsonData>();
 
 		void LoadData()
 		{
 			system = ReadJson("system.json");
 			masters = ReadJson("masters.json");
-			player = ReadJson("player.json");
+			firstPlayer = ReadJson("player.json");
+			newPlayer = ReadJson("new_player.json");
 			world = ReadJson("world.json");
 			assets = ReadJson("assets.json");
 		}
@@ -50,7 +55,10 @@ namespace GameServer
 			{
 				if (route.method != method) continue;
 				Match m = route.regex.Match(path);
-				if (m.Success) return route.handler(m, body);
+				if (!m.Success) continue;
+				JsonData named;
+				player = players.TryGetValue(m.Groups["key"].Value, out named) ? named : firstPlayer;
+				return route.handler(m, body);
 			}
 			return null;
 		}
@@ -89,12 +97,19 @@ namespace GameServer
 
 			// users
 			On("POST", "/api/users", (m, b) => {
+				// a new identity key is a new player, with a new player's data
+				string key = Has(b, "identity_key") && b["identity_key"] != null ? (string)b["identity_key"] : null;
+				if (!string.IsNullOrEmpty(key))
+				{
+					if (!players.ContainsKey(key)) players[key] = Clone(newPlayer);
+					player = players[key];
+				}
 				JsonData user = player["user"];
 				foreach (string k in new[] { "name", "majo_name", "miru_name" })
 				{
 					if (Has(b, k) && b[k] != null) user[k] = (string)b[k];
 				}
-				JsonData r = User(Has(b, "identity_key") && b["identity_key"] != null ? (string)b["identity_key"] : null);
+				JsonData r = User(key);
 				r["migration_key"] = Guid.NewGuid().ToString("N");
 				return r;
 			});
