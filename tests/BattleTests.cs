@@ -298,7 +298,7 @@ public class BattleTests
 		}
 	}
 
-	/// J22: each fallen enemy drops its medal (drop rate 100) into the treasure counter, the quest's bonus shows
+	/// J22: each fallen enemy drops its medal or item (drop rate 100) into the treasure counter, the quest's bonus shows
 	/// on the banner, and the drops go to Result in battleResult and battles/success.
 	[Fact]
 	public void BattleDropsFillTheCounterAndGoToTheResult()
@@ -310,10 +310,10 @@ public class BattleTests
 			Assert.Equal("0", counter.text);
 			Assert.True(g.RunUntil(() => counter.text == "2", 6000), g.Log);	// the first wave's two slimes
 			Assert.True(g.RunUntil(() => Game.Find<Result>() != null, 9000), g.Log);
-			Assert.Equal(new long[] { 4, 4, 4, 5 }, AppData.GetInstance().battleResult.medalIds.OrderBy(i => i));
-			Assert.Empty(AppData.GetInstance().battleResult.itemIds);
+			Assert.Equal(new long[] { 4, 5 }, AppData.GetInstance().battleResult.medalIds.OrderBy(i => i));
+			Assert.Equal(new long[] { 3, 3 }, AppData.GetInstance().battleResult.itemIds);
 			var sent = g.Server.LastBody("/api/users/user-1/areas/3/quests/303/battles/success");
-			Assert.Equal("4,4,4,5", string.Join(",", ((System.Collections.IList)sent["medal_ids"]).Cast<object>().OrderBy(o => o.ToString())));
+			Assert.Equal("4,5", string.Join(",", ((System.Collections.IList)sent["medal_ids"]).Cast<object>().OrderBy(o => o.ToString())));
 			NoErrors();
 		}
 	}

@@ -1,8 +1,8 @@
 // Stand-in for the game's server (API server and asset server), which is not rebuilt: a small
 // HTTP program on 127.0.0.1 that answers every route src/WebAPI calls from the JSON files under
-// data/ (filling in the ids a request names), keeps the player's state for the run as the requests
-// change it, serves the asset package list and bundle files, and answers chosen errors (from the
-// command line or a test). No game rules beyond what a reply needs.
+// data/ (filling in the ids a request names), keeps each player's state for the run (by identity
+// key) as the requests change it, serves the asset package list and bundle files, and answers
+// chosen errors (from the command line or a test). No game rules beyond what a reply needs.
 using System;
 using System.Collections.Generic;
 using System.IO;
