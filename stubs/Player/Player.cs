@@ -19,7 +19,7 @@ public static class Player
 	}
 
 	const string Usage = "usage: Player [--data DIR] [--api-url URL | --server] [--frames N] [--scene NAME] [--development] [--script FILE] [--at FRAME:ACTION]...\n"
-		+ "  ACTION: tap Type.Method[@PATH][ ARG[,ARG]...] | text VALUE | gui TEXT | key KEYCODE | drag X1,Y1 X2,Y2[ HOLD] | hold X,Y FRAMES[ FINGERS] | screen";
+		+ "  ACTION: tap Type.Method[@PATH][ ARG[,ARG]...] | text VALUE | gui TEXT | key KEYCODE | drag X1,Y1 X2,Y2[ X3,Y3...][ HOLD] | hold X,Y FRAMES[ FINGERS] | screen";
 
 	public static int Main(string[] args)
 	{
@@ -143,7 +143,8 @@ public static class Player
 		case "key": StandIn.QueueKey((KeyCode)Enum.Parse(typeof(KeyCode), rest)); break;
 		case "drag":
 			string[] p = rest.Split(' ');
-			StandIn.QueueDrag(Point(p[0]), Point(p[1]), p.Length > 2 ? int.Parse(p[2], CultureInfo.InvariantCulture) : 1);
+			bool hold = !p[p.Length - 1].Contains(",");
+			StandIn.QueueDrag(hold ? int.Parse(p[p.Length - 1], CultureInfo.InvariantCulture) : 1, p.Take(hold ? p.Length - 1 : p.Length).Select(Point).ToArray());
 			break;
 		case "hold":
 			string[] h = rest.Split(' ');
