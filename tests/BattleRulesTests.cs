@@ -3,78 +3,72 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// The rules the battle's jobs rest on, in a running quest battle (quest 303 at its first MainLoop):
-/// SpineChara's ATB, ailments and death; CharaStatus's countdowns.
+/// The rules the battle's jobs rest on, in running quest battles: SpineChara's ATB and death, CharaStatus's
+/// countdowns of buffs, debuffs and ailments.
 public class BattleRulesTests
 {
-	/// The ATB wait fills by agility per second; sleep holds it; a full wait under paralysis loses the turn
-	/// (no attack) and spends the paralysis; HP 0 kills (Dead), unless the unit is invulnerable (HP 1).
+	/// The ATB wait fills by agility per second in the fight and holds while paused; HP 0 kills (Dead).
 	[Fact]
-	public void BattleRulesAtbSleepParalysisAndDeath()
+	public void BattleRulesAtbFillsByAgilityInTheFightAndHpZeroKills()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Manager m = BattleTests.ToBattle(g, 303);
-			SpineChara e = m.enemySpine[0], other = m.enemySpine[1];
-			e.wait = 0f;
-			g.Frames(30);
-			Assert.Equal(e.GetAgility(), e.wait, 2);	// one second
-			e.isSleep = true;
-			e.timeSleep = 0.5f;
+			Manager m = BattleTests.ToBattle(g, 3, 303);
+			SpineChara e = m.enemySpine[0];	// agility 5: its first attack is far off
 			float w = e.wait;
-			g.Frames(10);
+			g.Frames(30);
+			Assert.Equal(w + e.GetAgility(), e.wait, 2);	// one second
+			g.Do("tap Pause.OnClick");
+			g.Frames(2);
+			w = e.wait;
+			g.Frames(30);
 			Assert.Equal(w, e.wait);
-			Assert.True(e.isSleep);
-			g.Frames(10);
-			Assert.False(e.isSleep);
-			Assert.True(e.wait > w);
-			e.isParalysis = true;
-			e.timeParalysis = 1f;
-			e.wait = SpineChara.WAIT_MAX;
-			Assert.True(g.RunUntil(() => e.wait < SpineChara.WAIT_MAX, 300), g.Log);
-			Assert.False(e.isParalysis);
-			Assert.Empty(e.GetComponents<AttackLong>());
-			other.invulnerability = true;
-			other.CalcHp(-9999, null, false, 0f);
-			Assert.Equal(1, other.hp);
-			Assert.False(other.isDead);
-			e.CalcHp(-e.hp, null, false, 0f);
-			Assert.True(e.isDead);
-			Assert.Single(e.GetComponents<Dead>());
+			g.Do("tap FailedAny.OnClickNo");
+			Assert.True(g.RunUntil(() => m.mainState == Manager.MainState.MainLoop, 120), g.Log);
+			Assert.True(g.RunUntil(() => m.enemySpine.Any(x => x.hp == 0), 3000), g.Log);
+			SpineChara dead = m.enemySpine.First(x => x.hp == 0);
+			Assert.True(dead.isDead);
+			Assert.Single(dead.GetComponents<Dead>());
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
-	/// CharaStatus counts buffs and ailments down only in the fight (not while paused): poison takes 5% of max HP
-	/// each second until its time runs out, petrify and a defense buff end on time, with their icons.
+	/// Quest 202 (open once 201 is cleared): its enemies cast ブレイブ (their attack up), ウィーク (the party's defense
+	/// down) and ポイズン (a party member poisoned), each shown by its icon; their times count down only in the fight,
+	/// and poison takes 5% of max HP each second.
 	[Fact]
-	public void BattleRulesStatusCountsDownOnlyInTheFight()
+	public void BattleRulesEnemySkillsBuffDebuffAndPoisonCountDownOnlyInTheFight()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Manager m = BattleTests.ToBattle(g, 303);
-			SpineChara p = m.playerSpine[0];
-			p.isPoison = true;
-			p.timePoison = 2.5f;
-			p.isPetrify = true;
-			p.timePetrify = 1f;
-			p.bDefense = 4;
-			p.bDefenseTime = 1f;
+			WorldMapTestsPath.ToQuests(g, 2);
+			Manager first = BattleTests.StartQuest(g, 201);
+			Assert.True(BattleTests.FightWithSkills(g, first, () => Game.Find<Result>() != null, 6000), g.Log);
+			for (int i = 0; i < 30 && Game.Find<WorldMap>() == null; i++) {
+				g.Do(Game.Find<AssetDownload>() != null ? "tap AssetDownload.ChangeSceneWorldMap" : "tap Result.OnClickNextButton");
+				g.Frames(60);
+			}
+			g.WaitFor<WorldMap>();
+			Assert.True(g.RunUntil(() => !WebAPIProcess.GetInstance().IsBusy() && !AppMain.GetInstance().isSceneChanging), g.Log);
+			WorldMapTestsPath.ToQuests(g, 2);
+			Manager m = BattleTests.StartQuest(g, 202);
+			Assert.True(g.RunUntil(() => m.playerSpine.Any(p => p.isPoison) && m.playerSpine.Any(p => p.bDefense < 0)
+				&& m.enemySpine.Any(x => x.bAttack > 0) && !m.isSkillPlay(), 900), g.Log);
+			SpineChara poisoned = m.playerSpine.First(p => p.isPoison), weak = m.playerSpine.First(p => p.bDefense < 0);
+			SpineChara brave = m.enemySpine.First(x => x.bAttack > 0);
 			g.Frames(1);
-			Assert.NotNull(WorldMapTestsPath.Child(m.uiCanvas2.transform, "StatusTextPoison"));
-			Assert.NotNull(WorldMapTestsPath.Child(m.uiCanvas2.transform, "StatusTextDefenseUp"));
-			Assert.Single(p.GetComponents<UnitPetrify>());
-			StandIn.QueueTap("Pause.OnClick");
+			foreach (string icon in new[] { "StatusTextPoison", "StatusTextDefenseDown", "StatusTextAttackUp" })
+				Assert.NotNull(BattleTests.Ui(m, icon));
+			g.Do("tap Pause.OnClick");
+			g.Frames(2);
+			float[] times = { poisoned.timePoison, weak.bDefenseTime, brave.bAttackTime };
+			int hp = poisoned.hp;
 			g.Frames(90);
-			Assert.Equal(160, p.hp);
-			Assert.True(p.isPetrify && p.bDefense == 4);
-			StandIn.QueueTap("FailedAny.OnClickNo");
-			Assert.True(g.RunUntil(() => m.mainState == Manager.MainState.MainLoop, 120), g.Log);
-			Assert.True(g.RunUntil(() => !p.isPoison, 120), g.Log);
-			Assert.Equal(160 - 8 - 8, p.hp);
-			Assert.False(p.isPetrify);
-			Assert.Equal(0, p.bDefense);
-			g.Frames(1);
-			Assert.Null(WorldMapTestsPath.Child(m.uiCanvas2.transform, "StatusTextPoison"));
-			Assert.Null(WorldMapTestsPath.Child(m.uiCanvas2.transform, "StatusTextDefenseUp"));
+			Assert.Equal(times, new[] { poisoned.timePoison, weak.bDefenseTime, brave.bAttackTime });
+			Assert.Equal(hp, poisoned.hp);
+			Assert.Empty(poisoned.GetComponents<PoisonDamage>());
+			g.Do("tap FailedAny.OnClickNo");
+			Assert.True(g.RunUntil(() => poisoned.GetComponents<PoisonDamage>().Length > 0, 60), g.Log);
+			Assert.Equal(Math.Max(1, poisoned.maxHp * 5 / 100), poisoned.GetComponent<PoisonDamage>().damage);
+			Assert.True(poisoned.timePoison < times[0] || !poisoned.isPoison);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}

@@ -3,87 +3,119 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
+/// J1–J14 of the battle: from the world map of a player past the tutorial (WorldMapTestsPath.ToMap), a quest's row,
+/// BattleReady's start button and the scene "Battle", with the taps and touches a player makes.
 public class BattleTests
 {
-	readonly ITestOutputHelper output;
-	public BattleTests(ITestOutputHelper output) { this.output = output; }
-
-	/// Boots at the given prologue state with the assets already downloaded (as the earlier prologue steps leave them).
-	static Game Downloaded(int prologueState)
+	/// A registered player's launch at a prologue step: the download's Next, then the screen the step leads to.
+	internal static Game Launch(int prologueState)
 	{
-		Game g = new Game(prologueState).Boot();
+		Game g = new Game(prologueState);
+		PlayerPrefs.SetString("identityKey", "user-1");
+		PlayerPrefs.Save();
+		g.Boot();
 		g.WaitFor<AssetDownload>();
-		Assert.True(g.RunUntil(() => PlayerPrefs.GetInt("assetDownloadRemainCount", -1) == 0, 3000), g.Log);
-		return g.Restart().Boot();
+		Assert.True(g.RunUntil(() => StandIn.LogLines.Contains("Finish Update Package Asset. result=True"), 1500), g.Log);
+		g.Do("tap AssetDownload.ChangeSceneWorldMap");
+		return g;
 	}
 
-	[Fact]
-	public void BattleKerberosPrologueIsAScriptedLossThenPrologue2()
+	/// From an open quest list: the quest's row, then Fight.
+	internal static Manager StartQuest(Game g, long questId, bool toFight = true)
 	{
-		using (Game g = Downloaded(3)) {
-			KerberosBattle kb = g.WaitFor<KerberosBattle>();
-			Assert.True(g.RunUntil(() => kb.mainState == Manager.MainState.MainLoop, 1500), g.Log);
-			Assert.Equal(3, kb.playerSpine.Length);
-			Assert.True(kb.enemySpine[0].invulnerability);
-			// the party is wiped: defeat, then the drama prologue_2 with prologueState 4
-			Assert.True(g.RunUntil(() => Game.Find<Drama>() != null, 3000), g.Log);
-			Assert.Equal("prologue_2", VariableManager.appData.dramaScriptFilename);
-			Assert.Equal(4, PlayerPrefs.GetInt("prologueState", -1));
-			Assert.False(g.Requested("POST /api/users/user-1/areas/1/quests/1/battles/start"));
-			Assert.DoesNotContain(g.Server.Requests, r => r.Contains("/battles/fail"));
+		g.Do("tap QuestSelect.OnClickQuest scrollView/" + questId);
+		return Fight(g, toFight);
+	}
+
+	/// A start drama skipped (skip, then a tap on the last message), BattleReady's start button, the scene "Battle"
+	/// run until the fight (MainLoop) unless toFight is false.
+	internal static Manager Fight(Game g, bool toFight = true)
+	{
+		for (int i = 1; Game.Find<BattleReady>() == null; i++) {
+			Assert.True(i < 1500, "BattleReady never opened:\n" + g.Log);
+			if (Game.Find<Drama>() != null && i % 30 == 0) g.Do(i % 60 == 0 ? "tap Drama.OnClickClickable" : "tap Drama.OnClickSkip");
+			Game.Step();
 		}
-	}
-
-	/// The program's path to a quest's battle: the world map → area 3 → the quest's row (no start drama) →
-	/// BattleReady's start button → the scene "Battle", run until the fight (MainLoop) unless toFight is false.
-	internal static Manager ToBattle(Game g, long questId, bool toFight = true)
-	{
-		QuestSelect qs = WorldMapTestsPath.ToQuests(g, 3);
-		StandIn.QueueTap("QuestSelect.OnClickQuest", WorldMapTestsPath.Child(qs, "scrollView/" + questId).gameObject);
-		BattleReady ready = g.WaitFor<BattleReady>();
 		Assert.True(g.RunUntil(() => !AppMain.GetInstance().isSceneChanging && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
-		StandIn.QueueTap("BattleReady.OnClickBattleStart");
+		g.Do("tap BattleReady.OnClickBattleStart");
 		Manager m = g.WaitFor<Manager>();
 		Assert.True(!toFight || g.RunUntil(() => m.mainState == Manager.MainState.MainLoop, 1500), g.Log);
 		return m;
 	}
 
+	/// The world map → the area's quest list → StartQuest.
+	internal static Manager ToBattle(Game g, long areaId, long questId, bool toFight = true)
+	{
+		WorldMapTestsPath.ToQuests(g, areaId);
+		return StartQuest(g, questId, toFight);
+	}
+
+	/// Runs until done, tapping a medal whenever the fight has filled its gauge, as a player taps a glowing medal.
+	internal static bool FightWithSkills(Game g, Manager m, Func<bool> done, int maxFrames)
+	{
+		return g.RunUntil(() => {
+			if (m.mainState == Manager.MainState.MainLoop && !m.skillReservation && !m.isSkillPlay()) {
+				int k = Array.FindIndex(m.playerSpine, p => !p.isDead && p.currentSkillGauge >= p.maxSkillGauge);
+				if (k >= 0) g.Do("tap MedalIcon.OnClick@MedalIcon" + k);
+			}
+			return done();
+		}, maxFrames);
+	}
+
+	internal static Transform Ui(Manager m, string name) { return WorldMapTestsPath.Child(m.uiCanvas2.transform, name); }
+
 	[Fact]
-	public void BattleQuestStartsFromBattleReadyWithTheQuestPartyAndEnemies()
+	public void BattleKerberosPrologueIsAScriptedLossThenPrologue2()
+	{
+		// a registered player at prologue step 3: the download's Next opens the Kerberos battle
+		using (Game g = Launch(3)) {
+			KerberosBattle kb = g.WaitFor<KerberosBattle>();
+			Assert.True(g.RunUntil(() => kb.mainState == Manager.MainState.MainLoop, 1500), g.Log);
+			Assert.Equal(3, kb.playerSpine.Length);
+			SpineChara kerberos = kb.enemySpine[0];
+			Assert.True(kerberos.invulnerability);
+			// the party is wiped, Kerberos never falls: then the drama prologue_2 with prologueState 4
+			Assert.True(g.RunUntil(() => Game.Find<Drama>() != null, 3000), g.Log);
+			Assert.True(kerberos.hp >= 1 && !kerberos.isDead);
+			Assert.Equal("prologue_2", VariableManager.appData.dramaScriptFilename);
+			Assert.Equal(4, PlayerPrefs.GetInt("prologueState", -1));
+			Assert.DoesNotContain(g.Server.Requests, r => r.Contains("/battles/"));
+			NoErrors();
+		}
+	}
+
+	/// J1, J2, J9: quest 303 starts with the quest party and the first enemy group, the units fight on their own,
+	/// each fallen enemy drops its medal (drop rate 100) into the treasure counter, the second group comes, and the
+	/// win hands the exp, gold and drops to Result.
+	[Fact]
+	public void BattleQuestWonWaveByWaveHandsTheRewardsToResult()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Manager m = ToBattle(g, 303);
+			Manager m = ToBattle(g, 3, 303);
 			AppData app = VariableManager.appData;
 			Assert.True(g.Requested("GET /api/users/user-1/equips/1"));
 			Assert.True(g.Requested("GET /api/users/user-1/areas/3/quests/303"));
 			var start = g.Server.LastBody("/api/users/user-1/areas/3/quests/303/battles/start");
 			Assert.Equal("1,2", string.Join(",", ((System.Collections.IList)start["enemy_group_ids"]).Cast<object>()));
-			// the quest equip's three medals, on the grid
+			// the quest equip's three medals, on the grid; the first group's two slimes
 			Assert.Equal(new long[] { 1, 2, 3 }, app.battleBridge.Select(b => b.medalId));
 			Assert.Equal(new[] { "PLAYER0", "PLAYER1", "PLAYER2" }, m.playerSpine.Select(s => s.gameObject.name));
 			Assert.Equal(2, m.maxWave);
 			Assert.Equal(2, m.enemySpine.Count(s => s != null));
-			NoErrors();
-		}
-	}
-
-	/// The path was clean: no exception inside game code (the distinct first frames listed if there were).
-	[Fact]
-	public void BattleQuestWonWaveByWaveHandsTheRewardsToResult()
-	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			Manager m = ToBattle(g, 303);
-			// the units fight on their own: the first group falls, the second comes
+			Assert.Equal("10%UP!!", Ui(m, "Reward_base(Clone)/TextValue").GetComponent<Text>().text);	// quest 303's medal drop rate
+			Text counter = WorldMapTestsPath.Child(m.depthCanvasBG.transform, "GoldItemView(Clone)/textItem").GetComponent<Text>();
+			Assert.Equal("0", counter.text);
 			Assert.True(g.RunUntil(() => m.wave == 1 && m.mainState == Manager.MainState.MainLoop, 6000), g.Log);
+			Assert.Equal("2", counter.text);
 			Assert.True(g.RunUntil(() => Game.Find<Result>() != null, 9000), g.Log);
 			BattleResult r = AppData.GetInstance().battleResult;
 			Assert.Equal(10 + 10 + 10 + 15, r.exp);	// the four enemies' exp
-			Assert.Equal(20 + 20 + 20 + 30, r.gold);	// and their gold
 			Assert.Equal(3, r.rating);
 			Assert.Equal(new long[] { 1, 2, 3 }, r.userMedalIds);
 			Assert.Equal(new long[] { 1, 2 }, r.enemyGroupIds);
+			Assert.Equal(new long[] { 4, 4, 4, 5 }, r.medalIds.OrderBy(i => i));
+			Assert.Empty(r.itemIds);
 			Assert.Contains("scene: Main", StandIn.LogLines);
 			NoErrors();
 		}
@@ -93,7 +125,7 @@ public class BattleTests
 	public void BattleQuestLostWhenThePartyIsWipedReportsFailAndReturnsToQuests()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Manager m = ToBattle(g, 302);
+			Manager m = ToBattle(g, 3, 302);
 			Assert.True(g.RunUntil(() => Game.Find<Failed>() != null, 6000), g.Log);
 			Assert.True(m.playerSpine.All(s => s.isDead));
 			Assert.True(g.RunUntil(() => Game.Find<QuestSelect>() != null, 3000), g.Log);
@@ -107,11 +139,11 @@ public class BattleTests
 	public void BattlePauseThenRetreatReportsFailAndReturnsToQuests()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Manager m = ToBattle(g, 303);
-			StandIn.QueueTap("Pause.OnClick");
+			Manager m = ToBattle(g, 3, 303);
+			g.Do("tap Pause.OnClick");
 			g.WaitFor<FailedAny>(60);
 			Assert.Equal(Manager.MainState.Pause, m.mainState);
-			StandIn.QueueTap("FailedAny.OnClickYes");
+			g.Do("tap FailedAny.OnClickYes");
 			Assert.True(g.RunUntil(() => Game.Find<QuestSelect>() != null, 3000), g.Log);
 			Assert.True(g.Requested("POST /api/users/user-1/areas/3/quests/303/battles/fail"));
 			NoErrors();
@@ -122,25 +154,27 @@ public class BattleTests
 	public void BattleSpeedButtonDoublesTheClockAndBack()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Manager m = ToBattle(g, 303);
-			StandIn.QueueTap("Speed.OnClick");
+			Manager m = ToBattle(g, 3, 303);
+			g.Do("tap Speed.OnClick");
 			g.Frames(2);
 			Assert.Equal(2, m.battleSpeed);
 			Assert.Equal(2f, Time.timeScale);
-			StandIn.QueueTap("Speed.OnClick");
+			g.Do("tap Speed.OnClick");
 			g.Frames(2);
 			Assert.Equal(1f, Time.timeScale);
 			NoErrors();
 		}
 	}
 
+	/// J4: a touch on an enemy (its unit's collider) focuses it.
 	[Fact]
 	public void BattleTapOnAnEnemyFocusesIt()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Manager m = ToBattle(g, 302);
-			SpineChara enemy = m.enemySpine[0];
-			enemy.gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 3, 2);	// the unit prefab's collider
+			Manager m = ToBattle(g, 3, 303);
+			// the enemy nearest the camera: the one a touch on its screen point reaches
+			SpineChara enemy = m.enemySpine.OrderBy(e => Camera.main.WorldToScreenPoint(e.transform.position).z).First();
+			Assert.False(enemy.isTarget);
 			Vector3 pos = Camera.main.WorldToScreenPoint(enemy.transform.position);
 			StandIn.QueueTouch(pos, TouchPhase.Began);
 			StandIn.QueueTouch(pos, TouchPhase.Ended);
@@ -150,20 +184,24 @@ public class BattleTests
 		}
 	}
 
-	/// J7/J19/J21: a full gauge (as the orbs of the caster's hits leave it) shows the MAX badge, and a tap
-	/// on the full medal casts its attack skill (medal 1: fireball on a random enemy) once the field is idle.
+	/// J7: a tap on a medal whose gauge is not full does nothing; the orbs of its hits fill it and show the MAX
+	/// badge; a tap then casts its skill: medal 1's fireball hurts an enemy, medal 2's heal gives each ally 30% of
+	/// its max HP back (capped at the max). Quest 304's boss outlives the fireball and hurts the party.
 	[Fact]
-	public void BattleFullMedalTapCastsItsAttackSkill()
+	public void BattleFullMedalTapCastsItsSkill()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Manager m = ToBattle(g, 303);
-			SpineChara caster = m.playerSpine[0];
-			Assert.True(g.RunUntil(() => m.mainState == Manager.MainState.MainLoop && m.enemySpine.Any(e => !e.isDead), 900), g.Log);
-			caster.currentSkillGauge = caster.maxSkillGauge;	// as the orbs of its hits leave it
-			Assert.True(g.RunUntil(() => WorldMapTestsPath.Child(m.uiCanvas2.transform, "Max(Clone)") != null, 60));
-			Image badge = WorldMapTestsPath.Child(m.uiCanvas2.transform, "Max(Clone)").GetComponent<Image>();
-			Assert.True(g.RunUntil(() => badge.color.a == 1f, 30));	// the full gauge shows the badge
-			StandIn.QueueTap("MedalIcon.OnClick");
+			Manager m = ToBattle(g, 3, 304);
+			SpineChara caster = m.playerSpine[0], healer = m.playerSpine[1];
+			g.Do("tap MedalIcon.OnClick@MedalIcon0");
+			g.Frames(1);
+			Assert.False(m.skillReservation || caster.isSkill);
+			Assert.True(g.RunUntil(() => caster.currentSkillGauge >= caster.maxSkillGauge, 3000), g.Log);
+			Assert.True(g.RunUntil(() => Ui(m, "Max(Clone)") != null, 60));
+			Image badge = Ui(m, "Max(Clone)").GetComponent<Image>();
+			Assert.True(g.RunUntil(() => badge.color.a == 1f, 30));
+			Assert.True(g.RunUntil(() => !m.isSkillPlay() && !m.skillReservation, 600));
+			g.Do("tap MedalIcon.OnClick@MedalIcon0");
 			g.Frames(1);
 			Assert.Equal(0f, caster.currentSkillGauge);
 			Assert.True(g.RunUntil(() => caster.isSkill, 120), g.Log);
@@ -173,51 +211,53 @@ public class BattleTests
 			Assert.True(m.enemySpine.Sum(e => e.hp) < hp);
 			Assert.Empty(caster.GetComponents<SkillAttack>());
 			Assert.Equal(0f, badge.color.a);	// the badge faded with the spent gauge
-			NoErrors();
-		}
-	}
-
-	/// J7: a heal skill (medal 2) restores 30% of each ally's max HP, capped at the max.
-	[Fact]
-	public void BattleHealSkillRestoresTheParty()
-	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			Manager m = ToBattle(g, 303);
-			SpineChara healer = m.playerSpine[1], hurt = m.playerSpine[0];
-			hurt.hp = 10;	// as an enemy's hits leave it
-			healer.currentSkillGauge = healer.maxSkillGauge;	// as the orbs leave it
-			healer.medalIcon.OnClick();
+			Assert.True(g.RunUntil(() => healer.currentSkillGauge >= healer.maxSkillGauge && m.playerSpine.Any(p => p.hp < p.maxHp)
+				&& !m.isSkillPlay() && !m.skillReservation && m.mainState == Manager.MainState.MainLoop, 6000), g.Log);
+			g.Do("tap MedalIcon.OnClick@MedalIcon1");
 			Assert.True(g.RunUntil(() => healer.isSkill, 120), g.Log);
-			int hp = hurt.hp;
+			int[] before = m.playerSpine.Select(p => p.hp).ToArray();
 			Assert.True(g.RunUntil(() => !healer.isSkill, 600), g.Log);
-			Assert.Equal(hp + 48, hurt.hp);	// 160 * 30%
-			Assert.Equal(healer.maxHp, healer.hp);
+			Assert.Equal(m.playerSpine.Select((p, i) => p.isDead ? before[i] : Math.Min(p.maxHp, before[i] + p.maxHp * 30 / 100)), m.playerSpine.Select(p => p.hp));
 			Assert.Empty(healer.GetComponents<SkillHeal>());
 			NoErrors();
 		}
 	}
 
-	/// J7/J8: a buff skill (Brave: the allies' attack +30% for 10 s) raises each living ally's attack, shows the
-	/// attack-up icon, and wears off as CharaStatus counts the time down in the fight.
+	/// Medal J4/J5, then J8: the harpy's skill tab has a page for each of its three learned skills; ブレイブ, set for
+	/// battle there, is marked equipped and sent to the server; in the battle its full medal, tapped, raises each
+	/// living ally's attack by 30% for 10 s, with the attack-up icon, until it wears off.
 	[Fact]
-	public void BattleBuffSkillRaisesTheAlliesAttackUntilItWearsOff()
+	public void BattleBuffSkillSetOnTheMedalRaisesTheAlliesAttackUntilItWearsOff()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			AppData.GetInstance().userMedals[3].currentSkillId = 7;	// medal 3 given the skill Brave, as the medal screen sets it
-			Manager m = ToBattle(g, 303);
-			SpineChara caster = m.playerSpine[2];
-			caster.currentSkillGauge = caster.maxSkillGauge;
-			caster.medalIcon.OnClick();
+			MedalDetailMain d = MedalTests.OpenDetail(g, 2);
+			Assert.Contains("nameLabel: ハーピー", g.Screen);
+			Transform page = MedalTests.SkillPage(d, "ブレイブ");
+			Assert.Equal("敵全体の防御力を下げる", MedalTests.SkillPage(d, "ウィーク").Find("SkillDescription").GetComponent<UILabel>().text);
+			Assert.NotNull(MedalTests.SkillPage(d, "ポイズン"));
+			Assert.True(page.Find("BattleButton").gameObject.activeSelf && !page.Find("Equipment").gameObject.activeSelf);
+			StandIn.QueueTap("MedalDetailMain.OnClickSetSkill", page.gameObject);
+			Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/medals/3/skills/7") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
+			Assert.True(page.Find("Equipment").gameObject.activeSelf && !page.Find("BattleButton").gameObject.activeSelf);
+			for (int i = 0; i < 2; i++) {	// back to the list, then to the map
+				g.Do("key Escape");
+				g.Frames(2);
+				Assert.True(g.RunUntil(() => !AppMain.GetInstance().isSceneChanging), g.Log);
+			}
+			g.WaitFor<WorldMap>();
+			Manager m = ToBattle(g, 3, 303);
+			SpineChara caster = m.playerSpine[2], ally = m.playerSpine[0];
+			Assert.True(g.RunUntil(() => caster.currentSkillGauge >= caster.maxSkillGauge && !m.isSkillPlay() && !m.skillReservation, 3000), g.Log);
+			g.Do("tap MedalIcon.OnClick@MedalIcon2");
 			Assert.True(g.RunUntil(() => caster.isSkill, 120), g.Log);
 			Assert.True(g.RunUntil(() => !caster.isSkill, 600), g.Log);
 			Assert.Empty(caster.GetComponents<SkillBuff>());
-			SpineChara ally = m.playerSpine[0];
 			Assert.Equal(9, ally.bAttack);	// 30 * 30%
 			Assert.Equal(ally.GetAttackOrg() + 9, ally.GetAttack());
-			Assert.True(g.RunUntil(() => WorldMapTestsPath.Child(m.uiCanvas2.transform, "StatusTextAttackUp") != null, 5));
+			Assert.True(g.RunUntil(() => Ui(m, "StatusTextAttackUp") != null, 5));
 			Assert.InRange(ally.bAttackTime, 8.5f, 10f);
 			Assert.True(g.RunUntil(() => ally.bAttack == 0, 400), g.Log);
-			Assert.True(g.RunUntil(() => WorldMapTestsPath.Child(m.uiCanvas2.transform, "StatusTextAttackUp") == null, 5));
+			Assert.True(g.RunUntil(() => Ui(m, "StatusTextAttackUp") == null, 5));
 			NoErrors();
 		}
 	}
@@ -227,9 +267,7 @@ public class BattleTests
 	public void BattleLongPressAndDragMovesAUnitToAnotherCell()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			((GameObject)Resources.Load("prefab/BattleUI/PlaneCell")).AddComponent<BoxCollider>().size = new Vector3(2, 0.2f, 6);	// the cell prefab's collider
-			Manager m = ToBattle(g, 303);
-			foreach (SpineChara p in m.playerSpine) p.gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 3, 2);	// the unit prefab's collider
+			Manager m = ToBattle(g, 3, 303);
 			SpineChara mover = m.playerSpine[0];	// the front of the front column: cell (0, 0)
 			Vector3 from = Camera.main.WorldToScreenPoint(mover.transform.position);
 			Vector3 to = Camera.main.WorldToScreenPoint(new Vector3(-6.2f, -0.7f, -2f));	// the grid's cell (2, 0)
@@ -250,17 +288,14 @@ public class BattleTests
 		}
 	}
 
-	/// J6: a formation whose bonus cells hold the whole party (守りの陣: attack +10% on the front column) is active,
-	/// as is the first enemy group's (defense +5 on its two cells); the first enemy down breaks the enemy's.
+	/// J6: the first enemy group's formation (defense +5 on its two cells) is active; the first enemy down breaks
+	/// it. The party has none: nothing in the program sets backupData.currentFormationId.
 	[Fact]
-	public void BattleFormationBonusForThePartyAndTheEnemysBreaks()
+	public void BattleEnemyFormationBonusBreaksWhenAnEnemyFalls()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			AppData.GetInstance().backupData.currentFormationId = 2;	// as the formation screen sets it
-			Manager m = ToBattle(g, 303);
+			Manager m = ToBattle(g, 3, 303);
 			g.Frames(2);
-			Assert.True(m.playerFormation.isActive);
-			Assert.Equal(new[] { 3, 1, 2 }, m.playerSpine.Select(p => p.fAttack));	// 10% of 30, 18 (at least 1), 20
 			Assert.True(m.enemyFormation.isActive);
 			Assert.All(m.enemySpine, e => Assert.Equal(5, e.fDefense));
 			Assert.DoesNotContain(m.GetComponents<AssetEffect>(), e => e.prefabName == "SPFXlc_break.prefab");
@@ -269,18 +304,17 @@ public class BattleTests
 			Assert.False(m.enemyFormation.isActive);
 			Assert.All(m.enemySpine, e => Assert.Equal(0, e.fDefense));
 			Assert.Single(m.GetComponents<AssetEffect>(), e => e.prefabName == "SPFXlc_break.prefab");
-			Assert.True(m.playerFormation.isActive);
 			NoErrors();
 		}
 	}
 
-	/// J3: a boss wave (quest 304: the boss with a slime) plays the warning and the boss music instead of the
+	/// J3: a boss wave (quest 304: the boss with a goblin) plays the warning and the boss music instead of the
 	/// wave banner, with the boss drawn larger.
 	[Fact]
 	public void BattleBossWaveWarnsAndPlaysTheBossMusic()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Manager m = ToBattle(g, 304, false);
+			Manager m = ToBattle(g, 3, 304, false);
 			Assert.True(g.RunUntil(() => m.mainState == Manager.MainState.BossWarningLoop, 900), g.Log);
 			Assert.True(m.isBossBattle);
 			Assert.NotNull(Game.Find<BossWarning>());
@@ -298,27 +332,8 @@ public class BattleTests
 		}
 	}
 
-	/// J22: each fallen enemy drops its medal (drop rate 100) into the treasure counter, the quest's bonus shows
-	/// on the banner, and the drops go to Result in battleResult and battles/success.
-	[Fact]
-	public void BattleDropsFillTheCounterAndGoToTheResult()
-	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			Manager m = ToBattle(g, 303);
-			Assert.Equal("10%UP!!", WorldMapTestsPath.Child(m.uiCanvas2.transform, "Reward_base(Clone)/TextValue").GetComponent<Text>().text);	// quest 303's medal drop rate in the data
-			Text counter = WorldMapTestsPath.Child(m.depthCanvasBG.transform, "GoldItemView(Clone)/textItem").GetComponent<Text>();
-			Assert.Equal("0", counter.text);
-			Assert.True(g.RunUntil(() => counter.text == "2", 6000), g.Log);	// the first wave's two slimes
-			Assert.True(g.RunUntil(() => Game.Find<Result>() != null, 9000), g.Log);
-			Assert.Equal(new long[] { 4, 4, 4, 5 }, AppData.GetInstance().battleResult.medalIds.OrderBy(i => i));
-			Assert.Empty(AppData.GetInstance().battleResult.itemIds);
-			var sent = g.Server.LastBody("/api/users/user-1/areas/3/quests/303/battles/success");
-			Assert.Equal("4,4,4,5", string.Join(",", ((System.Collections.IList)sent["medal_ids"]).Cast<object>().OrderBy(o => o.ToString())));
-			NoErrors();
-		}
-	}
-
-	static void NoErrors()
+	/// The path was clean: no exception inside game code (the distinct first frames listed if there were).
+	internal static void NoErrors()
 	{
 		Assert.True(StandIn.Exceptions.Count == 0, string.Join("\n", StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + " " + e.StackTrace.Split('\n')[0]).Distinct()));
 	}

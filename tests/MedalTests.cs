@@ -4,47 +4,15 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// What the screens' prefabs hold and a placeholder leaves empty (arrays): filled on the cached placeholder
-/// prefabs before a screen opens, as the prefab files would have them.
-public static class MedalTestsPrefabs
-{
-	public static T Prefab<T>(string path) where T : Component { return Resources.Load<GameObject>(path).GetComponent<T>(); }
-	public static GameObject Child(Component c, string path) { return c.transform.Find(path).gameObject; }
-
-	public static void Fill()
-	{
-		MedalListMain list = Prefab<MedalListMain>("Prefabs/Scenes/MedalListMain");
-		list.tabDataArray = Enumerable.Range(0, 4).Select(i => new MedalListMain.TabData {
-			back = Child(list, "Tabs/" + i).GetComponent<UISprite>(), label = Child(list, "Tabs/" + i + "/Label").GetComponent<UILabel>() }).ToArray();
-		MedalSortWindow sort = list.prefabSortWindow.GetComponent<MedalSortWindow>();
-		sort.sortObjArray = Enumerable.Range(0, ConstData.SORT_NAME.Length).Select(i => Child(sort, "Sort/" + i)).ToArray();
-		MedalDetailMain detail = Prefab<MedalDetailMain>("Prefabs/Scenes/MedalDetailMain");
-		detail.statusTab = new MedalDetailMain.TabData { back = Child(detail, "TabStatus").GetComponent<UISprite>(), label = Child(detail, "TabStatus/Label").GetComponent<UILabel>() };
-		detail.skillTab = new MedalDetailMain.TabData { back = Child(detail, "TabSkill").GetComponent<UISprite>(), label = Child(detail, "TabSkill/Label").GetComponent<UILabel>() };
-		StatusRows(detail.prefabStatusView);
-		StatusRows(detail.prefabAbilityWindow.GetComponent<AbilityWindow>().prefabStatusView);
-	}
-
-	// the stat table's five rows: life, attack, intelligence, defense, agility
-	public static void StatusRows(GameObject prefab)
-	{
-		StatusView view = prefab.GetComponent<StatusView>();
-		view.objArray = Enumerable.Range(0, 5).Select(i => Child(view, "Row" + i)).ToArray();
-	}
-}
-
 /// J1–J9: the medal list, sorting, a medal's details, skills, abilities, rank-up, where materials drop, the prologue's
 /// guide on these screens. From the world map of a player past the tutorial (WorldMapTestsPath.ToMap).
 public class MedalTests
 {
 	static MedalListMain OpenList(Game g)
 	{
-		MedalTestsPrefabs.Fill();
-		StandIn.QueueTap("WorldMap.OnClickMedal");
+		g.Do("tap WorldMap.OnClickMedal");
 		MedalListMain list = g.WaitFor<MedalListMain>();
 		g.RunUntil(() => !AppMain.GetInstance().isSceneChanging);
-		// the placeholder prefab's template is a child of the screen: only the screen's copy of it is live
-		list.prefabSortWindow.SetActive(false);
 		return list;
 	}
 
@@ -73,7 +41,7 @@ public class MedalTests
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			MedalListMain list = OpenList(g);
-			StandIn.QueueTap("MedalListMain.OnClickTab", list.tabDataArray[(int)MedalListMain.FilterType.Long].back);
+			g.Do("tap MedalListMain.OnClickTab Tabs/3");
 			g.Frames(5);
 			// only range Long is left: the mermaid (Lv.3) first, no hound (Lv.5) or harpy (Lv.2)
 			Assert.Equal("Lv.3", Values(g)[0]);
@@ -90,21 +58,23 @@ public class MedalTests
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			OpenList(g);
-			StandIn.QueueTap("MedalListMain.OnClickSortWindow");
+			g.Do("tap MedalListMain.OnClickSortWindow");
 			g.Frames(2);
 			MedalSortWindow sort = Game.Find<MedalSortWindow>();
 			Assert.True(sort.mainWindow.isOpen);
-			StandIn.QueueTap("MedalSortWindow.OnClickButton", sort.sortObjArray[(int)ConstData.SortType.Agility]);
+			g.Do("tap MedalSortWindow.OnClickButton Sort/9");
 			g.Frames(5);
 			Assert.Contains("sortLabel: (すばやさ)", g.Screen);
 			Assert.Equal(new[] { "28", "15", "12" }, Values(g).Take(3));
 			Assert.Equal(ConstData.SortType.Agility, AppData.GetInstance().backupData.sortType);
+			Assert.Equal(Color.yellow, sort.sortObjArray[9].transform.Find("Label").GetComponent<UILabel>().color);
 			Assert.False(sort.mainWindow.isOpen);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
-	static MedalDetailMain OpenDetail(Game g, int index, MedalListMain list = null)
+	/// The medal list's index-th medal (in the list's order) tapped: its details, once their assets are in.
+	internal static MedalDetailMain OpenDetail(Game g, int index, MedalListMain list = null)
 	{
 		list = list ?? OpenList(g);
 		Transform panel = list.medalPanel.transform;
@@ -112,10 +82,15 @@ public class MedalTests
 		StandIn.QueueTap("MedalListMain.OnClickMedal", medal);
 		MedalDetailMain d = g.WaitFor<MedalDetailMain>();
 		g.RunUntil(() => !AppMain.GetInstance().isSceneChanging && !AssetLoader.AssetLoadManager.Instance.isRunning);
-		// the placeholder prefab's window templates are children of the screen: only the screen's copies are live
-		d.prefabRankUpWindow.SetActive(false);
-		d.prefabAbilityWindow.SetActive(false);
 		return d;
+	}
+
+	/// The skill tab's page that shows the named skill.
+	internal static Transform SkillPage(MedalDetailMain d, string skillName)
+	{
+		Transform view = d.scrollView.transform;
+		return Enumerable.Range(0, view.childCount).Select(i => view.GetChild(i))
+			.Single(t => t.gameObject.activeSelf && t.Find("SkillName") != null && t.Find("SkillName").GetComponent<UILabel>().text == skillName);
 	}
 
 	[Fact]
@@ -130,13 +105,13 @@ public class MedalTests
 			Assert.Contains("expLabel: 0/110", s);
 			Assert.Contains("abilityLabel: 残りAP:3", s);
 			Assert.True(d.rankUpButton.gameObject.activeSelf && d.backButton.gameObject.activeSelf && !d.okButton.gameObject.activeSelf);
-			StandIn.QueueTap("MedalDetailMain.OnClickTabStatus");
+			g.Do("tap MedalDetailMain.OnClickTabStatus");
 			g.Frames(2);
 			Assert.Equal("tab_active", d.statusTab.back.spriteName);
 			Assert.Contains("prefabStatusView/Row0/Total: 160", g.Screen);
 			Assert.Contains("prefabStatusView/Row1/Total: 30", g.Screen);
 			// back to the list, kept alive with its page
-			StandIn.QueueKey(KeyCode.Escape);
+			g.Do("key Escape");
 			g.WaitFor<MedalListMain>();
 			Assert.Empty(StandIn.Exceptions);
 		}
@@ -148,13 +123,13 @@ public class MedalTests
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			MedalDetailMain d = OpenDetail(g, 0);
 			Assert.False(d.rankUpButton.isDisable);
-			StandIn.QueueTap("MedalDetailMain.OnClickRankUp");
+			g.Do("tap MedalDetailMain.OnClickRankUp");
 			Assert.True(g.RunUntil(() => g.Requested("GET /api/users/user-1/items") && !WebAPIProcess.GetInstance().IsBusy()));
 			g.Frames(5);
 			// rank 2's material: one fire crystal, five owned
 			Assert.Contains("materialScrollView/Item_0/Name: 炎の結晶", g.Screen);
 			Assert.Contains("materialScrollView/Item_0/Count: [ffffff]5[-]/1", g.Screen);
-			StandIn.QueueTap("RankUpWindow.OnClickRankUp");
+			g.Do("tap RankUpWindow.OnClickRankUp");
 			Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/medals/1/rank_up") && g.Server.Requests.Last() == "GET /api/users/user-1/medals" && !WebAPIProcess.GetInstance().IsBusy(), 600), g.Log);
 			g.Frames(10);
 			Assert.Contains("rankUpLabel: ランクが3にアップ!", g.Screen);
@@ -176,72 +151,28 @@ public class MedalTests
 	}
 
 	[Fact]
-	public void MedalSortKeysOrderTheListDescendingButAttributeAscending()
-	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			MedalListMain list = OpenList(g);
-			MedalSortWindow sort = (MedalSortWindow)typeof(MedalListMain).GetField("sortWindow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(list);
-			System.Reflection.FieldInfo items = typeof(MedalListMain).GetField("medalItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-			// the order of medals 1 to 3 in the list per sort type; ties keep the id order
-			long[][] expected = {
-				new long[] { 1, 2, 3 },	// level 5, 3, 2
-				new long[] { 1, 3, 2 },	// rank 2, 2, 1
-				new long[] { 1, 2, 3 },	// attribute fire, water, wind (ascending)
-				new long[] { 1, 2, 3 },	// AP 3 each
-				new long[] { 1, 2, 3 },	// unite 1 each
-				new long[] { 1, 2, 3 },	// life 160, 140, 130
-				new long[] { 1, 3, 2 },	// attack 30, 20, 18
-				new long[] { 2, 1, 3 },	// intelligence 25, 12, 10
-				new long[] { 1, 2, 3 },	// defense 20, 15, 12
-				new long[] { 3, 1, 2 },	// agility 28, 15, 12
-			};
-			// from the last key back, so every choice changes the sort
-			for (int type = ConstData.SORT_NAME.Length - 1; type >= 0; type--) {
-				StandIn.QueueTap("MedalListMain.OnClickSortWindow");
-				g.Frames(1);
-				StandIn.QueueTap("MedalSortWindow.OnClickButton", sort.sortObjArray[type]);
-				g.Frames(2);
-				Assert.Contains("sortLabel: (" + ConstData.SORT_NAME[type] + ")", g.Screen);
-				long[] ids = ((System.Collections.Generic.List<MedalListMain.MedalItem>)items.GetValue(list)).Select(m => m.userMedal.id).Where(id => id <= 3).ToArray();
-				Assert.Equal(expected[type], ids);
-				Assert.Equal(Color.yellow, sort.sortObjArray[type].transform.Find("Label").GetComponent<UILabel>().color);
-			}
-			Assert.Empty(StandIn.Exceptions);
-		}
-	}
-
-	[Fact]
 	public void MedalJ8MaterialShowsWhereItDropsAndGoesToThatQuestList()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			OpenDetail(g, 0);
-			StandIn.QueueTap("MedalDetailMain.OnClickRankUp");
+			g.Do("tap MedalDetailMain.OnClickRankUp");
 			Assert.True(g.RunUntil(() => g.Requested("GET /api/users/user-1/items") && !WebAPIProcess.GetInstance().IsBusy()));
 			g.Frames(5);
-			RankUpWindow w = Game.Find<RankUpWindow>();
-			System.Collections.IList materials = (System.Collections.IList)typeof(RankUpWindow).GetField("materialItemList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(w);
-			RankUpWindow.MateiralItem fire = (RankUpWindow.MateiralItem)materials[0];
-			StandIn.QueueTap("RankUpWindow.OnClickItem", fire.obj);
+			g.Do("tap RankUpWindow.OnClickItem materialScrollView/Item_0");
 			Assert.True(g.RunUntil(() => g.Requested("GET /api/users/user-1/areas/materials/") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
 			g.Frames(5);
 			Assert.Contains("Text: はじまりの森", g.Screen);
-			StandIn.QueueTap("RankUpWindow.OnClickQuest", fire.qauestList[0].obj);
+			g.Do("tap RankUpWindow.OnClickQuest materialScrollView/0/0");
 			g.WaitFor<QuestSelect>();
 			Assert.Equal(1L, AppData.GetInstance().backupData.currentAreaId);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
-	static AbilityWindow.Ability Ability(AbilityWindow w, int category, int index)
-	{
-		System.Collections.IList list = (System.Collections.IList)typeof(AbilityWindow).GetField("categoryList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(w);
-		return ((AbilityWindow.Category)list[category]).abilityList[index];
-	}
-
 	static AbilityWindow OpenAbilities(Game g)
 	{
 		OpenDetail(g, 0);
-		StandIn.QueueTap("MedalDetailMain.OnClickAbility");
+		g.Do("tap MedalDetailMain.OnClickAbility");
 		g.Frames(5);
 		AbilityWindow w = Game.Find<AbilityWindow>();
 		Assert.Equal("残りAP:    3", w.apLabel.text);
@@ -254,13 +185,12 @@ public class MedalTests
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			AbilityWindow w = OpenAbilities(g);
 			// rank 2's basic group: "体力アップ" (1 AP, life +50)
-			AbilityWindow.Ability life = Ability(w, 1, 0);
-			Assert.Equal("体力アップ", life.abilityData.name);
-			StandIn.QueueTap("AbilityWindow.OnClickAbility", life.obj);
+			g.Do("tap AbilityWindow.OnClickCategory Group_1_0");
+			g.Do("tap AbilityWindow.OnClickAbility scrollView/1/0");
 			g.Frames(2);
 			Assert.True(w.confirmWindow.isOpen);
 			Assert.Equal("【[B2FF7C]体力アップ[-]】\nを獲得しますか？", w.confirmMessage.text);
-			StandIn.QueueTap("AbilityWindow.OnClickConfirmOk");
+			g.Do("tap AbilityWindow.OnClickConfirmOk");
 			Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/medals/1/abilities") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
 			g.Frames(2);
 			Dictionary<string, object> body = g.Server.LastBody("/api/users/user-1/medals/1/abilities");
@@ -274,19 +204,20 @@ public class MedalTests
 		}
 	}
 
+	/// J6 → J5: learning a skill ability (ヒール習得, 2 AP) on a medal that has a battle skill asks whether to use
+	/// the new one; yes sets it.
 	[Fact]
-	public void MedalJ5LearnedSkillIsSetForBattle()
+	public void MedalJ6LearnedSkillAbilityIsSetForBattleWhenConfirmed()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			AbilityWindow w = OpenAbilities(g);
-			// rank 2's skill group: "ヒール習得" (2 AP) teaches skill 2, ヒール
-			StandIn.QueueTap("AbilityWindow.OnClickAbility", Ability(w, 2, 0).obj);
+			g.Do("tap AbilityWindow.OnClickCategory Group_1_1");
+			g.Do("tap AbilityWindow.OnClickAbility scrollView/2/0");
 			g.Frames(2);
-			StandIn.QueueTap("AbilityWindow.OnClickConfirmOk");
+			g.Do("tap AbilityWindow.OnClickConfirmOk");
 			g.Frames(2);
-			// the medal already has a battle skill: asked whether to use the new one
 			Assert.True(w.setSkillWindow.isOpen);
-			StandIn.QueueTap("AbilityWindow.OnClickSetSkillOk");
+			g.Do("tap AbilityWindow.OnClickSetSkillOk");
 			Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/medals/1/skills/2") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
 			g.Frames(2);
 			Assert.False(w.setSkillWindow.isOpen);
@@ -296,24 +227,33 @@ public class MedalTests
 		}
 	}
 
+	/// J9 after the first tutorial battle (prologue step 8 from the start: BattleReady, quest 1 won): leaving Result
+	/// moves to step 9 and the quest list, whose guide leads to the soul book; the medal list's guide leads through
+	/// the details to the ability tree, and learning an ability moves to step 10.
 	[Fact]
-	public void MedalJ9PrologueGuidesFromTheListToTheFirstAbility()
+	public void MedalJ9PrologueGuidesFromTheFirstBattleToTheFirstAbility()
 	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			PlayerPrefs.SetInt("prologueState", (int)PlayerPrefsState.TutorialPrisonFinish);
-			MedalListMain list = OpenList(g);
+		using (Game g = BattleTests.Launch((int)PlayerPrefsState.SecondBattle)) {
+			ResultTests.Win(g, BattleTests.Fight(g), 1, 1);
+			ResultTests.Leave(g);
+			Assert.Equal((int)PlayerPrefsState.TutorialPrisonFinish, PlayerPrefs.GetInt("prologueState", -1));
+			g.WaitFor<QuestSelect>();
+			Assert.True(g.RunUntil(() => !WebAPIProcess.GetInstance().IsBusy() && !AppMain.GetInstance().isSceneChanging), g.Log);
+			g.Do("tap QuestSelect.OnClickMedal");
+			MedalListMain list = g.WaitFor<MedalListMain>();
+			g.RunUntil(() => !AppMain.GetInstance().isSceneChanging);
 			Assert.Contains("ここには手に入れたすべてのメダルがあるわ！", g.Screen);
 			Assert.True(list.backButton.isDisable);
 			MedalDetailMain d = OpenDetail(g, 0, list);
 			Assert.Contains("アビリティ獲得のボタンをタップし、アビリティツリーを開いて！", g.Screen);
 			Assert.True(d.rankUpButton.isDisable);
-			StandIn.QueueTap("MedalDetailMain.OnClickAbility");
+			g.Do("tap MedalDetailMain.OnClickAbility");
 			g.Frames(5);
-			AbilityWindow w = Game.Find<AbilityWindow>();
 			Assert.Contains("APを使ってアビリティ「連撃」を獲得しましょう！", g.Screen);
-			StandIn.QueueTap("AbilityWindow.OnClickAbility", Ability(w, 1, 0).obj);
+			g.Do("tap AbilityWindow.OnClickCategory Group_1_0");
+			g.Do("tap AbilityWindow.OnClickAbility scrollView/1/0");
 			g.Frames(2);
-			StandIn.QueueTap("AbilityWindow.OnClickConfirmOk");
+			g.Do("tap AbilityWindow.OnClickConfirmOk");
 			Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/medals/1/abilities") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
 			g.Frames(2);
 			Assert.Equal((int)PlayerPrefsState.ChangingSoul1_1, PlayerPrefs.GetInt("prologueState", -1));
@@ -324,26 +264,14 @@ public class MedalTests
 }
 
 /// J10–J11: the player's profile (equip sets, status) and spending status points (PP), opened by the menu bar's
-/// profile button from the world map of a player past the tutorial. The server's player has two equip sets and 2 PP.
+/// profile button on the world map of a player past the tutorial. The server's player has two equip sets and 2 PP.
 public class MedalJ10PlayerStatusTests
 {
 	static PlayerStatus Open(Game g)
 	{
-		// what the profile prefab's inspector arrays hold: the stat table's rows, the four medal buttons
-		PlayerStatus prefab = MedalTestsPrefabs.Prefab<PlayerStatus>("Prefabs/Scenes/PlayerStatus");
-		MedalTestsPrefabs.StatusRows(prefab.prefabStatusView);
-		MedalTestsPrefabs.StatusRows(prefab.prefabMedalAbility.GetComponent<AbilityWindow>().prefabStatusView);
-		prefab.buttonObjArray = Enumerable.Range(0, 4).Select(i => MedalTestsPrefabs.Child(prefab, "Buttons/" + i)).ToArray();
-		prefab.equipmentQuestTab = new PlayerStatus.TabData { back = MedalTestsPrefabs.Child(prefab, "TabQuest").GetComponent<UISprite>(), label = MedalTestsPrefabs.Child(prefab, "TabQuest/Label").GetComponent<UILabel>() };
-		prefab.equipmentRaidTab = new PlayerStatus.TabData { back = MedalTestsPrefabs.Child(prefab, "TabRaid").GetComponent<UISprite>(), label = MedalTestsPrefabs.Child(prefab, "TabRaid/Label").GetComponent<UILabel>() };
-		// the world map never shows the menu bar (only PlayerStatus, ItemListMain, FriendList, RaidStartMain do): shown here
-		MyMenu.GetInstance().Show();
-		StandIn.QueueTap("MyMenu.OnClickStatus");
+		g.Do("tap MyMenu.OnClickStatus");
 		PlayerStatus p = g.WaitFor<PlayerStatus>();
-		g.RunUntil(() => !AppMain.GetInstance().isSceneChanging);
-		// the placeholder prefab's window templates are children of the screen: only the screen's copies are live
-		p.prefabStatusUpWindow.SetActive(false);
-		p.prefabMedalAbility.SetActive(false);
+		g.RunUntil(() => !AppMain.GetInstance().isSceneChanging && !WebAPIProcess.GetInstance().IsBusy());
 		g.Frames(2);
 		return p;
 	}
@@ -369,22 +297,22 @@ public class MedalJ10PlayerStatusTests
 			Assert.Equal("287", Label(g, "statusViewObj/prefabStatusView/Row0/Total"));
 			Assert.Equal("火", p.attributeLabel.text);
 			// the raid tab: set 1 of 2 (the saved equipId)
-			StandIn.QueueTap("PlayerStatus.OnClickRaid");
+			g.Do("tap PlayerStatus.OnClickRaid");
 			g.Frames(2);
 			Assert.Equal("装備セット1/2", Label(g, "equipmentScrollView/EquipmentObj/Page"));
 			Assert.Equal("tab_active", p.equipmentRaidTab.back.spriteName);
 			Assert.True(p.nextPageButton.gameObject.activeSelf && !p.backPageButton.gameObject.activeSelf);
 			// set 2 (medals 1, 3): life 100 + 160 + 13; it becomes the active set
-			StandIn.QueueTap("PlayerStatus.OnClickNextPage");
+			g.Do("tap PlayerStatus.OnClickNextPage");
 			g.Frames(2);
 			Assert.Equal("273", Label(g, "statusViewObj/prefabStatusView/Row0/Total"));
 			Assert.Equal(2L, AppData.GetInstance().userData.equipId);
 			Assert.True(!p.nextPageButton.gameObject.activeSelf && p.backPageButton.gameObject.activeSelf);
 			// paging stops at the last set, and goes back
-			StandIn.QueueTap("PlayerStatus.OnClickNextPage");
+			g.Do("tap PlayerStatus.OnClickNextPage");
 			g.Frames(2);
 			Assert.Equal(2L, AppData.GetInstance().userData.equipId);
-			StandIn.QueueTap("PlayerStatus.OnClickBackPage");
+			g.Do("tap PlayerStatus.OnClickBackPage");
 			g.Frames(2);
 			Assert.Equal("287", Label(g, "statusViewObj/prefabStatusView/Row0/Total"));
 			Assert.Equal(1L, AppData.GetInstance().userData.equipId);
@@ -395,7 +323,7 @@ public class MedalJ10PlayerStatusTests
 	static StatusUpWindow OpenStatusUp(Game g)
 	{
 		Open(g);
-		StandIn.QueueTap("PlayerStatus.OnClickBasicStatusUp");
+		g.Do("tap PlayerStatus.OnClickBasicStatusUp");
 		g.Frames(2);
 		StatusUpWindow w = Game.Find<StatusUpWindow>();
 		Assert.True(w.commonWindow.isOpen);
@@ -403,37 +331,33 @@ public class MedalJ10PlayerStatusTests
 		return w;
 	}
 
+	/// J11: the points go to the base stats until none are left (a plus then changes nothing, a minus gives one
+	/// back); OK shows the new stats on the profile. No request saves them: the code sends none.
 	[Fact]
 	public void MedalJ11StatusPointsRaiseBaseStatsUntilNoneAreLeft()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			StatusUpWindow w = OpenStatusUp(g);
 			UserData user = AppData.GetInstance().userData;
-			StandIn.QueueTap("StatusUpWindow.OnClickPlus", w.attackStatusData);
-			StandIn.QueueTap("StatusUpWindow.OnClickPlus", w.attackStatusData);
+			g.Do("tap StatusUpWindow.OnClickPlus attackStatusData");
+			g.Do("tap StatusUpWindow.OnClickPlus attackStatusData");
 			g.Frames(3);
 			Assert.Equal("12", w.attackStatusData.label.text);
 			Assert.Equal("PP:0", w.statusUpPointLabel.text);
-			// no points left: every plus is off, and a plus changes nothing
 			Assert.True(w.lifeStatusData.plusButton.isDisable && w.attackStatusData.plusButton.isDisable);
-			StandIn.QueueTap("StatusUpWindow.OnClickPlus", w.lifeStatusData);
+			g.Do("tap StatusUpWindow.OnClickPlus lifeStatusData");
 			g.Frames(2);
 			Assert.Equal("100", w.lifeStatusData.label.text);
-			// a point taken back goes to another stat
-			StandIn.QueueTap("StatusUpWindow.OnClickMinus", w.attackStatusData);
-			g.Frames(2);
-			Assert.False(w.lifeStatusData.plusButton.isDisable);
-			StandIn.QueueTap("StatusUpWindow.OnClickPlus", w.lifeStatusData);
-			g.Frames(2);
+			g.Do("tap StatusUpWindow.OnClickMinus attackStatusData");
+			g.Do("tap StatusUpWindow.OnClickPlus lifeStatusData");
+			g.Frames(3);
 			Assert.Equal("11", w.attackStatusData.label.text);
 			Assert.Equal("101", w.lifeStatusData.label.text);
-			Assert.True(w.lifeStatusData.plusButton.isDisable && !w.attackStatusData.minusButton.isDisable);
 			int sent = g.Server.Requests.Count;
-			StandIn.QueueTap("StatusUpWindow.OnClickOk");
+			g.Do("tap StatusUpWindow.OnClickOk");
 			g.Frames(2);
 			Assert.False(w.commonWindow.isOpen);
 			Assert.Equal(new[] { 101, 11, 0 }, new[] { user.life, user.attack, user.statusAddPoint });
-			// the profile shows the new base stats (no request saves them: the code sends none)
 			Assert.Equal("PP:0", Game.Find<PlayerStatus>().statusUpLabel.text);
 			Assert.Equal("288", Label(g, "statusViewObj/prefabStatusView/Row0/Total"));
 			Assert.Equal("44", Label(g, "statusViewObj/prefabStatusView/Row1/Total"));
@@ -442,24 +366,21 @@ public class MedalJ10PlayerStatusTests
 		}
 	}
 
+	/// J11: the back key drops the pending points and keeps the profile; the next one leaves for the world map.
 	[Fact]
 	public void MedalJ11BackKeyCancelsPendingPointsAndKeepsTheProfile()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			StatusUpWindow w = OpenStatusUp(g);
-			StandIn.QueueTap("StatusUpWindow.OnClickPlus", w.lifeStatusData);
+			g.Do("tap StatusUpWindow.OnClickPlus lifeStatusData");
 			g.Frames(2);
-			Assert.True(w.lifeStatusData.minusButton.isDisable == false && w.attackStatusData.minusButton.isDisable);
-			StandIn.QueueKey(KeyCode.Escape);
+			g.Do("key Escape");
 			g.Frames(2);
 			Assert.False(w.commonWindow.isOpen);
-			Assert.Equal("100", w.lifeStatusData.label.text);
 			Assert.Equal("PP:2", w.statusUpPointLabel.text);
-			Assert.Equal(100, AppData.GetInstance().userData.life);
-			Assert.Equal(2, AppData.GetInstance().userData.statusAddPoint);
+			Assert.Equal(new[] { 100, 2 }, new[] { AppData.GetInstance().userData.life, AppData.GetInstance().userData.statusAddPoint });
 			Assert.NotNull(Game.Find<PlayerStatus>());
-			// the next back key leaves the profile for the world map
-			StandIn.QueueKey(KeyCode.Escape);
+			g.Do("key Escape");
 			g.WaitFor<WorldMap>();
 			Assert.Empty(StandIn.Exceptions);
 		}

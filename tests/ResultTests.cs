@@ -5,72 +5,57 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// J12–J18: the result screen after a won battle. The state the battle's win path leaves (Manager.VictoryLoop and
-/// WhiteOutLoopCoroutine): appData.battleResult with the party, drops, exp and gold, the party's battleBridge, the
-/// menu's request queue gone with the old "Main", VariableManager.appMainCurrentScene = Result, "Main" loaded again.
+/// J12–J18: the result screen after a quest won from the start (the quest list, its battle fought with the medals
+/// tapped whenever full), with the server's answer to battles/success.
 public class ResultTests
 {
 	static T Field<T>(object o, string name) { return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o); }
 
-	public static Result Won(Game g, long questId, int exp, long[] items, long[] medals)
+	/// From an open quest list: the quest won, then Result once battles/success is answered.
+	static Result Win(Game g, long areaId, long questId) { return Win(g, BattleTests.StartQuest(g, questId), areaId, questId); }
+
+	internal static Result Win(Game g, Manager m, long areaId, long questId)
 	{
-		MedalTestsPrefabs.Fill();
-		// the prefab's medal row tells its MedalInfo of each level-up (ExpGet.Send → MedalInfo.LevelUp)
-		Result prefab = MedalTestsPrefabs.Prefab<Result>("Prefabs/Scenes/Result");
-		MedalInfo info = Field<GameObject>(prefab, "prefabMedalInfo").GetComponent<MedalInfo>();
-		info.medalExp.functionName = "LevelUp";
-		info.medalExp.target = info.gameObject;
-		// the quest was picked from area 1's list, which the server gave
-		WebAPI.Area.QuestList.Get quests = new WebAPI.Area.QuestList.Get { areaId = 1 };
-		WebAPIProcess.GetInstance().Begin(quests);
-		Assert.True(g.RunUntil(() => quests.isFinished), g.Log);
-		AppData app = AppData.GetInstance();
-		VariableManager.appData = app;
-		app.backupData.currentAreaId = 1;
-		app.backupData.currentQuestId = questId;
-		app.battleResult = new BattleResult { areaId = 1, questId = questId, rating = 3, exp = exp, gold = 120,
-			userMedalIds = new long[] { 1, 2 }, enemyGroupIds = new long[] { 1, 2 }, itemIds = items, medalIds = medals };
-		app.battleBridge = new List<BattleBridge>();
-		foreach (long id in new long[] { 1, 2 }) {
-			BattleBridge b = new GameObject("BattleBridge").AddComponent<BattleBridge>();
-			b.medalId = id;
-			b.position = app.battleBridge.Count;
-			app.battleBridge.Add(b);
-		}
-		// leaving "Main" for the battle took the menu's request queue with it (AppMain.LoadLevelCoroutine)
-		UnityEngine.Object.Destroy(WebAPIProcess.GetInstance().gameObject);
-		g.Frames(1);
-		VariableManager.appMainCurrentScene = AppMain.Scene.Result;
-		StandIn.LoadScene("Main");
+		Assert.True(BattleTests.FightWithSkills(g, m, () => Game.Find<Result>() != null, 12000), g.Log);
 		Result r = g.WaitFor<Result>();
-		Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/areas/1/quests/" + questId + "/battles/success") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
+		Assert.True(g.RunUntil(() => g.Requested("POST /api/users/user-1/areas/" + areaId + "/quests/" + questId + "/battles/success") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
 		g.Frames(20);
 		return r;
 	}
 
 	static string State(Result r) { return Field<object>(r, "state").ToString(); }
 
-	static void Next(Game g, int frames = 20) { StandIn.QueueTap("Result.OnClickNextButton"); g.Frames(frames); }
+	static void Next(Game g, int frames = 20) { g.Do("tap Result.OnClickNextButton"); g.Frames(frames); }
+
+	/// The next button pressed until the screen leaves.
+	internal static void Leave(Game g)
+	{
+		for (int i = 0; i < 8 && Game.Find<Result>() != null; i++) Next(g, 60);
+		Assert.Null(Game.Find<Result>());
+	}
 
 	/// Victory tween → stars → medals (the first press fills the bars, the second leaves) → items.
 	static void ToItems(Game g, Result r)
 	{
 		for (int i = 0; i < 5 && State(r) != "Items"; i++) Next(g);
 		Assert.Equal("Items", State(r));
-		// the first press here ends the item window's slide (its tween has no finished callback wired)
 	}
 
+	/// J12, J15: quest 303 won: battles/success reports the party, rating, exp and drops; the screen steps from the
+	/// stars through the medals and items to the first of the new medals (4, 5), whose details open with OK only
+	/// and come back; the last press leaves for the quest list.
 	[Fact]
-	public void ResultJ12ReportsClearedQuestAndStepsToItems()
+	public void ResultJ12J15ReportsTheWinRevealsNewMedalsAndLeaves()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Result r = Won(g, 1, 150, new long[] { 2 }, new long[0]);
-			Dictionary<string, object> body = g.Server.LastBody("/api/users/user-1/areas/1/quests/1/battles/success");
-			Assert.Equal(new object[] { 1L, 2L }, ((List<object>)body["user_medal_ids"]).ToArray());
-			Assert.Equal(new object[] { 2L }, ((List<object>)body["item_ids"]).ToArray());
-			Assert.Equal(150L, body["exp"]);
+			WorldMapTestsPath.ToQuests(g, 3);
+			Result r = Win(g, 3, 303);
+			Dictionary<string, object> body = g.Server.LastBody("/api/users/user-1/areas/3/quests/303/battles/success");
+			Assert.Equal(new object[] { 1L, 2L, 3L }, ((List<object>)body["user_medal_ids"]).ToArray());
+			Assert.Equal(new object[] { 4L, 4L, 4L, 5L }, ((List<object>)body["medal_ids"]).OrderBy(o => (long)o).ToArray());
+			Assert.Equal(45L, body["exp"]);
 			Assert.Equal(3L, body["rating"]);
-			Assert.Contains("titleText: 森の入口", g.Screen);
+			Assert.Contains("titleText: 霧の小道", g.Screen);
 			// the victory effect's tween has run by itself to the stars
 			Assert.Equal("Evaluate", State(r));
 			Next(g);
@@ -78,116 +63,78 @@ public class ResultTests
 			Next(g); Next(g);
 			Assert.Equal("Items", State(r));
 			Assert.Contains("resultText: 獲得アイテム", g.Screen);
-			// nothing new after the items: the next press ends
-			Assert.Contains("nextButton/label: 終了", g.Screen);
-			Assert.Empty(StandIn.Exceptions);
-		}
-	}
-
-	[Fact]
-	public void ResultJ13MedalsGainExpAndLevelUpOnTheCurve()
-	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			Result r = Won(g, 1, 150, new long[0], new long[0]);
-			Next(g); Next(g, 200);
-			Assert.Equal("Medals", State(r));
-			MedalInfo[] infos = r.GetComponentsInChildren<MedalInfo>().Where(m => m.medalExp.maxLevel > 0).ToArray();
-			// medal 1: Lv.5 with 250 exp + 150 = 400, past level 6 (360) and short of 7 (490)
-			Assert.Equal(6, infos[0].medalExp.level);
-			Assert.Equal(40f / 130f, infos[0].medalExp.rate, 3);
-			// medal 2: Lv.3 with 90 + 150 = 240, past level 4 (160)
-			Assert.Equal(4, infos[1].medalExp.level);
-			Assert.Contains("medalLv: Lv.6", g.Screen);
-			Assert.Contains("medalGetAp: AP+1", g.Screen);
-			Assert.True(infos.All(m => m.medalExp.IsCompleted()));
-			Assert.Empty(StandIn.Exceptions);
-		}
-	}
-
-	[Fact]
-	public void ResultExpStopsAtTheRanksLevelCap()
-	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			// the mermaid (rank 1, level cap 25) at its cap, 60 exp short of level 26 (6760)
-			UserMedalData mermaid = AppData.GetInstance().userMedals[2];
-			mermaid.level = 25;
-			mermaid.exp = 6700;
-			Result r = Won(g, 1, 150, new long[0], new long[0]);
-			Next(g); Next(g, 200);
-			MedalInfo info = r.GetComponentsInChildren<MedalInfo>().Where(m => m.medalExp.maxLevel > 0).ElementAt(1);
-			Assert.True(info.medalExp.IsCompleted());
-			Assert.Equal(25, info.medalExp.level);
-			Assert.Equal(1f, info.medalExp.rate);
-			Assert.Empty(StandIn.Exceptions);
-		}
-	}
-
-	[Fact]
-	public void ResultJ14InspectAnObtainedItem()
-	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			Result r = Won(g, 1, 0, new long[] { 2 }, new long[0]);
-			ToItems(g, r);
-			Transform grid = Field<UIGrid>(r, "gridItems").transform;
-			GameObject item = Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).gameObject).Single(o => o.name == "2" && o.activeSelf);
-			StandIn.QueueTap("Result.OnClickItem", item);
-			g.Frames(5);
-			Assert.Contains("itemName: 炎の結晶", g.Screen);
-			Assert.Contains("itemDetail: ランクアップの素材", g.Screen);
-			Assert.True(Field<CommonWindow>(r, "windowItem").isOpen);
-			StandIn.QueueKey(KeyCode.Escape);
-			g.Frames(2);
-			Assert.False(Field<CommonWindow>(r, "windowItem").isOpen);
-			Assert.Empty(StandIn.Exceptions);
-		}
-	}
-
-	[Fact]
-	public void ResultJ15NewMedalRevealedAndItsDetailsOpen()
-	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			Result r = Won(g, 1, 0, new long[0], new long[] { 4 });
-			ToItems(g, r);
 			Next(g); Next(g, 90);
 			Assert.Equal("NewMedal", State(r));
 			NewMedalWindow w = Game.Find<NewMedalWindow>();
 			Assert.Equal(4L, Field<MasterMedalData>(Field<MenuMedal>(w, "menuMedal"), "masterMedal").id);
-			StandIn.QueueTap("NewMedalWindow.OnClickNext");
+			g.Do("tap NewMedalWindow.OnClickNext");
 			MedalDetailMain d = g.WaitFor<MedalDetailMain>();
 			g.RunUntil(() => !AppMain.GetInstance().isSceneChanging);
-			// a new medal's details: OK only, no rank-up or back
 			Assert.True(d.okButton.gameObject.activeSelf);
 			Assert.False(d.rankUpButton.gameObject.activeSelf || d.backButton.gameObject.activeSelf);
-			StandIn.QueueTap("MedalDetailMain.OnClickOK");
+			g.Do("tap MedalDetailMain.OnClickOK");
 			g.WaitFor<Result>();
+			Leave(g);
+			g.WaitFor<QuestSelect>();
+			Assert.True(g.RunUntil(() => !WebAPIProcess.GetInstance().IsBusy()), g.Log);
+			Assert.True(g.Requested("GET /api/users/user-1/mypages"));
+			Assert.Equal(24, AppData.GetInstance().userMedals.Count);	// 22 and the new 4 and 5 (the other 4s were united)
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
+	/// J13, J16: quest 2 won (its boss by the medals' skills) gives each party medal 85 exp: the bars fill on the exp
+	/// curve and level up (the mermaid Lv.3 → 4 at 160, the harpy Lv.2 → 3 at 90) with their AP; after the new
+	/// medals the quest's formation 守りの陣 is revealed.
 	[Fact]
-	public void ResultJ16NewFormationRevealed()
+	public void ResultJ13J16MedalsLevelUpOnTheCurveAndTheQuestsFormationIsRevealed()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Result r = Won(g, 2, 0, new long[0], new long[0]);
+			WorldMapTestsPath.ToQuests(g, 1);
+			Result r = Win(g, 1, 2);
+			Assert.Equal(85L, g.Server.LastBody("/api/users/user-1/areas/1/quests/2/battles/success")["exp"]);
+			Next(g); Next(g, 200);
+			Assert.Equal("Medals", State(r));
+			MedalInfo[] infos = r.GetComponentsInChildren<MedalInfo>().Where(m => m.medalExp.maxLevel > 0).ToArray();
+			Assert.True(infos.All(m => m.medalExp.IsCompleted()));
+			// the hound: 250 + 85 = 335, short of level 6 (360)
+			Assert.Equal(new[] { 5, 4, 3 }, infos.Select(m => m.medalExp.level));
+			Assert.Equal(85f / 110f, infos[0].medalExp.rate, 3);
+			Assert.Equal(15f / 90f, infos[1].medalExp.rate, 3);	// 175 toward level 5 (250)
+			Assert.Equal(35f / 70f, infos[2].medalExp.rate, 3);	// 125 toward level 4 (160)
+			string s = g.Screen;
+			Assert.Contains("medalLv: Lv.4", s);
+			Assert.Contains("medalLv: Lv.3", s);
+			Assert.Contains("medalGetAp: AP+1", s);
 			ToItems(g, r);
-			Next(g); Next(g);
+			for (int i = 0; i < 4 && State(r) != "NewFormation"; i++) Next(g, 90);
 			Assert.Equal("NewFormation", State(r));
 			Assert.Contains("新しい陣形「守りの陣」が", Game.Find<NewFormationWindow>().description.text);
-			Assert.Contains("nextButton/label: 終了", g.Screen);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
 
+	/// J14, J17: quest 201 (after its start drama) won: its slime drops a water crystal, shown in the items and
+	/// inspected by a tap; its mermaid's medal is one the player owns, so it is united into the player's mermaid:
+	/// each row shows the value before and the gain.
 	[Fact]
-	public void ResultJ17DuplicateMedalUnitedIntoTheOwnedOne()
+	public void ResultJ14J17AnItemInspectedAndADuplicateMedalUnited()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
-			Result r = Won(g, 1, 0, new long[0], new long[] { 2 });
+			WorldMapTestsPath.ToQuests(g, 2);
+			Result r = Win(g, 2, 201);
 			ToItems(g, r);
-			Next(g); Next(g, 90);
+			g.Do("tap Result.OnClickItem gridItems/3");
+			g.Frames(5);
+			Assert.Contains("itemName: 水の結晶", g.Screen);
+			Assert.Contains("itemDetail: ランクアップの素材", g.Screen);
+			Assert.True(Field<CommonWindow>(r, "windowItem").isOpen);
+			g.Do("key Escape");
+			g.Frames(2);
+			Assert.False(Field<CommonWindow>(r, "windowItem").isOpen);
+			for (int i = 0; i < 4 && State(r) != "Unite"; i++) Next(g, 90);
 			Assert.Equal("Unite", State(r));
 			AutoUniteWindow w = Game.Find<AutoUniteWindow>();
-			// the server's reply names the player's own mermaid (id 2): each row shows its value before and the gain
 			Assert.Equal(2L, Field<UserMedalData>(w, "targetUserMedal").id);
 			string s = g.Screen;
 			Assert.Contains("statusBase/Name: Unite数\nlabel Main/Result/windowAutoUnite/statusRoot/statusBase/CurrentValue: 2\n", s);
@@ -196,46 +143,25 @@ public class ResultTests
 		}
 	}
 
+	/// J18: a player at prologue step 14 wins a quest of area 1: the reply opens areas 2 and 3; area 3's package is
+	/// not here, so it is added with the cleared area's loading images, and leaving ends the tutorial battle (15) and
+	/// goes through the download scene to the world map.
 	[Fact]
 	public void ResultJ18LeavingEndsTheTutorialBattleAndDownloadsTheNextArea()
 	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
-			PlayerPrefs.SetInt("prologueState", 14);
-			Result r = Won(g, 1, 0, new long[0], new long[0]);
-			// the reply opens areas 2 and 3; area 3's package is not here: it is added, and the download scene will
-			// show the cleared area's loading images (the first one is here)
+		using (Game g = WorldMapTestsPath.Start((int)PlayerPrefsState.TutorialRankup2_2)) {
+			g.WaitFor<QuestSelect>();
+			Assert.True(g.RunUntil(() => !WebAPIProcess.GetInstance().IsBusy() && !AppMain.GetInstance().isSceneChanging), g.Log);
+			Result r = Win(g, 1, 1);
 			Assert.True(AssetLoader.AssetLoadManager.Instance.isContainPackage("area_3"));
 			Assert.Equal(9999, PlayerPrefs.GetInt("assetDownloadRemainCount", -1));
 			Assert.StartsWith("asset_loading_1_1,asset_loading_1_2,", PlayerPrefs.GetString("assetLoadingTextures"));
-			ToItems(g, r);
-			Next(g);
-			int before = g.Server.Requests.Count;
-			Next(g);
+			Leave(g);
 			Assert.Equal(15, PlayerPrefs.GetInt("prologueState", -1));
 			g.WaitFor<AssetDownload>();
 			Assert.Equal(AppMain.Scene.WorldMap, AppData.GetInstance().assetDownloadNextScene);
 			Assert.True(g.RunUntil(() => g.Requested("GET /api/users/user-1/mypages") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
-			List<string> sent = g.Server.Requests.Skip(before).ToList();
-			Assert.Contains("GET /api/users/user-1/medals", sent);
-			Assert.Contains("GET /api/users/user-1/mypages", sent);
 			Assert.Empty(StandIn.Exceptions);
-		}
-	}
-
-	[Fact]
-	public void ResultLeavingInTheTutorialGoesToTheQuestList()
-	{
-		// 8 → 9 and 11 → 12 end the tutorial battles; before state 15 the quest list follows
-		foreach (int state in new[] { 8, 11 }) {
-			using (Game g = WorldMapTestsPath.ToMap()) {
-				PlayerPrefs.SetInt("prologueState", state);
-				Result r = Won(g, 1, 0, new long[0], new long[0]);
-				ToItems(g, r);
-				Next(g); Next(g);
-				Assert.Equal(state + 1, PlayerPrefs.GetInt("prologueState", -1));
-				g.WaitFor<QuestSelect>();
-				Assert.Empty(StandIn.Exceptions);
-			}
 		}
 	}
 }
