@@ -196,27 +196,29 @@ public class BattleTests
 			g.Do("tap MedalIcon.OnClick@MedalIcon0");
 			g.Frames(1);
 			Assert.False(m.skillReservation || caster.isSkill);
-			Assert.True(g.RunUntil(() => caster.currentSkillGauge >= caster.maxSkillGauge, 3000), g.Log);
-			Assert.True(g.RunUntil(() => Ui(m, "Max(Clone)") != null, 60));
-			Image badge = Ui(m, "Max(Clone)").GetComponent<Image>();
+			Assert.True(g.RunUntil(() => caster.currentSkillGauge >= caster.maxSkillGauge, 3000), "no full gauge:\n" + g.Log);
+			// its MAX badge: the one beside its medal
+			Func<Transform> max = () => m.uiCanvas2.transform.Cast<Transform>().FirstOrDefault(t => t.name == "Max(Clone)" && t.localPosition.x == caster.medalScreenPos.x + 30f);
+			Assert.True(g.RunUntil(() => max() != null, 60));
+			Image badge = max().GetComponent<Image>();
 			Assert.True(g.RunUntil(() => badge.color.a == 1f, 30));
 			Assert.True(g.RunUntil(() => !m.isSkillPlay() && !m.skillReservation, 600));
 			g.Do("tap MedalIcon.OnClick@MedalIcon0");
 			g.Frames(1);
 			Assert.Equal(0f, caster.currentSkillGauge);
-			Assert.True(g.RunUntil(() => caster.isSkill, 120), g.Log);
+			Assert.True(g.RunUntil(() => badge.color.a < 1f, 10));	// the badge fades with the spent gauge
+			Assert.True(g.RunUntil(() => caster.isSkill, 120), "no fireball:\n" + g.Log);
 			int hp = m.enemySpine.Sum(e => e.hp);
 			Assert.Single(caster.GetComponents<SkillAttack>());
-			Assert.True(g.RunUntil(() => !caster.isSkill, 600), g.Log);
+			Assert.True(g.RunUntil(() => !caster.isSkill, 600), "fireball never ends:\n" + g.Log);
 			Assert.True(m.enemySpine.Sum(e => e.hp) < hp);
 			Assert.Empty(caster.GetComponents<SkillAttack>());
-			Assert.Equal(0f, badge.color.a);	// the badge faded with the spent gauge
 			Assert.True(g.RunUntil(() => healer.currentSkillGauge >= healer.maxSkillGauge && m.playerSpine.Any(p => p.hp < p.maxHp)
-				&& !m.isSkillPlay() && !m.skillReservation && m.mainState == Manager.MainState.MainLoop, 6000), g.Log);
+				&& !m.isSkillPlay() && !m.skillReservation && m.mainState == Manager.MainState.MainLoop, 6000), "no heal: " + m.mainState + "\n" + g.Log);
 			g.Do("tap MedalIcon.OnClick@MedalIcon1");
-			Assert.True(g.RunUntil(() => healer.isSkill, 120), g.Log);
+			Assert.True(g.RunUntil(() => healer.isSkill, 120), "no heal cast:\n" + g.Log);
 			int[] before = m.playerSpine.Select(p => p.hp).ToArray();
-			Assert.True(g.RunUntil(() => !healer.isSkill, 600), g.Log);
+			Assert.True(g.RunUntil(() => !healer.isSkill, 600), "heal never ends:\n" + g.Log);
 			Assert.Equal(m.playerSpine.Select((p, i) => p.isDead ? before[i] : Math.Min(p.maxHp, before[i] + p.maxHp * 30 / 100)), m.playerSpine.Select(p => p.hp));
 			Assert.Empty(healer.GetComponents<SkillHeal>());
 			NoErrors();

@@ -83,25 +83,26 @@ public class ResultTests
 		}
 	}
 
-	/// J13, J16: quest 2 won (its boss by the medals' skills) gives each party medal 85 exp: the bars fill on the exp
-	/// curve and level up (the mermaid Lv.3 → 4 at 160, the harpy Lv.2 → 3 at 90) with their AP; after the new
-	/// medals the quest's formation 守りの陣 is revealed.
+	/// J13, J16: quest 2 won (its boss by the medals' skills) gives each party medal the exp of the fallen enemies
+	/// (85, or 70 when the boss falls before the goblin): the bars fill on the exp curve and level up (the mermaid
+	/// Lv.3 → 4 at 160, the harpy Lv.2 → 3 at 90) with their AP; after the new medals the quest's formation 守りの陣
+	/// is revealed.
 	[Fact]
 	public void ResultJ13J16MedalsLevelUpOnTheCurveAndTheQuestsFormationIsRevealed()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			WorldMapTestsPath.ToQuests(g, 1);
 			Result r = Win(g, 1, 2);
-			Assert.Equal(85L, g.Server.LastBody("/api/users/user-1/areas/1/quests/2/battles/success")["exp"]);
+			long exp = (long)g.Server.LastBody("/api/users/user-1/areas/1/quests/2/battles/success")["exp"];
+			Assert.Contains(exp, new[] { 70L, 85L });
 			Next(g); Next(g, 200);
 			Assert.Equal("Medals", State(r));
 			MedalInfo[] infos = r.GetComponentsInChildren<MedalInfo>().Where(m => m.medalExp.maxLevel > 0).ToArray();
 			Assert.True(infos.All(m => m.medalExp.IsCompleted()));
-			// the hound: 250 + 85 = 335, short of level 6 (360)
 			Assert.Equal(new[] { 5, 4, 3 }, infos.Select(m => m.medalExp.level));
-			Assert.Equal(85f / 110f, infos[0].medalExp.rate, 3);
-			Assert.Equal(15f / 90f, infos[1].medalExp.rate, 3);	// 175 toward level 5 (250)
-			Assert.Equal(35f / 70f, infos[2].medalExp.rate, 3);	// 125 toward level 4 (160)
+			Assert.Equal(exp / 110f, infos[0].medalExp.rate, 3);	// the hound: 250 + exp, toward level 6 (360)
+			Assert.Equal((90 + exp - 160) / 90f, infos[1].medalExp.rate, 3);	// toward level 5 (250)
+			Assert.Equal((40 + exp - 90) / 70f, infos[2].medalExp.rate, 3);	// toward level 4 (160)
 			string s = g.Screen;
 			Assert.Contains("medalLv: Lv.4", s);
 			Assert.Contains("medalLv: Lv.3", s);
