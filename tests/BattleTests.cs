@@ -86,8 +86,8 @@ public class BattleTests
 	}
 
 	/// J1, J2, J9: quest 303 starts with the quest party and the first enemy group, the units fight on their own,
-	/// each fallen enemy drops its medal (drop rate 100) into the treasure counter, the second group comes, and the
-	/// win hands the exp, gold and drops to Result.
+	/// each fallen enemy drops its medal or item (drop rate 100) into the treasure counter, the second group comes,
+	/// and the win hands the exp and drops to Result.
 	[Fact]
 	public void BattleQuestWonWaveByWaveHandsTheRewardsToResult()
 	{
@@ -114,8 +114,8 @@ public class BattleTests
 			Assert.Equal(3, r.rating);
 			Assert.Equal(new long[] { 1, 2, 3 }, r.userMedalIds);
 			Assert.Equal(new long[] { 1, 2 }, r.enemyGroupIds);
-			Assert.Equal(new long[] { 4, 4, 4, 5 }, r.medalIds.OrderBy(i => i));
-			Assert.Empty(r.itemIds);
+			Assert.Equal(new long[] { 4, 5 }, r.medalIds.OrderBy(i => i));
+			Assert.Equal(new long[] { 3, 3 }, r.itemIds);	// the two water slimes' crystals
 			Assert.Contains("scene: Main", StandIn.LogLines);
 			NoErrors();
 		}

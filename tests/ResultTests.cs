@@ -52,7 +52,8 @@ public class ResultTests
 			Result r = Win(g, 3, 303);
 			Dictionary<string, object> body = g.Server.LastBody("/api/users/user-1/areas/3/quests/303/battles/success");
 			Assert.Equal(new object[] { 1L, 2L, 3L }, ((List<object>)body["user_medal_ids"]).ToArray());
-			Assert.Equal(new object[] { 4L, 4L, 4L, 5L }, ((List<object>)body["medal_ids"]).OrderBy(o => (long)o).ToArray());
+			Assert.Equal(new object[] { 4L, 5L }, ((List<object>)body["medal_ids"]).OrderBy(o => (long)o).ToArray());
+			Assert.Equal(new object[] { 3L, 3L }, ((List<object>)body["item_ids"]).ToArray());
 			Assert.Equal(45L, body["exp"]);
 			Assert.Equal(3L, body["rating"]);
 			Assert.Contains("titleText: 霧の小道", g.Screen);
@@ -78,7 +79,7 @@ public class ResultTests
 			g.WaitFor<QuestSelect>();
 			Assert.True(g.RunUntil(() => !WebAPIProcess.GetInstance().IsBusy()), g.Log);
 			Assert.True(g.Requested("GET /api/users/user-1/mypages"));
-			Assert.Equal(24, AppData.GetInstance().userMedals.Count);	// 22 and the new 4 and 5 (the other 4s were united)
+			Assert.Equal(24, AppData.GetInstance().userMedals.Count);	// 22 and the new 4 and 5
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
