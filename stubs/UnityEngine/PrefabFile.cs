@@ -1,10 +1,10 @@
 // Stand-in for the Unity engine (UnityEngine): what a prefab holds beyond its placeholder (DESIGN.md), read from the
 // project's prefab files (src/Resources/<path>.prefab) and from a bundle whose asset is a prefab. Not Unity's format:
-// JSON, { "Script": { "field": value, ... }, "child/path": { "Script": ... }, ... }, each script got (or added) on
-// the prefab's root or that child. A value for an object field is a path below the prefab's root ("" is the root;
-// missing objects are made as placeholders), or a description of the object the field already holds; [x, y, z] is
-// a Vector3, [...] an array or list; an object with "target" and "method" a wired message (the method of the script
-// at that path); any other object a plain value.
+// JSON, { "Script": { "field": value, ... }, "child/path": { "Script": ... }, "active": false, ... }, each script got
+// (or added) on the prefab's root or that child, "active" its object's own active flag. A value for an object field
+// is a path below the prefab's root ("" is the root; missing objects are made as placeholders), or a description of
+// the object the field already holds; [x, y, z] is a Vector3, [...] an array or list; an object with "target" and
+// "method" a wired message (the method of the script at that path); any other object a plain value.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,6 +27,7 @@ namespace UnityEngine
 		{
 			foreach (KeyValuePair<string, object> script in scripts)
 			{
+				if (script.Key == "active") { go.SetActive((bool)script.Value); continue; }
 				Type type = StandIn.FindType(script.Key);
 				// a key that names no script is a child's path, with that child's scripts
 				if (type == null) Describe(At(go, script.Key), root, (Dictionary<string, object>)script.Value);

@@ -14,5 +14,8 @@ namespace UnityEngine
 
 		/// <summary>min and max both inclusive.</summary>
 		public static float Range(float min, float max) { return min + (max - min) * value; }
+
+		/// <summary>A new run (StandIn.Reset) draws the same values again.</summary>
+		internal static void Reset() { s_Rng = new System.Random(DefaultSeed); }
 	}
 }
