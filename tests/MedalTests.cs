@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -21,17 +22,30 @@ public class MedalTests
 		return g.Screen.Split('\n').Where(l => l.Contains("/prefabMenuMedal/valueLabel: ")).Select(l => l.Substring(l.IndexOf(": ") + 2)).ToArray();
 	}
 
-	[Fact]
-	public void MedalJ1ListShowsOwnMedalsByLevel()
+	/// A player with 22 medals: the mermaid's line again as 19 Lv.1 medals of the masters 7 to 25.
+	static Game ToMapWith22Medals()
 	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
+		const string mermaid = "{\"id\":2,\"master_medal_id\":2,\"level\":3,\"exp\":90,";
+		string rest = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "player.json")).Single(l => l.Contains(mermaid)).Trim().TrimEnd(',').Substring(mermaid.Length);
+		return WorldMapTestsPath.ToMapWithPlayer("\"medals\": [", "\"medals\": [" + string.Concat(Enumerable.Range(4, 19).Select(i =>
+			"{\"id\":" + i + ",\"master_medal_id\":" + (i + 3) + ",\"level\":1,\"exp\":0," + rest + ",")));
+	}
+
+	[Fact]
+	public void MedalJ1ListShowsOwnMedalsByLevelAndPages()
+	{
+		using (Game g = ToMapWith22Medals()) {
 			MedalListMain list = OpenList(g);
 			Assert.Contains("titleLabel: 所持数 22個", g.Screen);
 			Assert.Contains("sortLabel: (レベル)", g.Screen);
 			Assert.Equal(new[] { "Lv.5", "Lv.3", "Lv.2" }, Values(g).Take(3));
-			// two pages of 20: the right arrow only
+			// two pages of 20: the right arrow only, then the second page with the left arrow only
 			Assert.False(list.leftArrowButton.gameObject.activeSelf);
 			Assert.True(list.rightArrowButton.gameObject.activeSelf);
+			g.Do("tap MedalListMain.OnRightArrow");
+			g.Frames(30);
+			Assert.True(list.leftArrowButton.gameObject.activeSelf);
+			Assert.False(list.rightArrowButton.gameObject.activeSelf);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}

@@ -79,7 +79,7 @@ public class ResultTests
 			g.WaitFor<QuestSelect>();
 			Assert.True(g.RunUntil(() => !WebAPIProcess.GetInstance().IsBusy()), g.Log);
 			Assert.True(g.Requested("GET /api/users/user-1/mypages"));
-			Assert.Equal(24, AppData.GetInstance().userMedals.Count);	// 22 and the new 4 and 5
+			Assert.Equal(5, AppData.GetInstance().userMedals.Count);	// 3 and the new 4 and 5
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
