@@ -166,22 +166,28 @@ public class BattleTests
 		}
 	}
 
-	/// J4: a touch on an enemy (its unit's collider) focuses it.
+	/// J4: a touch on an enemy (its unit's collider) focuses it and shows the lock-on marker: the slime in the lane
+	/// behind the front one too.
 	[Fact]
 	public void BattleTapOnAnEnemyFocusesIt()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			Manager m = ToBattle(g, 3, 303);
-			// the enemy nearest the camera: the one a touch on its screen point reaches
-			SpineChara enemy = m.enemySpine.OrderBy(e => Camera.main.WorldToScreenPoint(e.transform.position).z).First();
+			SpineChara enemy = m.enemySpine.OrderBy(e => e.transform.position.z).Last();
 			Assert.False(enemy.isTarget);
-			Vector3 pos = Camera.main.WorldToScreenPoint(enemy.transform.position);
-			StandIn.QueueTouch(pos, TouchPhase.Began);
-			StandIn.QueueTouch(pos, TouchPhase.Ended);
-			g.Frames(3);
+			g.Do("hold " + Point(enemy.transform.position) + " 2");
+			g.Frames(6);
 			Assert.True(enemy.isTarget);
+			Assert.Contains("effect SPFXlc_enemy_lockon_target02(Clone)", g.Screen);
 			NoErrors();
 		}
+	}
+
+	/// A world point's place on the screen, as a touch action names it.
+	static string Point(Vector3 world)
+	{
+		Vector3 p = Camera.main.WorldToScreenPoint(world);
+		return FormattableString.Invariant($"{p.x:0.0},{p.y:0.0}");
 	}
 
 	/// J7: a tap on a medal whose gauge is not full does nothing; the orbs of its hits fill it and show the MAX
@@ -264,28 +270,23 @@ public class BattleTests
 		}
 	}
 
-	/// J5: a long press on a party member and a drag to another cell of the 3x3 grid moves it there.
+	/// J5: a long press on a party member and a drag to a cell of another lane of the 3x3 grid moves it there.
 	[Fact]
 	public void BattleLongPressAndDragMovesAUnitToAnotherCell()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			Manager m = ToBattle(g, 3, 303);
 			SpineChara mover = m.playerSpine[0];	// the front of the front column: cell (0, 0)
-			Vector3 from = Camera.main.WorldToScreenPoint(mover.transform.position);
-			Vector3 to = Camera.main.WorldToScreenPoint(new Vector3(-6.2f, -0.7f, -2f));	// the grid's cell (2, 0)
-			// the field is a few pixels wide on the stand-in's camera: the finger sweeps out past the drag threshold and back
-			StandIn.QueueTouch(from, TouchPhase.Began);
-			for (int i = 0; i < 6; i++) StandIn.QueueTouch(from, TouchPhase.Stationary);
-			StandIn.QueueTouch(from + new Vector3(0, 40, 0), TouchPhase.Moved);
-			StandIn.QueueTouch(to, TouchPhase.Moved);
-			StandIn.QueueTouch(to, TouchPhase.Ended);
+			g.Do("drag " + Point(mover.transform.position) + " " + Point(new Vector3(-6.2f, -0.7f, 4f)) + " 6");	// to the grid's cell (2, 1)
 			Assert.True(g.RunUntil(() => mover.GetComponents<Arrow>().Length > 0, 3));	// the held unit is marked
 			Assert.True(g.RunUntil(() => mover.GetComponents<CellMove>().Length > 0, 20), g.Log);
 			Assert.True(g.RunUntil(() => mover.GetComponents<CellMove>().Length == 0, 300), g.Log);
 			Assert.Equal(2, mover.vertical);
-			Assert.Equal(0, mover.horizontal);
-			Assert.Equal(new Vector3(-6.2f, 0, -3f), mover.vecBasePosition);
+			Assert.Equal(1, mover.horizontal);
+			Assert.Equal(new Vector3(-6.2f, 0, 3f), mover.vecBasePosition);
 			Assert.Equal(new[] { 1, 2 }, m.playerSpine.Skip(1).Select(p => p.horizontal));	// the others stay
+			// its unit walks to the cell's place
+			Assert.True(g.RunUntil(() => g.Screen.Contains("spine PLAYER0: -6.2,0.0,3.0"), 300), g.Screen);
 			NoErrors();
 		}
 	}

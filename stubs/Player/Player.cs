@@ -19,7 +19,7 @@ public static class Player
 	}
 
 	const string Usage = "usage: Player [--data DIR] [--api-url URL | --server] [--frames N] [--scene NAME] [--development] [--script FILE] [--at FRAME:ACTION]...\n"
-		+ "  ACTION: tap Type.Method[@PATH][ ARG[,ARG]...] | text VALUE | gui TEXT | key KEYCODE | drag X1,Y1 X2,Y2[ X3,Y3...][ HOLD] | hold X,Y FRAMES[ FINGERS] | screen";
+		+ "  ACTION: tap Type.Method[@PATH][ ARG[,ARG]...] | text VALUE | gui TEXT | key KEYCODE | drag X1,Y1 X2,Y2[ X3,Y3...][ HOLD] | hold X,Y FRAMES[ FINGERS] | pause | screen";
 
 	public static int Main(string[] args)
 	{
@@ -96,6 +96,9 @@ public static class Player
 		StandIn.SceneRoots["Main"] = "AppMain";
 		StandIn.SceneRoots["Battle"] = "Manager";
 		StandIn.SceneObjects["Battle"] = new[] { "UICamera", "DepthCamera" };
+		// the battle's main camera: above and in front of the field, looking down on it, so that its three lanes lie one
+		// above the other on the screen and its cells side by side
+		StandIn.SceneCameras["Battle"] = (new Vector3(0f, 12f, -22f), new Vector3(25f, 0f, 0f), 60f);
 		// scripts the battle adds to its units (a unit prefab holds none) and to its manager (Manager.goldItemView...)
 		StandIn.SceneOnlyScripts.UnionWith(new[] { "SpineChara", "Rapture", "UnitShake", "UnitPetrify", "HpGauge", "AtbGauge",
 			"GoldItemView", "Pause", "Speed", "InputManagerTerrain", "FormationBase", "DrawTerrainCellExtend", "AssetBGFile", "Resident", "MedalTapEffect" });
@@ -118,7 +121,7 @@ public static class Player
 		return new Scheduled { frame = int.Parse(s.Substring(0, k).Trim(), CultureInfo.InvariantCulture), action = s.Substring(k + 1).Trim() };
 	}
 
-	/// One action of a script (tap, text, gui, key, drag, hold, screen), as the start applies it.
+	/// One action of a script (tap, text, gui, key, drag, hold, pause, screen), as the start applies it.
 	public static void Apply(string action)
 	{
 		int k = action.IndexOf(' ');
@@ -154,6 +157,12 @@ public static class Player
 			StandIn.QueueTouch(Point(h[0]), TouchPhase.Ended, fingers);
 			break;
 		case "screen": Console.Write(ScreenText()); break;
+		case "pause":
+			// the app sent to the background and brought back, as a phone's home button does
+			StandIn.Log("pause");
+			StandIn.SendApplicationMessage("OnApplicationPause", true);
+			StandIn.SendApplicationMessage("OnApplicationPause", false);
+			break;
 		default: StandIn.Log("unknown action: " + action); break;
 		}
 	}
@@ -176,6 +185,12 @@ public static class Player
 			if (l.enabled && !string.IsNullOrEmpty(l.text)) sb.AppendLine("label " + StandIn.PathOf(l.transform) + ": " + OneLine(l.text));
 		foreach (UnityEngine.UI.Text t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
 			if (t.enabled && !string.IsNullOrEmpty(t.text)) sb.AppendLine("text " + StandIn.PathOf(t.transform) + ": " + OneLine(t.text));
+		foreach (UnityEngine.UI.Image i in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Image>())
+			if (i.enabled) sb.AppendLine("image " + StandIn.PathOf(i.transform));
+		foreach (SPFX.SPFXInstanceBase e in UnityEngine.Object.FindObjectsOfType<SPFX.SPFXInstanceBase>())
+			if (e.IsPlaying()) sb.AppendLine("effect " + StandIn.PathOf(e.transform));
+		foreach (SkeletonRenderer s in UnityEngine.Object.FindObjectsOfType<SkeletonRenderer>())
+			if (s.enabled) sb.AppendLine("spine " + StandIn.PathOf(s.transform) + ": " + string.Format(CultureInfo.InvariantCulture, "{0:0.0},{1:0.0},{2:0.0}", s.transform.position.x, s.transform.position.y, s.transform.position.z));
 		foreach (CommonButton b in UnityEngine.Object.FindObjectsOfType<CommonButton>())
 			if (b.behavior == CommonButton.Behavior.Disable) sb.AppendLine("button " + StandIn.PathOf(b.transform) + ": disabled");
 		foreach (CommonWindow w in UnityEngine.Object.FindObjectsOfType<CommonWindow>())

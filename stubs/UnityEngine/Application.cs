@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine): Application — paths, platform (Android), Quit, OpenURL (logged),
-// scene loading by name, and the log callbacks.
+// Stand-in for the Unity engine (UnityEngine): Application — paths, platform (Android), Quit (OnApplicationQuit to the
+// active scripts), OpenURL (logged), scene loading by name, and the log callbacks.
 using System.IO;
 
 namespace UnityEngine
@@ -21,13 +21,13 @@ namespace UnityEngine
 		}
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static string version = "1.0.0";
-		public static string bundleIdentifier = "com.example.game";
 		public static int targetFrameRate = 30;
 		public static string loadedLevelName { get { return StandIn.loadedLevelName; } }
 
 		public static void Quit()
 		{
 			StandIn.Log("quit");
+			StandIn.SendApplicationMessage("OnApplicationQuit");
 			PlayerPrefs.Save();
 			StandIn.QuitRequested = true;
 		}

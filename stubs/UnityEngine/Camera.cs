@@ -5,18 +5,12 @@ using System;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public int cullingMask = -1;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
 		public float aspect { get { return pixelWidth / (float)pixelHeight; } }
@@ -37,14 +31,20 @@ namespace UnityEngine
 				}
 				if (found != null) return found;
 				// every Unity scene has one: made on first use, pixel-perfect (1 unit = 1 screen pixel) at z = -10
-				GameObject cam = new GameObject("Main Camera");
-				cam.tag = "MainCamera";
-				cam.isPlaceholder = true;	// as the scene file holds it: GetComponent finds its image effects (MotionBlur...)
-				cam.transform.position = new Vector3(0f, 0f, -10f);
-				Camera made = cam.AddComponent<Camera>();
+				Camera made = Make(new Vector3(0f, 0f, -10f));
 				made.orthographicSize = Screen.height / 2f;
 				return made;
 			}
+		}
+
+		// a scene's main camera at that position
+		internal static Camera Make(Vector3 position)
+		{
+			GameObject cam = new GameObject("Main Camera");
+			cam.tag = "MainCamera";
+			cam.isPlaceholder = true;	// as the scene file holds it: GetComponent finds its image effects (MotionBlur...)
+			cam.transform.position = position;
+			return cam.AddComponent<Camera>();
 		}
 
 		// viewport (0..1) to a point in camera space at distance z in front of the camera
