@@ -8,11 +8,6 @@ public class AdManager : MonoBehaviour
 {
 	private static AdManager instance = null;
 
-	public bool isADGInterstitialReady = false;
-	public bool isUnityAdsReady = false;
-	/// <summary>The AdColony reward the next video is for (1 normal, 2/3 the quest bonus ads), 0 before InitAdColony.</summary>
-	public int adColonyRewardType = 0;
-
 	public static AdManager GetInstance()
 	{
 		if (instance == null) {
@@ -38,19 +33,16 @@ public class AdManager : MonoBehaviour
 
 	public void InitADGForInterstitial()
 	{
-		isADGInterstitialReady = true;
 		Debug.Log("AdManager: ADG interstitial set up");
 	}
 
 	public void InitUnityAds()
 	{
-		isUnityAdsReady = true;
 		Debug.Log("AdManager: Unity Ads set up");
 	}
 
 	public void InitAdColony(int rewardType)
 	{
-		adColonyRewardType = rewardType;
 		Debug.Log("AdManager: AdColony set up for reward type " + rewardType);
 	}
 }

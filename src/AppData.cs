@@ -12,7 +12,13 @@ public class SystemData
 	public int env;
 	public int currentVersion;
 	public int assetRevision;
-	public int masterRevision;
+	int revision;
+	/// <summary>Reset to 0 when the server has new master data: the masters loaded before are outdated then, and the
+	/// next check fetches them again.</summary>
+	public int masterRevision {
+		get { return revision; }
+		set { revision = value; if (value == 0) AppData.GetInstance().isMasterLoaded = false; }
+	}
 	public int adType;
 	public bool isForceUpdate;
 }
@@ -108,7 +114,7 @@ public class AppData
 	public Dictionary<long, MasterSkillOffsetData> masterSkillOffsets = new Dictionary<long, MasterSkillOffsetData>();
 	/// <summary>Index n holds level n (index 0 is a level 0, exp 0 entry).</summary>
 	public List<MasterUserLevelUpData> masterUserLevelUps = new List<MasterUserLevelUpData>();
-	/// <summary>Set by SetMasterData.</summary>
+	/// <summary>Set by SetMasterData; cleared when the master revision is reset.</summary>
 	public bool isMasterLoaded;
 
 	// The player's data

@@ -176,7 +176,8 @@ public class AssetTests
 		Assert.True(Crypt.Decrypt(opened, new MemoryStream(cipher), "pass-1"));
 		Assert.Equal(plain, opened.ToArray());
 		MemoryStream wrong = new MemoryStream();
-		Assert.False(Crypt.Decrypt(wrong, new MemoryStream(cipher), "pass-2") && wrong.ToArray().SequenceEqual(plain));
+		Crypt.Decrypt(wrong, new MemoryStream(cipher), "pass-2");
+		Assert.NotEqual(plain, wrong.ToArray());
 	}
 
 	[Fact]

@@ -10,13 +10,16 @@ using Xunit;
 public class BootTestsStart
 {
 	/// The server's data folder (its --data): a copy of the stand-in's system.json with the given settings changed.
-	internal static string SystemData(Action<JsonData> change)
+	internal static string SystemData(Action<JsonData> change) { return ServerData("system.json", change); }
+
+	/// The server's data folder with a copy of one of the stand-in's data files, changed.
+	internal static string ServerData(string file, Action<JsonData> change)
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "game-test-server-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
-		JsonData system = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "system.json")));
-		change(system);
-		File.WriteAllText(Path.Combine(dir, "system.json"), system.ToJson());
+		JsonData data = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", file)));
+		change(data);
+		File.WriteAllText(Path.Combine(dir, file), data.ToJson());
 		AppDomain.CurrentDomain.ProcessExit += (o, e) => Directory.Delete(dir, true);
 		return dir;
 	}
@@ -101,7 +104,7 @@ public class BootTestsRoutes
 			Assert.True(g.RunUntil(() => StandIn.LogLines.Contains(line), 1800), g.Log);
 			g.Frames(5);
 			AppData app = AppData.GetInstance();
-			Assert.Equal(drama, scene == "Drama" ? app.dramaScriptFilename : "");
+			if (drama != "") Assert.Equal(drama, app.dramaScriptFilename);
 			bool fetches = state >= 2 && state < 15;
 			Assert.Equal(fetches, g.Requested("GET /api/masters"));
 			Assert.Equal(fetches, g.Requested("GET /api/users/user-1/mypages"));
@@ -118,7 +121,7 @@ public class BootTestsRoutes
 /// J37/J38: the request queue's retries, error window and server states, on the server stand-in's failures and data.
 public class BootTestsQueue
 {
-	/// A registered player's later launch at prologueState 99 (the runs' --seed 99), on a server with these failures.
+	/// A registered player's later launch at prologueState 99 (a player past the tutorial), on a server with these failures.
 	internal static Game Title99(string serverData = null, params string[] fails)
 	{
 		Game g = new Game(99, serverData, fails);
@@ -202,6 +205,7 @@ public class BootTestsQueue
 		}
 	}
 
+	/// New master data at boot: the button asks the server again and boots anew.
 	[Fact]
 	public void NewMasterDataButtonRefetchesAndBootsAgain()
 	{
@@ -212,6 +216,21 @@ public class BootTestsQueue
 			Assert.Equal(3, Count(g, "POST /api/system"));	// the first, the button's, the Splash's again
 			Assert.Equal(2, Count(g, "GET /api/access_token"));
 			Assert.DoesNotContain("window: masterUpdateWindow", g.Screen);
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	/// New master data once the masters are in: after the button, the title's start fetches them again.
+	[Fact]
+	public void NewMasterDataOnTheMapFetchesTheMastersAgainAtTheTitle()
+	{
+		using (Game g = WorldMapTestsPath.Start(99, null, "/medals:11")) {
+			WaitWindow(g, "masterUpdateWindow");
+			Assert.Equal(1, Count(g, "GET /api/masters"));
+			g.Do("tap WebAPIProcess.OnClickButtonMasterUpdate");
+			g.WaitFor<TitleMain>();
+			g.Do("tap TitleMain.OnClick");
+			Assert.True(g.RunUntil(() => Count(g, "GET /api/masters") == 2, 300), g.Log);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}

@@ -67,8 +67,10 @@ public class MedalTests
 		}
 	}
 
+	/// The sort is kept in the backup that the battle writes when the app goes to the background, and comes back at
+	/// the next launch.
 	[Fact]
-	public void MedalJ3SortByAgilityDescending()
+	public void MedalJ3SortByAgilityDescendingKeptByTheBackup()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			OpenList(g);
@@ -83,6 +85,14 @@ public class MedalTests
 			Assert.Equal(ConstData.SortType.Agility, AppData.GetInstance().backupData.sortType);
 			Assert.Equal(Color.yellow, sort.sortObjArray[9].transform.Find("Label").GetComponent<UILabel>().color);
 			Assert.False(sort.mainWindow.isOpen);
+			g.Do("tap MedalListMain.OnClickBack");
+			g.WaitFor<WorldMap>();
+			BattleTests.ToBattle(g, 3, 303);
+			g.Do("pause");
+			Assert.True(File.Exists(Path.Combine(g.DataDir, ConstData.BACKUP_FILE_NAME)));
+			WorldMapTestsPath.Enter(g.Restart().Boot()).WaitFor<WorldMap>();
+			OpenList(g);
+			Assert.Contains("sortLabel: (すばやさ)", g.Screen);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}

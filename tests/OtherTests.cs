@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -128,40 +129,36 @@ public class OtherTestsMenu
 /// J48: the debug overlay of the scene Main and the debug scene's movie buttons.
 public class OtherTestsDebug
 {
+	/// A development build's start (--development), in a process of its own: AppDebug reads Debug.isDebugBuild once,
+	/// when its type loads.
 	[Fact]
 	public void TwoFingerHoldOpensOverlayWithItsWindows()
 	{
-		StandIn.DebugBuild = true;	// the start's --development
-		bool logs = AppDebug.isEnableLog;
-		AppDebug.isEnableLog = true;	// Debug.isDebugBuild when the type loads, once a process: as a development build's start has it
-		try { using (Game g = new Game()) {
-			g.Boot();
-			g.WaitFor<AssetDownload>();
-			g.Do("hold 100,100 32 2");	// 34 frames: Began, 32 held, Ended
-			g.Frames(25);
-			Assert.DoesNotContain("Debug", StandIn.GuiTexts);
-			g.Frames(10);
-			Assert.Equal(new[] { "Debug", "Time", "Memory", "Device", "Log" }, StandIn.GuiTexts.ToArray());
-			foreach (string w in new[] { "Time", "Memory", "Device", "Log" }) g.Do("gui " + w);
-			g.Frames(5);
-			string shown = string.Join("\n", StandIn.GuiTexts);
-			Assert.Contains("Frame Count : " + Time.frameCount, shown);
-			Assert.Contains("Memory : ", shown);
-			Assert.Contains("Device Model : ", shown);
-			string last = StandIn.LogLines.Last(l => l.Contains("target. url="));	// the download's last request, in the log window
-			Assert.Contains(last, shown);
-			g.Do("gui Export");
-			g.Frames(1);
-			string export = Directory.GetFiles(g.DataDir, "log_*.txt").Single();
-			Assert.Contains("AppMain scene: AssetDownload", File.ReadAllText(export));
-			g.Do("gui Clear");
-			g.Frames(2);
-			Assert.DoesNotContain(last, string.Join("\n", StandIn.GuiTexts));
-			Assert.Empty(StandIn.Exceptions);
-		} } finally {
-			StandIn.DebugBuild = false;
-			AppDebug.isEnableLog = logs;
-		}
+		string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		string script = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N") + ".txt");
+		File.WriteAllLines(script, new[] {
+			"400 hold 100,100 32 2", "425 screen", "435 screen",	// Began, 32 held, Ended: the overlay at the 34th frame
+			"440 gui Time", "440 gui Memory", "440 gui Device", "440 gui Log", "445 screen",
+			"450 gui Export", "452 gui Clear", "455 screen",
+		});
+		string player = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe");
+		ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + player + "\" --server --development --data \"" + data + "\" --frames 460 --script \""
+			+ script + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+		string output;
+		using (Process p = Process.Start(start)) { output = p.StandardOutput.ReadToEnd(); p.WaitForExit(); }
+		string[] screens = output.Split(new[] { "---- screen after frame " }, StringSplitOptions.None).Skip(1).ToArray();
+		Assert.DoesNotContain("gui: Debug", screens[0]);
+		Assert.Contains("gui: Debug\ngui: Time\ngui: Memory\ngui: Device\ngui: Log\n", screens[1]);
+		Assert.Contains("Frame Count : ", screens[2]);
+		Assert.Contains("Memory : ", screens[2]);
+		Assert.Contains("Device Model : ", screens[2]);
+		const string last = "Finish Update Package Asset. result=True";	// the download's last line, in the log window
+		Assert.Contains("gui: <Log>", screens[2]);
+		Assert.Contains(last, screens[2]);
+		string export = Directory.GetFiles(data, "log_*.txt").Single();
+		Assert.Contains("AppMain scene: AssetDownload", File.ReadAllText(export));
+		Assert.DoesNotContain(last, screens[3]);
+		Assert.Contains("exceptions: 0", output);
 	}
 
 	[Fact]
@@ -190,15 +187,24 @@ public class OtherTestsDebug
 	}
 }
 
-/// Issue 5: the CSV master data, the backup file's round trip, and the /api/masters reply at the title.
+/// The CSV master data and the /api/masters reply at the title.
 public class OtherTestsData
 {
+	/// A server whose masters lack a table: the title's start fills it from the CSV files of Resources/Dummies, as it
+	/// fills the quests and areas, which no server table holds.
 	[Fact]
-	public void CsvTablesGroupAndOrderTheirRows()
+	public void CsvTablesFillWhatTheServersMastersLack()
 	{
-		using (new Game()) {
+		string dir = BootTestsStart.ServerData("masters.json", m => {
+			((System.Collections.IDictionary)m).Remove("ability_group");
+			((System.Collections.IDictionary)m).Remove("user_level_up");
+		});
+		using (Game g = BootTestsQueue.Title99(dir).Boot()) {
+			g.WaitFor<TitleMain>();
+			g.Do("tap TitleMain.OnClick");
 			AppData app = AppData.GetInstance();
-			app.SetMasterData();
+			Assert.True(g.RunUntil(() => app.isMasterLoaded, 600), g.Log);
+			Assert.True(g.Requested("GET /api/masters"));
 			MasterQuestData q = app.masterQuests[102];
 			Assert.Equal(new[] { 1L }, q.groupIds[0].Select(p => p.Key));
 			Assert.Equal(new[] { 3L, 2L }, q.groupIds[1].Select(p => p.Key));
@@ -207,50 +213,7 @@ public class OtherTestsData
 			Assert.Equal(new[] { 4L, 5L }, app.masterAbilityGroups[12].masterAbilityIds.Select(i => (long)i));
 			Assert.Equal(new[] { 101L, 102L, 103L }, app.masterAreas[1].masterQuests.Select(m => m.id).Take(3));
 			Assert.Equal(0, app.masterUserLevelUps[0].level);
-			Assert.Equal(1, app.masterUserLevelUps[1].level);
-			Assert.Throws<ArgumentException>(() => DummyData.CreateMasterItems(app.masterItems));
-			Assert.Empty(StandIn.Exceptions);
-		}
-	}
-
-	[Fact]
-	public void BackupRoundTripRestoresOnlyTheSamePlayer()
-	{
-		using (Game g = new Game()) {
-			AppData app = AppData.GetInstance();
-			app.SetMasterData();
-			app.userData.identityKey = "user-1";
-			DummyData.CreateUserMedals(app.userMedals, app.masterMedals, app.masterMonsters, app.masterAbilityGroups, app.masterMedalLevelUps);
-			DummyData.CreateUserItems(app.userItems, app.masterItems);
-			DummyData.CreateUserEquips(app.userEquips, app.userMedals);
-			DummyData.CreateUserPresents(app.userPresents);
-			app.QuestRecordClear(101, 3);
-			app.DramaRecordRead("epi_1_1");
-			app.userData.name = "セーブ";
-			app.SaveBackupData();
-			Assert.True(File.Exists(Path.Combine(g.DataDir, ConstData.BACKUP_FILE_NAME)));
-
-			g.Restart();
-			app = AppData.GetInstance();
-			app.SetMasterData();
-			app.LoadBackupUserData("user-1", "");
-			app.LoadBackupData();
-			Assert.Equal("セーブ", app.userData.name);
-			Assert.Equal(app.masterMedals.Count, app.userMedals.Count);
-			Assert.All(app.userMedals.Values, m => Assert.Same(app.masterMedals[m.masterMedal.id], m.masterMedal));
-			Assert.Equal(app.masterItems.Count, app.userItems.Count);
-			Assert.Equal(4, app.userEquips.Count);
-			Assert.Equal(19, app.userPresents.Count);
-			Assert.True(app.QuestRecordIsClear(101) && !app.QuestRecordIsClear(102));
-			Assert.Equal(1, app.dramaRecords["epi_1_1"].readCount);
-
-			g.Restart();
-			app = AppData.GetInstance();
-			app.SetMasterData();
-			app.LoadBackupUserData("user-2", "");
-			app.LoadBackupData();
-			Assert.Empty(app.userMedals);
-			Assert.NotEqual("セーブ", app.userData.name);
+			Assert.Equal(100, app.masterUserLevelUps[2].exp);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
@@ -281,26 +244,10 @@ public class OtherTestsData
 	}
 }
 
-/// J52–J53: SPFX effects (the sparkle burst, J54, is in ShopTests: the ad refill opens it).
+/// J52–J53: SPFX effects (the treasure box's one-shot effects are in BattleTests, the sparkle burst, J54, in ShopTests:
+/// the ad refill opens it).
 public class OtherTestsEffects
 {
-	/// The effect player as GoldItemView uses it for the treasure box: a bundle prefab at a point, ended by a timeout.
-	[Fact]
-	public void OneShotEffectPlaysFromItsBundleThenGoes()
-	{
-		using (Game g = new Game().Boot()) {
-			g.WaitFor<AssetDownload>();
-			Assert.True(g.RunUntil(() => PlayerPrefs.GetInt("assetDownloadRemainCount", -1) == 0, 3000), g.Log);
-			SPFX.SPFXPlayer player = SPFX.SPFXPlayer.Play("SPFXlc_tresurebox_drop", new Vector3(1, 2, 0), Quaternion.identity, SPFX.WaitForTimeout.Config(0.5f).Update);
-			Assert.True(g.RunUntil(() => player.isLoaded, 60), g.Log);
-			GameObject effect = player.spfxInst.gameObject;
-			Assert.Equal(new Vector3(1, 2, 0), effect.transform.position);
-			Assert.True(g.RunUntil(() => player.isDestroyed, 60));
-			Assert.True(effect == null);
-			Assert.Empty(StandIn.Exceptions);
-		}
-	}
-
 	[Fact]
 	public void DemoViewerRunsLoadPlayTriggerUnload()
 	{

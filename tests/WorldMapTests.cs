@@ -11,10 +11,10 @@ public static class WorldMapTestsPath
 	/// title tap → asset download → its Next button. Ends on the screen the game routes to.
 	public static Game Start(int state) { return Start(state, null); }
 
-	/// The same with the server stand-in on a data folder of its own (its --data DIR).
-	public static Game Start(int state, string serverData)
+	/// The same with the server stand-in on a data folder of its own (its --data DIR) and failures (its --fail).
+	public static Game Start(int state, string serverData, params string[] fails)
 	{
-		Game g = new Game(state, serverData);
+		Game g = new Game(state, serverData, fails);
 		PlayerPrefs.SetString("identityKey", "user-1");
 		PlayerPrefs.Save();
 		return Enter(g.Boot());
@@ -73,7 +73,7 @@ public static class WorldMapTestsPath
 		return t;
 	}
 
-	public static GameObject Area(long id) { return Game.Find<WorldMap>().transform.Find("objAreas/" + id).gameObject; }
+	public static GameObject Area(long id) { return Child(Game.Find<WorldMap>(), "objAreas/" + id).gameObject; }
 
 	public static QuestSelect ToQuests(Game g, long areaId)
 	{

@@ -320,9 +320,10 @@ namespace AssetLoader
         /// <value><c>true</c> if this instance is ready; otherwise, <c>false</c>.</value>
         public bool isReady {
             get {
-                // Ready once Caching is ready and enabled and Start has run.
-                return true == Caching.ready
-                    && true == Caching.enabled
+                // This reports ready only while both Caching.ready and Caching.enabled are false
+                // and Start has run.
+                return false == Caching.ready
+                    && false == Caching.enabled
                     && true == this._is_initialize;
             }
         }

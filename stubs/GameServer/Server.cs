@@ -18,10 +18,7 @@ namespace GameServer
 	{
 		/// <summary>Each request received so far, in order, as "METHOD /path" (a copy).</summary>
 		public List<string> Requests { get { lock (sync) return new List<string>(requests); } }
-		/// <summary>The JSON body of the last request per path (a copy).</summary>
-		public Dictionary<string, string> LastBodies { get { lock (sync) return new Dictionary<string, string>(lastBodies); } }
 		public string Url { get; private set; }
-		public int Port { get; private set; }
 		/// <summary>Print one line per request to stdout.</summary>
 		public bool Log = true;
 
@@ -62,7 +59,6 @@ namespace GameServer
 				port = ((IPEndPoint)probe.LocalEndpoint).Port;
 				probe.Stop();
 			}
-			Port = port;
 			Url = "http://127.0.0.1:" + port;
 			listener = new HttpListener();
 			listener.Prefixes.Add(Url + "/");

@@ -107,12 +107,10 @@ public class TweenPosition : UITweener
 {
 	public Vector3 from;
 	public Vector3 to;
-	public bool worldSpace = false;
-
 	public Vector3 value
 	{
-		get { return worldSpace ? transform.position : transform.localPosition; }
-		set { if (worldSpace) transform.position = value; else transform.localPosition = value; }
+		get { return transform.localPosition; }
+		set { transform.localPosition = value; }
 	}
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = from + (to - from) * factor; }

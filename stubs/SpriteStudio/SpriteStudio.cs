@@ -22,7 +22,6 @@ public class Script_SpriteStudio_PartsRoot : MonoBehaviour
 
 	// How many times an animation plays; 0 loops for ever.
 	public int PlayTimes = 1;
-	public int AnimationNo;
 	public Library_SpriteStudio.FunctionCallBackPlayEnd FunctionPlayEnd;
 
 	bool playing;
@@ -31,7 +30,6 @@ public class Script_SpriteStudio_PartsRoot : MonoBehaviour
 
 	public bool AnimationPlay(int No = -1, int TimesPlay = -1, int FrameInitial = -1, float RateTime = 0.0f, PlayStyle KindStylePlay = PlayStyle.NO_CHANGE, string LabelStart = "", int FrameOffsetStart = int.MinValue, string LabelEnd = "", int FrameOffsetEnd = int.MaxValue)
 	{
-		if (No >= 0) AnimationNo = No;
 		if (TimesPlay >= 0) PlayTimes = TimesPlay;
 		frame = FrameInitial > 0 ? FrameInitial : 0;
 		played = 0;

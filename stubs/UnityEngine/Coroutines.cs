@@ -40,7 +40,5 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public bool allowSceneActivation { get; set; }
-		public AsyncOperation() { allowSceneActivation = true; }
 	}
 }

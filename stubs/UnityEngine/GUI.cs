@@ -10,7 +10,6 @@ namespace UnityEngine
 	public class GUIContent
 	{
 		public string text = "";
-		public string tooltip = "";
 		public GUIContent() { }
 		public GUIContent(string text) { this.text = text ?? ""; }
 	}
@@ -26,7 +25,6 @@ namespace UnityEngine
 		public TextAnchor alignment;
 		public bool wordWrap;
 		public int fontSize;
-		public bool richText = true;
 		public GUIStyleState normal = new GUIStyleState();
 		public string name = "";
 		public GUIStyle() { }
@@ -35,7 +33,6 @@ namespace UnityEngine
 			alignment = other.alignment;
 			wordWrap = other.wordWrap;
 			fontSize = other.fontSize;
-			richText = other.richText;
 			normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
 			name = other.name;
 		}
@@ -56,7 +53,6 @@ namespace UnityEngine
 		public GUIStyle button = new GUIStyle { name = "button" };
 		public GUIStyle label = new GUIStyle { name = "label" };
 		public GUIStyle window = new GUIStyle { name = "window" };
-		public GUIStyle textField = new GUIStyle { name = "textfield" };
 		public GUIStyle horizontalScrollbar = new GUIStyle { name = "horizontalscrollbar" };
 		public GUIStyle verticalScrollbar = new GUIStyle { name = "verticalscrollbar" };
 	}
@@ -73,10 +69,8 @@ namespace UnityEngine
 		public delegate void WindowFunction(int id);
 
 		static GUISkin skinValue;
-		public static GUISkin skin { get { return skinValue ?? (skinValue = new GUISkin()); } set { skinValue = value; } }
+		public static GUISkin skin { get { return skinValue ?? (skinValue = new GUISkin()); } }
 		public static Color color = Color.white;
-		public static Color backgroundColor = Color.white;
-		public static Color contentColor = Color.white;
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 		public static bool enabled = true;
 

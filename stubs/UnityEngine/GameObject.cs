@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): GameObject — components, active state, tags, layers, Find, SendMessage,
-// and the placeholder rules for prefabs that have no file (see DESIGN.md).
+// and the placeholder rules for prefabs that have no file: GetComponent of a component a placeholder lacks adds it, as
+// the prefab would have held it, and a component added to a placeholder gets each serialized reference filled with a
+// new placeholder child of that type (no type twice along one chain); arrays and lists stay empty, strings empty.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -195,14 +197,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			if (!activeInHierarchy) return;
-			SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in transformCache.children.ToArray())
-				child.owner.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-		}
-
 		// ---- find ----
 		public static GameObject Find(string name)
 		{

@@ -170,7 +170,6 @@ namespace UnityEngine
 				}
 				return m_Materials;
 			}
-			set { m_Materials = value; m_Instanced = true; }
 		}
 
 		internal override void ResetForClone()

@@ -10,11 +10,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -38,10 +33,9 @@ namespace UnityEngine
 		internal static void SetTouch(Vector3 pos, TouchPhase phase, int fingerCount = 1)
 		{
 			fingers = fingerCount;
-			Vector3 last = mousePos;
 			mousePos = pos;
 			touching = true;
-			current = new Touch { fingerId = 0, position = pos, deltaPosition = phase == TouchPhase.Began ? Vector2.zero : (Vector2)(pos - last), deltaTime = StandIn.FrameTime, tapCount = 1, phase = phase };
+			current = new Touch { phase = phase };
 			down = phase == TouchPhase.Began;
 			up = phase == TouchPhase.Ended || phase == TouchPhase.Canceled;
 			held = !up;
@@ -55,9 +49,7 @@ namespace UnityEngine
 		public static Touch GetTouch(int index)
 		{
 			if (!touching || index < 0 || index >= fingers) throw new System.ArgumentException("Index out of bounds.");
-			Touch t = current;
-			t.fingerId = index;
-			return t;
+			return current;
 		}
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 	}

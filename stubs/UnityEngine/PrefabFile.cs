@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): what a prefab holds beyond its placeholder (DESIGN.md), read from the
+// Stand-in for the Unity engine (UnityEngine): what a prefab holds beyond its placeholder (GameObject.cs), read from the
 // project's prefab files (src/Resources/<path>.prefab) and from a bundle whose asset is a prefab. Not Unity's format:
 // JSON, { "Script": { "field": value, ... }, "child/path": { "Script": ... }, "active": false, ... }, each script got
 // (or added) on the prefab's root or that child, "active" its object's own active flag. A value for an object field

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Resources (reads StandIn.ResourcesPath/<path>.<txt|csv|json|xml|bytes>;
-// anything else is a placeholder asset, see DESIGN.md, with what <path>.prefab holds) and TextAsset.
+// anything else is a placeholder asset, see GameObject.cs, with what <path>.prefab holds) and TextAsset.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -11,6 +11,6 @@ namespace UnityEngine
 		public static int frameCount { get { return StandIn.frameCount; } }
 		public static float realtimeSinceStartup { get { return (float)StandIn.unscaledTime; } }
 		public static float timeSinceLevelLoad { get { return (float)(StandIn.time - StandIn.levelLoadTime); } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedDeltaTime { get; } = 0.02f;
 	}
 }

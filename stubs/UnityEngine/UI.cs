@@ -60,7 +60,7 @@ namespace UnityEngine.UI
 	{
 		public class ButtonClickedEvent : UnityEvent {}
 
-		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 	}
 
 	public class Shadow : MonoBehaviour

@@ -16,7 +16,6 @@ public class iTween : MonoBehaviour
 	float time = 1f, delay, delayLeft, elapsed;
 	bool isLocal, started, paused, stopped, reverse;
 	public LoopType loopType;
-	public EaseType easeType;
 	Vector3 from, to;
 	bool[] axes = new bool[3];
 	int shakeFrame;
@@ -71,7 +70,6 @@ public class iTween : MonoBehaviour
 		tween.delay = tween.delayLeft = Float(args, "delay", 0f);
 		tween.isLocal = kind == Kind.Scale || Bool(args, "islocal");
 		if (args.ContainsKey("looptype")) tween.loopType = (LoopType)args["looptype"];
-		if (args.ContainsKey("easetype")) tween.easeType = (EaseType)args["easetype"];
 		string[] names = { "x", "y", "z" };
 		for (int i = 0; i < 3; i++)
 		{
