@@ -112,6 +112,11 @@ public class ResultTests
 			for (int i = 0; i < 4 && State(r) != "NewFormation"; i++) Next(g, 90);
 			Assert.Equal("NewFormation", State(r));
 			Assert.Contains("新しい陣形「守りの陣」が", Game.Find<NewFormationWindow>().description.text);
+			// the server kept the exp: the medals fetched after the screen have the levels it showed
+			int sent = g.Server.Requests.Count;
+			Leave(g);
+			Assert.True(g.RunUntil(() => g.Server.Requests.Skip(sent).Contains("GET /api/users/user-1/medals") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
+			Assert.Equal(new[] { 5, 4, 3 }, new long[] { 1, 2, 3 }.Select(id => AppData.GetInstance().userMedals[id].level));
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}

@@ -127,8 +127,8 @@ public class ShopTests
 			Idle(g);
 			Assert.Equal(3, app.userPresents.Count);
 			Assert.Equal("スタミナ回復薬 ×1", Label(w, "scrollView/1/Subject").text);
-			// 30 days from the present's date (2016/04/01 in the server's data)
-			Assert.Equal("受け取り期限のこり" + (30 - (DateTime.Now - new DateTime(2016, 4, 1, 12, 0, 0)).Days) + "日", Label(w, "scrollView/1/Expire").text);
+			// 30 days from the present's date (2099/04/01 in the server's data), days still left
+			Assert.Equal("受け取り期限のこり" + (30 - (DateTime.Now - new DateTime(2099, 4, 1, 12, 0, 0)).Days) + "日", Label(w, "scrollView/1/Expire").text);
 			g.Do("tap PresentWindow.OnClickScrollItem scrollView/1");
 			Idle(g);
 			Assert.True(g.Server.LastBody("/api/users/user-1/present_boxes").ContainsKey("present_box_ids"));
@@ -182,6 +182,7 @@ public class ShopTests
 			g.Frames(2);
 			Assert.Equal("1", g.Server.LastBody("/api/users/user-1/items/use")["item_id"].ToString());
 			Assert.Equal(2, app.userItems[1].amount);
+			Assert.Equal(30, app.userData.stamina);	// 20/30 refilled, as the potion's master says
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}

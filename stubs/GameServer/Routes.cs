@@ -215,7 +215,9 @@ namespace GameServer
 				return UserAndItems(m);
 			});
 			On("POST", U + "/items/use", (m, b) => {
+				// a recovery item (master type 1, スタミナを全回復する) fills the stamina
 				AddItem(Id(b["item_id"]), -1);
+				if (Int(Entry(masters["item"], Id(b["item_id"]))["type"]) == 1) player["user"]["stamina"] = Int(player["user"]["stamina_max"]);
 				return UserAndItems(m);
 			});
 			On("GET", U + "/formations", (m, b) => Clone(player["formations"]));
@@ -512,7 +514,8 @@ namespace GameServer
 			return ids;
 		}
 
-		/// <summary>The quest success: the player gains the reported exp, gold, items and medals (GiveMedal) and the quest
+		/// <summary>The quest success: the player gains the reported exp, gold, items and medals (GiveMedal), each party medal
+		/// the exp (AddMedalExp) and the quest
 		/// its record. The reply echoes what the client sent, with "areaId"/"questId" from the URL (camelCase, as
 		/// BattleResult reads them), the medals given, the formations the quest teaches and the areas.</summary>
 		JsonData BattleSuccess(long areaId, long questId, JsonData body)
@@ -533,6 +536,7 @@ namespace GameServer
 			}
 			JsonData user = player["user"];
 			user["exp"] = Int(user["exp"]) + Int(r["exp"]);
+			foreach (long id in Ids(r["user_medal_ids"])) AddMedalExp(Entry(player["medals"], id), Int(r["exp"]));
 			user["gold"] = Int(user["gold"]) + Int(r["gold"]);
 			foreach (long id in Ids(r["item_ids"])) AddItem(id, 1);
 			JsonData medals = Arr();
@@ -548,6 +552,22 @@ namespace GameServer
 			r["formations"] = formations;
 			r["areas"] = Clone(world["areas"]);
 			return r;
+		}
+
+		/// <summary>The client's level maximum per rank (ConstData.RANK_LEVEL_MAX_TABLE).</summary>
+		static readonly int[] RankLevelMax = { 0, 25, 50, 75, 100, 130, 160 };
+
+		/// <summary>A party medal gains the battle's exp as the Result counts it: levels from the medal_level_up master while
+		/// the exp reaches the next level's, up to the rank's level maximum, where the exp stops at the next level's.</summary>
+		void AddMedalExp(JsonData medal, int add)
+		{
+			if (medal == null) return;
+			int max = RankLevelMax[Int(medal["rarity"])], level = Int(medal["level"]), exp = Int(medal["exp"]);
+			Func<int, int> levelExp = l => Int(Entry(masters["medal_level_up"], l, "level")["exp"]);
+			int gained = exp + add;
+			while (level < max && gained >= levelExp(level + 1)) level++;
+			medal["level"] = level;
+			medal["exp"] = level >= max ? Math.Min(gained, Math.Max(exp, levelExp(level + 1))) : gained;
 		}
 
 		static string Page(string title)
