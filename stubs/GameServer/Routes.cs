@@ -224,7 +224,7 @@ namespace GameServer
 			On("GET", U + "/present_boxes", (m, b) => Clone(player["presents"]));
 			On("POST", U + "/present_boxes", (m, b) => {
 				// the presents named leave the box for the player's data; "items"/"medals" are left out of the
-				// reply: the client applies the presents itself (webapi.md I9)
+				// reply: the client applies the presents itself
 				JsonData kept = Arr();
 				List<long> ids = Has(b, "present_box_ids") ? Ids(b["present_box_ids"]) : new List<long>();
 				foreach (JsonData present in player["presents"])
@@ -515,9 +515,9 @@ namespace GameServer
 		}
 
 		/// <summary>The quest success: the player gains the reported exp, gold, items and medals (GiveMedal), each party medal
-		/// the exp (AddMedalExp) and the quest
-		/// its record. The reply echoes what the client sent, with "areaId"/"questId" from the URL (camelCase, as
-		/// BattleResult reads them), the medals given, the formations the quest teaches and the areas.</summary>
+		/// the exp (AddMedalExp) and the quest its record. The reply echoes what the client sent, with "areaId"/"questId"
+		/// from the URL (camelCase, as BattleResult reads them), the medals given, the formations the quest teaches and the
+		/// areas.</summary>
 		JsonData BattleSuccess(long areaId, long questId, JsonData body)
 		{
 			JsonData quest = Quest(areaId, questId);
