@@ -1,51 +1,36 @@
 using System.Collections.Generic;
+using AssetLoader;
 using UnityEngine;
 
 /// <summary>
-/// Background music, sound effects and voices by file name. This build has no audio output: it
-/// keeps what is playing (the current BGM, the sound effects started from a clip) and the mute
-/// settings, and plays nothing.
+/// Background music, sound effects and voices by file name, played through AudioSource components on the
+/// manager's own object: the music loops and fades in and out, a voice lowers the music while it plays, and
+/// each sound effect takes a source that is free. A clip comes through the asset loader when the caller says
+/// it is in the asset bundles, else from Resources, and is kept for the next time. The mute settings of the
+/// Other menu (kept in PlayerPrefs) mute the sources.
 /// </summary>
 public class SoundManager : MonoBehaviour
 {
-	/// <summary>A sound as the manager tracks it.</summary>
-	public class Sound
-	{
-		public string name;
-		/// <summary>Seconds; 0 here, as no audio file is read.</summary>
-		public float length;
-		public bool loop;
-		public bool isPlaying;
-
-		public Sound(string name)
-		{
-			this.name = name;
-		}
-	}
-
 	/// <summary>A loaded sound effect.</summary>
 	public class SEData
 	{
-		public string name;
-		public Sound clip;
-
-		public SEData(string name)
-		{
-			this.name = name;
-			clip = new Sound(name);
-		}
+		public AudioClip clip;
 	}
+
+	/// <summary>The music's volume while a voice plays.</summary>
+	const float DUCKING_VOLUME = 0.3f;
 
 	private static SoundManager instance = null;
 
-	/// <summary>The music playing now (name empty before the first PlayBGM).</summary>
-	public Sound currentBGM = new Sound(string.Empty);
-	public bool isMuteBGM = false;
-	public bool isMuteSE = false;
-	/// <summary>The last sound effect or voice asked for.</summary>
-	public string lastSE = string.Empty;
-
-	private readonly Dictionary<string, SEData> seTable = new Dictionary<string, SEData>();
+	/// <summary>The music's source.</summary>
+	public AudioSource currentBGM;
+	private AudioSource voice;
+	private readonly List<AudioSource> seSources = new List<AudioSource>();
+	private readonly Dictionary<string, AudioClip> clips = new Dictionary<string, AudioClip>();
+	/// <summary>The music asked for last (null after StopBGM): a clip that loads late plays only if still wanted.</summary>
+	private string bgmName;
+	/// <summary>The music's volume before ducking, the volume it fades to, and the seconds a whole fade takes.</summary>
+	private float level, levelTarget, fadeTime;
 
 	public static SoundManager GetInstance()
 	{
@@ -53,9 +38,11 @@ public class SoundManager : MonoBehaviour
 			GameObject obj = new GameObject("SoundManager");
 			DontDestroyOnLoad(obj);
 			instance = obj.AddComponent<SoundManager>();
+			instance.currentBGM = obj.AddComponent<AudioSource>();
+			instance.voice = obj.AddComponent<AudioSource>();
 			// The mute settings chosen in the Other menu (BackupData, kept in PlayerPrefs).
-			instance.isMuteBGM = PlayerPrefs.GetInt("muteBgm", 0) == 1;
-			instance.isMuteSE = PlayerPrefs.GetInt("muteSe", 0) == 1;
+			instance.currentBGM.mute = PlayerPrefs.GetInt("muteBgm", 0) == 1;
+			instance.voice.mute = PlayerPrefs.GetInt("muteSe", 0) == 1;
 		}
 		return instance;
 	}
@@ -73,71 +60,153 @@ public class SoundManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>Starts the music after fadeTime seconds of fade; fromAssetBundle names where the file lives.</summary>
+	void Update()
+	{
+		if (fadeTime > 0f) {
+			level = Mathf.MoveTowards(level, levelTarget, Time.unscaledDeltaTime / fadeTime);
+		}
+		ApplyLevel();
+	}
+
+	private void ApplyLevel()
+	{
+		currentBGM.volume = level * (voice.isPlaying ? DUCKING_VOLUME : 1f);
+		if (level <= 0f && levelTarget <= 0f) {
+			currentBGM.Stop();
+		}
+	}
+
+	private void FadeTo(float target, float time)
+	{
+		levelTarget = target;
+		fadeTime = time;
+		if (time <= 0f) {
+			level = target;
+		}
+		ApplyLevel();
+	}
+
+	/// <summary>Calls back with the clip of that name (null if there is none): through the asset loader when
+	/// fromAssetBundle is true (one the bundles lack is looked for in Resources), else from Resources.</summary>
+	private void LoadClip(string name, bool fromAssetBundle, System.Action<AudioClip> onLoaded)
+	{
+		AudioClip clip;
+		if (clips.TryGetValue(name, out clip) || !fromAssetBundle) {
+			onLoaded(clip ?? KeepClip(name, null));
+			return;
+		}
+		AssetLoadManager.Instance.LoadAssetBundle(name, typeof(AudioClip), true, (asset_name, asset) => onLoaded(KeepClip(name, asset as AudioClip)));
+	}
+
+	private AudioClip KeepClip(string name, AudioClip clip)
+	{
+		clips[name] = clip ?? Resources.Load<AudioClip>(name);
+		return clips[name];
+	}
+
+	private void Play(AudioSource source, AudioClip clip, bool loop)
+	{
+		if (clip == null) {
+			return;
+		}
+		source.Stop();
+		source.clip = clip;
+		source.loop = loop;
+		source.Play();
+	}
+
+	/// <summary>A sound effect source that is not playing, added when all are.</summary>
+	private AudioSource FreeSource()
+	{
+		AudioSource source = seSources.Find(s => !s.isPlaying);
+		if (source == null) {
+			source = gameObject.AddComponent<AudioSource>();
+			source.mute = voice.mute;
+			seSources.Add(source);
+		}
+		return source;
+	}
+
+	/// <summary>Starts the music over, looped, fading in over fadeTime seconds; fromAssetBundle names where the file lives.</summary>
 	public void PlayBGM(string name, float fadeTime = 0f, bool fromAssetBundle = false)
 	{
-		currentBGM = new Sound(name);
-		currentBGM.loop = true;
-		currentBGM.isPlaying = true;
+		bgmName = name;
+		LoadClip(name, fromAssetBundle, clip => {
+			if (bgmName == name && clip != null) {
+				level = 0f;
+				FadeTo(1f, fadeTime);
+				Play(currentBGM, clip, true);
+			}
+		});
 	}
 
+	/// <summary>Fades the music out over fadeTime seconds, then stops it.</summary>
 	public void StopBGM(float fadeTime)
 	{
-		currentBGM.isPlaying = false;
+		bgmName = null;
+		FadeTo(0f, fadeTime);
 	}
 
+	/// <summary>A sound effect from Resources, for a caller that needs its clip.</summary>
 	public SEData LoadSE(string name)
 	{
-		SEData se;
-		if (!seTable.TryGetValue(name, out se)) {
-			se = new SEData(name);
-			seTable[name] = se;
-		}
+		SEData se = new SEData();
+		LoadClip(name, false, clip => se.clip = clip);
 		return se;
 	}
 
 	public void PlaySE(string name, bool fromAssetBundle = false, bool loop = false)
 	{
-		lastSE = name;
+		LoadClip(name, fromAssetBundle, clip => Play(FreeSource(), clip, loop));
 	}
 
 	/// <summary>Plays a loaded clip until StopSE (the looping effects are played so).</summary>
-	public void PlaySE(Sound clip)
+	public void PlaySE(AudioClip clip)
 	{
-		lastSE = clip.name;
-		clip.isPlaying = true;
+		Play(FreeSource(), clip, true);
 	}
 
-	/// <summary>A sound effect or voice that lowers the music while it plays.</summary>
+	/// <summary>A voice (or a jingle) that lowers the music while it plays; isForce takes it through the asset
+	/// loader, as Drama asks for a downloaded script's voices.</summary>
 	public void PlaySeDucking(string name, bool isForce = false)
 	{
-		lastSE = name;
+		LoadClip(name, isForce, clip => Play(voice, clip, false));
 	}
 
-	public bool isPlaySE(Sound clip)
+	public bool isPlaySE(AudioClip clip)
 	{
-		return clip.isPlaying;
+		return seSources.Exists(s => s.clip == clip && s.isPlaying);
 	}
 
-	public void StopSE(Sound clip)
+	public void StopSE(AudioClip clip)
 	{
-		clip.isPlaying = false;
+		foreach (AudioSource source in seSources) {
+			if (source.clip == clip) {
+				source.Stop();
+			}
+		}
 	}
 
+	/// <summary>Stops every sound effect and the voice.</summary>
 	public void StopSE()
 	{
-		foreach (SEData se in seTable.Values) {
-			se.clip.isPlaying = false;
+		voice.Stop();
+		foreach (AudioSource source in seSources) {
+			source.Stop();
 		}
 	}
 
 	public void SetMuteBGM(bool mute)
 	{
-		isMuteBGM = mute;
+		currentBGM.mute = mute;
 	}
 
+	/// <summary>Mutes the sound effects and the voice.</summary>
 	public void SetMuteSE(bool mute)
 	{
-		isMuteSE = mute;
+		voice.mute = mute;
+		foreach (AudioSource source in seSources) {
+			source.mute = mute;
+		}
 	}
 }

@@ -326,7 +326,7 @@ public class BattleTests
 				return m.mainState == Manager.MainState.MainLoop;
 			}, 900), g.Log);
 			Assert.False(banner);
-			Assert.Equal("battle_boss", SoundManager.GetInstance().currentBGM.name);
+			Assert.Equal("battle_boss", SoundManager.GetInstance().currentBGM.clip.name);
 			SpineChara boss = m.enemySpine.Single(e => e.isBoss());
 			Assert.Equal(2.2f, boss.transform.localScale.x, 3);
 			Assert.Equal(1.6f, m.enemySpine.Single(e => !e.isBoss()).transform.localScale.x, 3);

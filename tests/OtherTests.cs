@@ -30,20 +30,27 @@ public class OtherTestsMenu
 			g.Frames(4);
 			Assert.Equal("設定", other.CaptionLabel.text);
 			Assert.True(other.settingObject.activeSelf);
-			Assert.True(SoundManager.GetInstance().isMuteBGM && SoundManager.GetInstance().isMuteSE);
+			AudioSource music = SoundManager.GetInstance().currentBGM;
+			Assert.True(music.mute && music.isPlaying && music.clip.name == "battle_rough01");	// the map's music, silenced
 			Assert.True(other.bgmNoButton.isDisable && !other.bgmYesButton.isDisable);
+			StandIn.LogLines.Clear();
+			g.Do("tap OtherMain.OnClickBack");
+			g.Frames(2);
+			g.Do("tap OtherMain.OnClickBack");
+			Assert.True(g.RunUntil(() => StandIn.LogLines.Any(l => l.StartsWith("audio: play emo_")), 300), g.Log);	// the login bonus's voice
+			Assert.All(StandIn.LogLines.Where(l => l.StartsWith("audio: play")), l => Assert.EndsWith("(muted)", l));	// and the map's music
 			Assert.Empty(StandIn.Exceptions);
 
 			g.Restart().Boot();
-			g.WaitFor<TitleMain>();
-			Assert.True(SoundManager.GetInstance().isMuteBGM && SoundManager.GetInstance().isMuteSE);
 			WorldMapTestsPath.Enter(g).WaitFor<WorldMap>();
+			Assert.Contains("audio: play 001_se_ui_go (muted)", StandIn.LogLines);	// the title's tap
+			Assert.Contains("audio: play battle_rough01 (muted)", StandIn.LogLines);
 			other = OpenOther(g);
 			Assert.True(other.bgmNoButton.isDisable && !other.bgmYesButton.isDisable);
 			Assert.True(other.seNoButton.isDisable && !other.seYesButton.isDisable);
 			g.Do("tap OtherMain.OnClickBgmYes");
 			g.Frames(2);
-			Assert.False(SoundManager.GetInstance().isMuteBGM);
+			Assert.False(SoundManager.GetInstance().currentBGM.mute);
 			Assert.Equal(0, PlayerPrefs.GetInt("muteBgm", -1));
 			Assert.Empty(StandIn.Exceptions);
 		}
