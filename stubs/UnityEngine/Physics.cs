@@ -11,14 +11,12 @@ namespace UnityEngine
 		public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
 		public Vector3 origin { get { return o; } }
 		public Vector3 direction { get { return d; } }
-		public Vector3 GetPoint(float distance) { return o + d * distance; }
 		public override string ToString() { return "Origin: " + o + ", Dir: " + d; }
 	}
 
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
 		public float distance { get; internal set; }
 	}
 
@@ -97,7 +95,7 @@ namespace UnityEngine
 					Collider col = c as Collider;
 					float d;
 					if (col == null || !col.enabled || !col.Intersect(ray, out d) || d > maxDistance) continue;
-					hits.Add(new RaycastHit { collider = col, distance = d, point = ray.GetPoint(d) });
+					hits.Add(new RaycastHit { collider = col, distance = d });
 				}
 			}
 			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
