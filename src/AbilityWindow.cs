@@ -390,9 +390,8 @@ public class AbilityWindow : MonoBehaviour
 							string sStr = skillArea [i] [iTemp].Substring (1, 1);
 
 							// Rows at 3 or beyond are drawn on Side1 and earlier rows on Side0.
-							// This test adds orginStr1 a second time, even though i already
-							// includes it.
-							if(i + int.Parse(orginStr1) < 3)
+							// i already includes the origin row offset.
+							if(i < 3)
 							{
 								currentSide = 0;
 							}else{
