@@ -26,6 +26,7 @@ public class AssetDownload : MonoBehaviour
 	public GameObject positionMarkerBaseObject;
 	private UISprite[] positionMarkerIconArray;
 	private int currentTextureIndex;
+	private Coroutine slideshowCoroutine;
 	public UITexture textureObject;
 	public Dictionary<string, Texture2D> assetDictionaryTextures = new Dictionary<string, Texture2D>();
 	public string[] assetLoadingTexturesArray;
@@ -116,9 +117,9 @@ public class AssetDownload : MonoBehaviour
 
 	public void UpdateTexturesNext()
 	{
-		// StopAllCoroutines also stops the slideshow timer, so manual paging restarts the 5-second
+		// Stopping the slideshow timer here means manual paging restarts the 5-second
 		// countdown; this relies on loading having already finished.
-		StopAllCoroutines();
+		if (slideshowCoroutine != null) { StopCoroutine(slideshowCoroutine); }
 		UISprite currentMarker = gameObject.transform.Find(string.Format("Position/PositionMarker/{0}", "marker" + currentTextureIndex)).GetComponent<UISprite>();
 		currentMarker.spriteName = "formationbutton_off";
 		//アセットアドレスリストを見て最後の要素になったら0に戻、なっていなければ次の要素に
@@ -138,12 +139,12 @@ public class AssetDownload : MonoBehaviour
 		textureObject.width = assetDictionaryTextures[assetLoadingTexturesArray[currentTextureIndex]].width;
 		textureObject.height = assetDictionaryTextures[assetLoadingTexturesArray[currentTextureIndex]].height;
 		textureObject.alpha = 1f;
-		StartCoroutine(UpdateTextures());
+		slideshowCoroutine = StartCoroutine(UpdateTextures());
 	}
 
 	public void UpdateTexturesPrev()
 	{
-		StopAllCoroutines();
+		if (slideshowCoroutine != null) { StopCoroutine(slideshowCoroutine); }
 		UISprite currentMarker = gameObject.transform.Find(string.Format("Position/PositionMarker/{0}", "marker" + currentTextureIndex)).GetComponent<UISprite>();
 		currentMarker.spriteName = "formationbutton_off";
 		//アセットアドレスリストを見て先頭の要素なら最後に、そうでなければ前の要素に
@@ -161,7 +162,7 @@ public class AssetDownload : MonoBehaviour
 		textureObject.width = assetDictionaryTextures[assetLoadingTexturesArray[currentTextureIndex]].width;
 		textureObject.height = assetDictionaryTextures[assetLoadingTexturesArray[currentTextureIndex]].height;
 		textureObject.alpha = 1f;
-		StartCoroutine(UpdateTextures());
+		slideshowCoroutine = StartCoroutine(UpdateTextures());
 	}
 
 	private IEnumerator UpdateTextures()
@@ -201,7 +202,7 @@ public class AssetDownload : MonoBehaviour
 		textureObject.mainTexture = assetDictionaryTextures[assetLoadingTexturesArray[currentTextureIndex]];
 		textureObject.width = assetDictionaryTextures[assetLoadingTexturesArray[currentTextureIndex]].width;
 		textureObject.height = assetDictionaryTextures[assetLoadingTexturesArray[currentTextureIndex]].height;
-		StartCoroutine(UpdateTextures());
+		slideshowCoroutine = StartCoroutine(UpdateTextures());
 	}
 
 	private IEnumerator CreateAssetDictionaryTextures()

@@ -52,6 +52,7 @@ namespace UnityEngine
 
 		// ---- coroutines ----
 		public Coroutine StartCoroutine(IEnumerator routine) { return StandIn.StartCoroutine(this, routine, null); }
+		public void StopCoroutine(Coroutine routine) { StandIn.StopCoroutines(this, co => co == routine); }
 		public void StopAllCoroutines() { StandIn.StopCoroutines(this, null); }
 
 		// ---- invoke ----
