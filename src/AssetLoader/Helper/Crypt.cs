@@ -135,10 +135,13 @@ namespace AssetLoader.Helper
 			MemoryStream memoryStream = new MemoryStream(decrypt_src);
 			CryptoStream cryptoStream = new CryptoStream(
 				memoryStream, decryptor, CryptoStreamMode.Read);
-			// A single Read call is relied on to return the whole plaintext; its return count is
-			// not checked.
-			cryptoStream.Read(decrypt_bytes,0, decrypt_bytes.Length);
-			dcd = Encoding.UTF8.GetString(decrypt_bytes);
+			// Read until the stream ends; only the bytes actually returned are decoded.
+			int read_len = 0;
+			int read_cnt;
+			while((read_cnt = cryptoStream.Read(decrypt_bytes, read_len, decrypt_bytes.Length - read_len)) > 0){
+				read_len += read_cnt;
+			}
+			dcd = Encoding.UTF8.GetString(decrypt_bytes, 0, read_len);
 			decrypt_cd = dcd;
 			return decrypt_cd;
 		}
@@ -156,8 +159,7 @@ namespace AssetLoader.Helper
 			rijndael.KeySize = 256;
 			rijndael.BlockSize = 256;
 			
-			// The result keeps the ciphertext length, so the caller gets the plaintext followed by
-			// zero bytes up to the padded size.
+			// Sized to the ciphertext length, then trimmed to the plaintext length after reading.
 			byte[] decrypt_bytes = new byte[decrypt_data.Length];
 			byte[] dec_key = Encoding.UTF8.GetBytes(prm_key);
 			byte[] dec_iv = Encoding.UTF8.GetBytes(prm_iv);
@@ -167,7 +169,12 @@ namespace AssetLoader.Helper
 			using(MemoryStream memoryStream = new MemoryStream(decrypt_data) ){
 				using(CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read)){
 
-					cryptoStream.Read(decrypt_bytes,0, decrypt_bytes.Length);
+					int read_len = 0;
+					int read_cnt;
+					while((read_cnt = cryptoStream.Read(decrypt_bytes, read_len, decrypt_bytes.Length - read_len)) > 0){
+						read_len += read_cnt;
+					}
+					Array.Resize(ref decrypt_bytes, read_len);
 
 					cryptoStream.Close();
 				}
