@@ -137,7 +137,9 @@ public class AttackEffect : BaseLoadEffect
                 {
                     if ((this.objDxEff != null) && (this.targetSpine != null))
                     {
+                        this.objDxEff.transform.SetScale( 1f, 1f, 1f);
                         this.objDxEff.transform.SetPos(this.targetSpine.transform.position.x, this.targetSpine.transform.position.y + this.offsetY, this.targetSpine.transform.position.z);
+                        this.spfxDxEff.Play();
                     }
                 };
             }
