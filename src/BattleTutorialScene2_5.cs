@@ -19,11 +19,10 @@ public class BattleTutorialScene2_5 : MonoBehaviour {
 		objWindow = GameObject.Instantiate (prefab) as GameObject;
 		objWindow.transform.SetParent (manager.uiCanvas2.transform, false);
 		
-		// These are read from the prefab, not the spawned window, so positions are set on the
-		// prefab asset.
-		imgCurcle = prefab.transform.FindChild ("TapCurcle").GetComponent<Image> ();
-		imgTap = prefab.transform.FindChild ("Tap").gameObject.GetComponent<Image> ();
-		imgHand = prefab.transform.FindChild ("Hand").gameObject.GetComponent<Image> ();
+		// These are read from the spawned window, so positions are set on the shown window.
+		imgCurcle = objWindow.transform.FindChild ("TapCurcle").GetComponent<Image> ();
+		imgTap = objWindow.transform.FindChild ("Tap").gameObject.GetComponent<Image> ();
+		imgHand = objWindow.transform.FindChild ("Hand").gameObject.GetComponent<Image> ();
 
 		Vector3 calcPos = manager.enemySpine [2].screenPos;
 		// The circle and tap mark sit 64 px above the enemy, and the hand sits 106 px below them,
