@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using Ionic.Zlib;
 
 public class CrossFade : MonoBehaviour
@@ -24,17 +25,23 @@ public class CrossFade : MonoBehaviour
 			return;
 		}
 		if (state == 1) {
-			// ReadPixels copies from the active render target into texture2D; Apply uploads the
-			// copy.
-			texture2D.ReadPixels (new Rect (0, 0, Screen.width, Screen.height), 0, 0); 
-			texture2D.Apply (); 
-			texture_sprite = Sprite.Create (texture2D, new Rect (0, 0, Screen.width, Screen.height), Vector2.zero);
-			var renderer = spriteObject.GetComponent<SpriteRenderer> ();
-			renderer.sprite = texture_sprite;
 			// State 2 matches no branch, so the capture happens once.
 			state = 2;
+			StartCoroutine (CaptureAtEndOfFrame ());
 			return;
 		}
+	}
+
+	private IEnumerator CaptureAtEndOfFrame ()
+	{
+		yield return new WaitForEndOfFrame ();
+		// ReadPixels copies from the active render target into texture2D; Apply uploads the
+		// copy.
+		texture2D.ReadPixels (new Rect (0, 0, Screen.width, Screen.height), 0, 0); 
+		texture2D.Apply (); 
+		texture_sprite = Sprite.Create (texture2D, new Rect (0, 0, Screen.width, Screen.height), Vector2.zero);
+		var renderer = spriteObject.GetComponent<SpriteRenderer> ();
+		renderer.sprite = texture_sprite;
 	}
 	
 	void Term ()
