@@ -517,9 +517,8 @@ public class Drama : MonoBehaviour
             }
             else
             {
-                // No mask is shown when no fade is running, even after a fade to black has
-                // finished.
-                this.fadeMask.color = Color.clear;
+                // When no fade is running, the mask keeps the colour the last fade ended on.
+                this.fadeMask.color = this.fadeNextColor;
             }
             if (this.shakeRunning)
             {
@@ -2131,8 +2130,12 @@ public class Drama : MonoBehaviour
 				}
 			}
 		}
+		while (this.isAssetLoading)
+		{
+			yield return new WaitForEndOfFrame();
+		}
 		// Script playback is enabled by Update only after every referenced asset has been
-		// requested, and Reset restores state just before playback.
+		// loaded, and Reset restores state just before playback.
 		this.isCompleteAssetLoad = true;
 		
 		WebAPIProcess.GetInstance().DisableLoadingView();
@@ -2340,9 +2343,11 @@ public class Drama : MonoBehaviour
 			picture.transform.localScale = new Vector3(scale, scale, 1f);
 			picture.name = id.ToString();
 
-			// The picture is added to the list again even when it already existed, so the same
-			// object can appear more than once.
-			pictures.Add(picture);
+			// The picture is added to the list only once.
+			if (!pictures.Contains(picture))
+			{
+				pictures.Add(picture);
+			}
 		}
 	}
 
