@@ -17,7 +17,7 @@ public class EvaluateStar : MonoBehaviour
 	[HideInInspector]
 	public bool isTween;
 
-	void Start()
+	void Awake()
 	{
 		on.gameObject.SetActive(false);
 	}
