@@ -174,6 +174,7 @@ public class FriendList : MonoBehaviour
             }
 
             posY -= offsetY;
+            i++;
         }
 
         // The 50 shown here is a fixed display maximum and is not checked against the count.
