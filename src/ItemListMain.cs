@@ -365,6 +365,7 @@ public class ItemListMain : MonoBehaviour
         {
             AppMain.GetInstance().RemoveEscape(OnClickUseCancel);
             useWindow.Hide();
+            ConsumptionItem(1);
         };
 
         WebAPIProcess.GetInstance().Begin(api);
