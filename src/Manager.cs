@@ -1127,6 +1127,8 @@ public class Manager : MonoBehaviour
             yield break;
         }
 
+        mainState = MainState.WhiteOutEnd;
+
         Victory victory = gameObject.GetComponent<Victory>();
         if (victory != null)
         {
