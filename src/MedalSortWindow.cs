@@ -59,7 +59,7 @@ public class MedalSortWindow : MonoBehaviour
 			}
 		}
 
-		this.mainWindow.Hide();
+		this.Close();
 	}
 
 	// 親ウィンドウを指定して表示する
