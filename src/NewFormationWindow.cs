@@ -39,6 +39,7 @@ public class NewFormationWindow : MonoBehaviour
 
 	// 「次へ」ボタン押下時のコールバック.
 	public void OnClickNext() {
+		this.nextButton.gameObject.SetActive(false);
 		this.gameObject.SetActive(false);
 		AppMain.GetInstance().EnableEscape();
 	}
