@@ -165,6 +165,7 @@ public class NewMedalWindow : MonoBehaviour
         effectLogo.gameObject.SetActive(false);
         effectLight01.gameObject.SetActive(false);
         effectLight02.gameObject.SetActive(false);
+        nextButton.SetActive(false);
 
         menuMedal.gameObject.SetActive(false);
 
