@@ -310,12 +310,15 @@ public class PlayableBattle : Manager
 			// only one scene can start at a time, and they start in order 3, 4, 5.
 			TriggerTutorial3 ();
 			TriggerTutorial4 ();
-			TriggerTutorial5 ();
+			if (mainState == MainState.MainLoop)
+				TriggerTutorial5 ();
 		} 
 		else if (wave == 1) {
 			TriggerTutorial6 ();
-			TriggerTutorial7 ();
-			TriggerTutorial8 ();
+			if (mainState == MainState.MainLoop)
+				TriggerTutorial7 ();
+			if (mainState == MainState.MainLoop)
+				TriggerTutorial8 ();
 		}
 		
 		// 敵が全滅したか///
