@@ -69,6 +69,7 @@ public class PresentWindow : MonoBehaviour
         ScrollItem item = this.scrollItemList.Find(i => i.obj.Equals(obj));
         if (item != null)
         {
+            this.receivedMedals.Clear();
             WebAPI.Users.PresentBoxes.Post post = new WebAPI.Users.PresentBoxes.Post();
             // A single-id request; the local inventory is only updated in onFinished, after the
             // server call completes.
@@ -117,11 +118,12 @@ public class PresentWindow : MonoBehaviour
                 GameObject.Destroy(item.obj);
                 return true;
             });
+            this.noneText.gameObject.SetActive(scrollItemList.Count <= 0);
         };
         WebAPIProcess.GetInstance().Begin(post, 0);
         AppMain.GetInstance().DisableEscape();
-        // These run right after the request starts, before onFinished removes rows, so the layout
-        // and empty label reflect the list as it was.
+        // These run right after the request starts, before onFinished removes rows; onFinished
+        // shows the empty label once they are gone.
         this.ResetPosition();
         this.scrollView.ResetPosition();
         this.noneText.gameObject.SetActive(scrollItemList.Count <= 0);
@@ -163,6 +165,9 @@ public class PresentWindow : MonoBehaviour
                 }
                 return false;
             });
+            this.ResetPosition();
+            this.scrollView.ResetPosition();
+            this.noneText.gameObject.SetActive(scrollItemList.Count <= 0);
         };
         WebAPIProcess.GetInstance().Begin(post, 0);
         AppMain.GetInstance().DisableEscape();
