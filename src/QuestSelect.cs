@@ -66,7 +66,8 @@ public class QuestSelect : MonoBehaviour {
 		appData = AppData.GetInstance();
 
 		// The loading view opened here is closed when the last reward icon of a quest finishes
-		// loading, or when a quest's reward list is cut short.
+		// loading, when a quest's reward list is cut short, or by RefreshItems when no quest has
+		// item rewards.
 		WebAPIProcess.GetInstance().EnableLoadingView();
 	}
 
@@ -199,6 +200,7 @@ public class QuestSelect : MonoBehaviour {
 		itemList.Clear();
 
 		Vector3 pos = Vector3.zero;
+		bool hasItems = false;
 		MasterAreaData masterArea = appData.masterAreas[appData.backupData.currentAreaId];
 		List<MasterQuestData> masterQuests = new List<MasterQuestData>(masterArea.masterQuests);
 		areaLabel.text = masterArea.name;
@@ -225,6 +227,7 @@ public class QuestSelect : MonoBehaviour {
 			}
 			// 表示項目: アイテム
 			if (q.items.Length > 0) {
+				hasItems = true;
 				// Without a medal four item icons fit starting at x = -160; with one, three fit
 				// starting at x = -95. Icons are 65 apart, so with a medal they sit at -95, -30
 				// and 35.
@@ -290,6 +293,10 @@ public class QuestSelect : MonoBehaviour {
 			questInfo.name = q.id.ToString();
 			questInfo.SetActive(true);
 			itemList.Add(item);
+		}
+
+		if (!hasItems) {
+			WebAPIProcess.GetInstance().DisableLoadingView();
 		}
 
 		scrollView.ResetPosition();
