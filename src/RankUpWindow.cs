@@ -560,6 +560,8 @@ public class RankUpWindow : MonoBehaviour
 		{
 			GameObject.Destroy(traform.gameObject);
 		}
+		this.ClearAbilityList();
+		AppMain.GetInstance().RemoveEscape(this.OnClickCancel);
 
 
 		var data = new WebAPI.Users.Medals.RankUp.Post();
