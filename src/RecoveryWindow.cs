@@ -137,6 +137,9 @@ public class RecoveryWindow : MonoBehaviour
         } else {
 			AppMain.GetInstance().errorMessage = "動画広告は実機でしか動作しません。";
 	        Debug.Log("V4VC Ad Not Available");
+			WebAPIProcess.GetInstance().DisableLoadingView();
+			RecoveryWindow.onApplicationPause = false;
+			isPlayMovie = false;
     	}
     }
 
