@@ -306,6 +306,10 @@ public class Resident : MonoBehaviour
             UnityEngine.UI.Image image3 = child3.GetComponent<UnityEngine.UI.Image>();
             iconPropertyAttrLarge[2] = image3.sprite;
 
+            GameObject child_e = obj.transform.FindChild("icon_property_earth").gameObject;
+            UnityEngine.UI.Image image_e = child_e.GetComponent<UnityEngine.UI.Image>();
+            iconPropertyAttrLarge[3] = image_e.sprite;
+
             GameObject child4 = obj.transform.FindChild("icon_property_light").gameObject;
             UnityEngine.UI.Image image4 = child4.GetComponent<UnityEngine.UI.Image>();
             iconPropertyAttrLarge[4] = image4.sprite;
