@@ -776,7 +776,7 @@ public class SkillAttack : SkillBase {
 				listTargetSpine.Add( targetChara );
 				moveType = MoveType.MoveTarget;
 			}
-			else if( appData.masterSkills[skillId].targetEnemyType == ConstData.TargetEnemyType.RandomOne )
+			else if( appData.masterSkills[skillId].targetEnemyType == ConstData.TargetEnemyType.RandomOne && listTargetSpine.Count > 0 )
 			{
 				// ランダムなのでランダムに一人選出
 				SpineChara targetSpine = listTargetSpine[ Random.Range( 0 , listTargetSpine.Count ) ];
@@ -820,7 +820,7 @@ public class SkillAttack : SkillBase {
 				
 				moveType = MoveType.MoveTarget;
 			}
-			else if( appData.masterSkills[skillId].targetEnemyType == ConstData.TargetEnemyType.RandomOne )
+			else if( appData.masterSkills[skillId].targetEnemyType == ConstData.TargetEnemyType.RandomOne && listTargetSpine.Count > 0 )
 			{
 				// ランダムなのでランダムに一人選出
 				SpineChara targetSpine = listTargetSpine[ Random.Range( 0 , listTargetSpine.Count ) ];
