@@ -656,10 +656,13 @@ public class SkillBuff : SkillBase
             {
                 CheckRelative(targetOffsets [i] [0], targetOffsets [i] [1]);
             }
-            // Throws if no living unit was found in the offsets.
-            SpineChara targetSpine = listTargetSpine [Random.Range(0, listTargetSpine.Count)];
-            listTargetSpine.Clear();
-            listTargetSpine.Add(targetSpine);
+            // Picks one only if a living unit was found in the offsets.
+            if (listTargetSpine.Count > 0)
+            {
+                SpineChara targetSpine = listTargetSpine [Random.Range(0, listTargetSpine.Count)];
+                listTargetSpine.Clear();
+                listTargetSpine.Add(targetSpine);
+            }
         }
         else if (appData.masterSkills [skillId].targetEnemyType == ConstData.TargetEnemyType.All)
         {
@@ -697,9 +700,12 @@ public class SkillBuff : SkillBase
             {
                 CheckAbsolutely(targetOffsets [i] [0], targetOffsets [i] [1]);
             }
-            SpineChara targetSpine = listTargetSpine [Random.Range(0, listTargetSpine.Count)];
-            listTargetSpine.Clear();
-            listTargetSpine.Add(targetSpine);
+            if (listTargetSpine.Count > 0)
+            {
+                SpineChara targetSpine = listTargetSpine [Random.Range(0, listTargetSpine.Count)];
+                listTargetSpine.Clear();
+                listTargetSpine.Add(targetSpine);
+            }
         }
         else if (appData.masterSkills [skillId].targetEnemyType == ConstData.TargetEnemyType.All)
         {
