@@ -116,8 +116,8 @@ public class SkillEffect2 : MonoBehaviour
 			Vector3 vecS = vecStart;
 			Vector3 vecE = vecEnd;
 			vecS.y += offsetY;
-			// The end height is offsetY itself, not vecEnd.y plus offsetY, unlike the start point.
-			vecE.y = offsetY;
+			// The end height is vecEnd.y plus offsetY, like the start point.
+			vecE.y += offsetY;
 			objEff.transform.position = Vector3.Lerp( vecS, vecE, localTime / moveTime );
 			if( localTime > moveTime )
 			{
