@@ -80,7 +80,7 @@ public class SkillHeal : SkillBase
 
 			//	通常攻撃と同じ場所
 			case ConstData.SkillOffsetType.SameNormalAttack:
-				Destroy(this);
+				Term();
 				return;
 		}
 	}
