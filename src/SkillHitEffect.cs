@@ -23,9 +23,10 @@ public class SkillHitEffect : MonoBehaviour {
 		for (int i = 0; i < masterSkillIds.Length; ++i) {
 			//エフェクト名を引っ張ってくる
 			string name = manager.appData.masterSkills[masterSkillIds[i]].targetEffectName;
-			// Skills without an effect name are skipped and never increase loadCount.
+			// Skills without an effect name are skipped and count as loaded.
 			if (name == null || name == string.Empty) {
 				objEffect[i] = null;
+				loadCount++;
 				continue;
 			}
 			prefabName[i] = name;
@@ -37,7 +38,7 @@ public class SkillHitEffect : MonoBehaviour {
 	}
 	
 	public bool IsLoad() {
-		// Only true when every id loaded, so any skill without an effect name keeps this false.
+		// Only true when every id has loaded or been skipped for having no effect name.
 		if (loadCount == masterSkillIds.Length) return true;
 		return false;
 	}
