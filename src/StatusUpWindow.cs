@@ -292,6 +292,7 @@ public class StatusUpWindow : MonoBehaviour
         SetUserStatus( out appData.userData.agility, agilityStatusData );
         appData.userData.statusAddPoint = statusUpPoint;
         UpdateStatusData();
+        AppMain.GetInstance().RemoveEscape( OnClickCancel );
 
         // ウインドウを閉じる
         commonWindow.Hide();
