@@ -147,7 +147,7 @@ public class TitleMain : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Master data loading is started but not awaited; the routing below runs right away.
+    /// Master data loading is started if needed, and the routing runs once it has finished.
     /// </summary>
     private void LoadMasterAndBackupData() {
         if (!appData.isMasterLoaded) {
@@ -155,10 +155,15 @@ public class TitleMain : MonoBehaviour {
 			api.onFinished = delegate(WebAPI.Base api_) {
 				AppData.GetInstance().SetMasterData();
 				appData.LoadBackupData();
+				RouteAfterMasterLoad();
 			};
 			WebAPIProcess.GetInstance().Begin(api);
+			return;
         }
-        
+        RouteAfterMasterLoad();
+    }
+
+    private void RouteAfterMasterLoad() {
         // Pending downloads are checked first, then a newer server asset revision, and both go to
         // the download scene before any other routing.
         if (PlayerPrefs.GetInt("assetDownloadRemainCount", -1) > 0) {
