@@ -37,6 +37,7 @@ public class UnitPetrify : MonoBehaviour {
 			skeleton.g = 1.0f;
 			skeleton.b = 1.0f;
 			Destroy (this);
+			return;
 		}
 		// 一時停止中なら処理を止める
 		if (spineChara.manager.mainState != Manager.MainState.MainLoop) {
