@@ -84,6 +84,7 @@ public class UnitShake : MonoBehaviour {
 			}
 			// ステートを終了
 			Destroy (this);
+			return;
 		}
 		// 一時停止中なら処理を止める
 		if (spineChara.manager.mainState != Manager.MainState.MainLoop) {
