@@ -88,7 +88,7 @@ public class WaveCamera : MonoBehaviour
 		Vector3 pos;
 		// The interpolation factor reaches 1 at 7 seconds; for example, at 3.5 seconds the camera
 		// is halfway.
-		pos = Vector3.Slerp(cameraFrom, cameraTo, (moveTime / 7));
+		pos = Vector3.Lerp(cameraFrom, cameraTo, (moveTime / 7));
 		Camera.main.transform.position = pos;
 			
 		if (moveTime >= 7) {
@@ -100,7 +100,7 @@ public class WaveCamera : MonoBehaviour
 	{
 		moveTime += Time.deltaTime;
 		Vector3 pos;
-		pos = Vector3.Slerp(cameraFrom, cameraTo, (moveTime / 7.5f));
+		pos = Vector3.Lerp(cameraFrom, cameraTo, (moveTime / 7.5f));
 		Camera.main.transform.position = pos;
 			
 		// After 7.5 seconds the timer resets and control passes to BossWave2, which removes this
