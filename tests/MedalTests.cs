@@ -85,7 +85,7 @@ public class MedalTests
 			Assert.Equal(ConstData.SortType.Agility, AppData.GetInstance().backupData.sortType);
 			Assert.Equal(Color.yellow, sort.sortObjArray[9].transform.Find("Label").GetComponent<UILabel>().color);
 			Assert.False(sort.mainWindow.isOpen);
-			g.Do("tap MedalListMain.OnClickBack");
+			g.Do("key Escape");	// the closed sort window no longer takes the back key: it leaves the list
 			g.WaitFor<WorldMap>();
 			BattleTests.ToBattle(g, 3, 303);
 			g.Do("pause");

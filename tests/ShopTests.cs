@@ -142,6 +142,10 @@ public class ShopTests
 			Idle(g);
 			Assert.Equal(2, app.userPresents.Count);
 			Assert.Null(WorldMapTestsPath.Child(w, "scrollView/1"));
+			// the rest claimed at once: the emptied box says so
+			g.Do("tap PresentWindow.OnClickAllCollect");
+			Idle(g);
+			Assert.True(w.noneText.gameObject.activeSelf);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
@@ -182,6 +186,7 @@ public class ShopTests
 			g.Frames(2);
 			Assert.Equal("1", g.Server.LastBody("/api/users/user-1/items/use")["item_id"].ToString());
 			Assert.Equal(2, app.userItems[1].amount);
+			Assert.Equal("×2", Label(WorldMapTestsPath.Child(list, "scrollView/1"), "Count").text);	// the tile counts it down too
 			Assert.Equal(30, app.userData.stamina);	// 20/30 refilled, as the potion's master says
 			Assert.Empty(StandIn.Exceptions);
 		}
