@@ -7,9 +7,9 @@ using AssetLoader;
 using UnityEngine;
 using Xunit;
 
-/// The asset jobs: the download screen (J3, J4), the package list and bundle download (J39, J40), loading from a
-/// bundle (J41), extra packages (J42), the asset reset (J8, J43) and the backup's crypt (J44; the asset crypt, AssetLoader.Helper.Crypt, has no caller).
-/// (The movie a download brings, J47, is played by the prologue's movie window: DramaTests.)
+/// The asset jobs: the download screen, the package list and bundle download, loading from a bundle, extra
+/// packages, the asset reset and the backup's crypt (the asset crypt, AssetLoader.Helper.Crypt, has no caller).
+/// (The movie a download brings is played by the prologue's movie window: DramaTests.)
 public class AssetTests
 {
 	/// Bundle files fetched from the asset server so far (the package list not counted).
@@ -27,7 +27,7 @@ public class AssetTests
 	}
 
 	[Fact]
-	public void J3_FirstLaunchCountsTheDownloadAndOpensNameEntry()
+	public void FirstLaunchCountsTheDownloadAndOpensNameEntry()
 	{
 		using (Game g = new Game().Boot()) {
 			AssetDownload dl = g.WaitFor<AssetDownload>();
@@ -52,7 +52,7 @@ public class AssetTests
 	}
 
 	[Fact]
-	public void J4_TipSlideshowPagesByTimeAndByButtons()
+	public void TipSlideshowPagesByTimeAndByButtons()
 	{
 		using (Game g = new Game().Boot()) {
 			AssetDownload dl = g.WaitFor<AssetDownload>();
@@ -81,7 +81,7 @@ public class AssetTests
 	}
 
 	[Fact]
-	public void J41_SecondLaunchDownloadsNothingAndLoadsFromTheSavedBundles()
+	public void SecondLaunchDownloadsNothingAndLoadsFromTheSavedBundles()
 	{
 		using (Game g = new Game().Boot()) {
 			DownloadAll(g);
@@ -102,7 +102,7 @@ public class AssetTests
 	}
 
 	[Fact]
-	public void J3_FailedBundlesShowTheErrorWindowAndRetryDownloadsThem()
+	public void FailedBundlesShowTheErrorWindowAndRetryDownloadsThem()
 	{
 		// the first bundle of each of the three packages fails all of its tries
 		using (Game g = new Game(-1, null, ".unity3d:500:9").Boot()) {
@@ -122,7 +122,7 @@ public class AssetTests
 	}
 
 	[Fact]
-	public void J8_AssetResetWipesTheCacheAndDownloadsEverythingAgain()
+	public void AssetResetWipesTheCacheAndDownloadsEverythingAgain()
 	{
 		using (Game g = BootTestsRoutes.WithCurrentAssets(99).Boot()) {
 			g.WaitFor<TitleMain>();
@@ -143,7 +143,7 @@ public class AssetTests
 	}
 
 	[Fact]
-	public void J42_Prologue2RegistersArea1AndItsDownloadLeadsToEpisode1()
+	public void Prologue2RegistersArea1AndItsDownloadLeadsToEpisode1()
 	{
 		using (Game g = BootTestsRoutes.WithCurrentAssets(4).Boot()) {
 			Drama drama = g.WaitFor<Drama>();
@@ -165,7 +165,7 @@ public class AssetTests
 	}
 
 	[Fact]
-	public void J44_BackupCryptRoundTripsAndRejectsAWrongKey()
+	public void BackupCryptRoundTripsAndRejectsAWrongKey()
 	{
 		byte[] plain = Encoding.UTF8.GetBytes("バックアップ data, longer than one block of sixteen bytes");
 		MemoryStream sealedData = new MemoryStream();

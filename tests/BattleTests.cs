@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// J1–J14 of the battle: from the world map of a player past the tutorial (WorldMapTestsPath.ToMap), a quest's row,
+/// The battle: from the world map of a player past the tutorial (WorldMapTestsPath.ToMap), a quest's row,
 /// BattleReady's start button and the scene "Battle", with the taps and touches a player makes.
 public class BattleTests
 {
@@ -85,7 +85,7 @@ public class BattleTests
 		}
 	}
 
-	/// J1, J2, J9: quest 303 starts with the quest party and the first enemy group, the units fight on their own,
+	/// Quest 303 starts with the quest party and the first enemy group, the units fight on their own,
 	/// each fallen enemy drops its medal or item (drop rate 100) into the treasure counter, the second group comes,
 	/// and the win hands the exp and drops to Result.
 	[Fact]
@@ -166,7 +166,7 @@ public class BattleTests
 		}
 	}
 
-	/// J4: a touch on an enemy (its unit's collider) focuses it and shows the lock-on marker: the slime in the lane
+	/// A touch on an enemy (its unit's collider) focuses it and shows the lock-on marker: the slime in the lane
 	/// behind the front one too.
 	[Fact]
 	public void BattleTapOnAnEnemyFocusesIt()
@@ -190,7 +190,7 @@ public class BattleTests
 		return FormattableString.Invariant($"{p.x:0.0},{p.y:0.0}");
 	}
 
-	/// J7: a tap on a medal whose gauge is not full does nothing; the orbs of its hits fill it and show the MAX
+	/// A tap on a medal whose gauge is not full does nothing; the orbs of its hits fill it and show the MAX
 	/// badge; a tap then casts its skill: medal 1's fireball hurts an enemy, medal 2's heal gives each ally 30% of
 	/// its max HP back (capped at the max). Quest 304's boss outlives the fireball and hurts the party.
 	[Fact]
@@ -231,7 +231,7 @@ public class BattleTests
 		}
 	}
 
-	/// Medal J4/J5, then J8: the harpy's skill tab has a page for each of its three learned skills; ブレイブ, set for
+	/// The harpy's skill tab has a page for each of its three learned skills; ブレイブ, set for
 	/// battle there, is marked equipped and sent to the server; in the battle its full medal, tapped, raises each
 	/// living ally's attack by 30% for 10 s, with the attack-up icon, until it wears off.
 	[Fact]
@@ -270,7 +270,7 @@ public class BattleTests
 		}
 	}
 
-	/// J5: a long press on a party member and a drag to a cell of another lane of the 3x3 grid moves it there.
+	/// A long press on a party member and a drag to a cell of another lane of the 3x3 grid moves it there.
 	[Fact]
 	public void BattleLongPressAndDragMovesAUnitToAnotherCell()
 	{
@@ -291,7 +291,7 @@ public class BattleTests
 		}
 	}
 
-	/// J6: the first enemy group's formation (defense +5 on its two cells) is active; the first enemy down breaks
+	/// The first enemy group's formation (defense +5 on its two cells) is active; the first enemy down breaks
 	/// it. The party has none: nothing in the program sets backupData.currentFormationId.
 	[Fact]
 	public void BattleEnemyFormationBonusBreaksWhenAnEnemyFalls()
@@ -311,7 +311,7 @@ public class BattleTests
 		}
 	}
 
-	/// J3: a boss wave (quest 304: the boss with a goblin) plays the warning and the boss music instead of the
+	/// A boss wave (quest 304: the boss with a goblin) plays the warning and the boss music instead of the
 	/// wave banner, with the boss drawn larger.
 	[Fact]
 	public void BattleBossWaveWarnsAndPlaysTheBossMusic()

@@ -6,7 +6,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-/// J1/J2 and J50–J51: the start, the Splash's routing by prologueState, the forced update.
+/// The start, the Splash's routing by prologueState, the forced update.
 public class BootTestsStart
 {
 	/// The server's data folder (its --data): a copy of the stand-in's system.json with the given settings changed.
@@ -33,9 +33,9 @@ public class BootTestsStart
 			Assert.Equal(1, PlayerPrefs.GetInt("isFirstUnite", -1));
 			Assert.True(g.Requested("POST /api/system") && g.Requested("GET /api/access_token"));
 			Assert.Contains("AdManager: Unity Ads set up", StandIn.LogLines);
-			Assert.Equal(60, Application.targetFrameRate);	// J50: set at boot, the longer side at most 960
+			Assert.Equal(60, Application.targetFrameRate);	// set at boot, the longer side at most 960
 			Assert.Contains(StandIn.LogLines, l => l.StartsWith("SetResolution: ") && l.Contains("960"));
-			Assert.Equal(Const.Version.VersionText, Analytics.Instance.appVersion);	// J51
+			Assert.Equal(Const.Version.VersionText, Analytics.Instance.appVersion);
 			Assert.Contains("sub-scene: AssetDownload", g.Screen);
 			Assert.Empty(StandIn.Exceptions);
 		}
@@ -56,7 +56,7 @@ public class BootTestsStart
 	}
 }
 
-/// J1: the route of each stored prologueState, with the assets of revision 1 already downloaded (as the first
+/// The route of each stored prologueState, with the assets of revision 1 already downloaded (as the first
 /// download leaves them), so the Splash routes by the state and not to the download.
 public class BootTestsRoutes
 {
@@ -118,7 +118,7 @@ public class BootTestsRoutes
 	}
 }
 
-/// J37/J38: the request queue's retries, error window and server states, on the server stand-in's failures and data.
+/// The request queue's retries, error window and server states, on the server stand-in's failures and data.
 public class BootTestsQueue
 {
 	/// A registered player's later launch at prologueState 99 (a player past the tutorial), on a server with these failures.

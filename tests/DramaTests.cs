@@ -6,7 +6,7 @@ using AssetLoader;
 using UnityEngine;
 using Xunit;
 
-/// The story scenes (J10–J14): scripts from the asset server's bundles, played by Drama as the start reaches them.
+/// The story scenes: scripts from the asset server's bundles, played by Drama as the start reaches them.
 public class DramaTests
 {
 	/// The message as the player reads it: no colour tags, no forced line breaks.
@@ -33,7 +33,7 @@ public class DramaTests
 	}
 
 	[Fact]
-	public void J10_Prologue1TypesEachMessageWithTheNamesPutIn()
+	public void Prologue1TypesEachMessageWithTheNamesPutIn()
 	{
 		using (Game g = BootTestsRoutes.WithCurrentAssets(2).Boot()) {
 			Drama d = g.WaitFor<Drama>();
@@ -53,7 +53,7 @@ public class DramaTests
 	}
 
 	[Fact]
-	public void J10_QuestDramaEndsInItsNextSceneAndIsMarkedRead()
+	public void QuestDramaEndsInItsNextSceneAndIsMarkedRead()
 	{
 		using (Game g = BootTestsRoutes.WithCurrentAssets(99).Boot()) {
 			// the title, the map (its notices closed), area 1, then quest 1, which opens with a drama
@@ -83,7 +83,7 @@ public class DramaTests
 	}
 
 	[Fact]
-	public void J10_Episode1EndRoutesOnceToBattlePreparation()
+	public void Episode1EndRoutesOnceToBattlePreparation()
 	{
 		using (Game g = BootTestsRoutes.WithCurrentAssets(6).Boot()) {
 			Drama d = g.WaitFor<Drama>();
@@ -103,7 +103,7 @@ public class DramaTests
 	}
 
 	[Fact]
-	public void J11_SkipJumpsToTheSkipLabel()
+	public void SkipJumpsToTheSkipLabel()
 	{
 		using (Game g = BootTestsRoutes.WithCurrentAssets(2)) {
 			Drama d = Prologue1(g);
@@ -117,7 +117,7 @@ public class DramaTests
 	}
 
 	[Fact]
-	public void J12_BackLogListsWhatWasSaidAndCloses()
+	public void BackLogListsWhatWasSaidAndCloses()
 	{
 		using (Game g = BootTestsRoutes.WithCurrentAssets(2)) {
 			Drama d = Prologue1(g);
@@ -142,7 +142,7 @@ public class DramaTests
 	}
 
 	[Fact]
-	public void J13_AChoiceJumpsToItsLabel()
+	public void AChoiceJumpsToItsLabel()
 	{
 		using (Game g = BootTestsRoutes.WithCurrentAssets(2)) {
 			Drama d = Prologue1(g);
@@ -164,7 +164,7 @@ public class DramaTests
 	}
 
 	[Fact]
-	public void J14_TheMovieWindowPlaysTheDownloadedMovieAndCancelStartsTheBattle()
+	public void TheMovieWindowPlaysTheDownloadedMovieAndCancelStartsTheBattle()
 	{
 		using (Game g = BootTestsRoutes.WithCurrentAssets(2)) {
 			Drama d = Prologue1(g);

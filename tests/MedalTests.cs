@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// J1–J9: the medal list, sorting, a medal's details, skills, abilities, rank-up, where materials drop, the prologue's
+/// The medal list, sorting, a medal's details, skills, abilities, rank-up, where materials drop, the prologue's
 /// guide on these screens. From the world map of a player past the tutorial (WorldMapTestsPath.ToMap).
 public class MedalTests
 {
@@ -32,7 +32,7 @@ public class MedalTests
 	}
 
 	[Fact]
-	public void MedalJ1ListShowsOwnMedalsByLevelAndPages()
+	public void MedalListShowsOwnMedalsByLevelAndPages()
 	{
 		using (Game g = ToMapWith22Medals()) {
 			MedalListMain list = OpenList(g);
@@ -51,7 +51,7 @@ public class MedalTests
 	}
 
 	[Fact]
-	public void MedalJ2TabFiltersByRange()
+	public void MedalTabFiltersByRange()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			MedalListMain list = OpenList(g);
@@ -70,7 +70,7 @@ public class MedalTests
 	/// The sort is kept in the backup that the battle writes when the app goes to the background, and comes back at
 	/// the next launch.
 	[Fact]
-	public void MedalJ3SortByAgilityDescendingKeptByTheBackup()
+	public void MedalSortByAgilityDescendingKeptByTheBackup()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			OpenList(g);
@@ -118,7 +118,7 @@ public class MedalTests
 	}
 
 	[Fact]
-	public void MedalJ4DetailsShowTheMedalAndItsStatusTab()
+	public void MedalDetailsShowTheMedalAndItsStatusTab()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			MedalDetailMain d = OpenDetail(g, 0);
@@ -142,7 +142,7 @@ public class MedalTests
 	}
 
 	[Fact]
-	public void MedalJ7RankUpSpendsMaterialsAndShowsTheServersRank()
+	public void MedalRankUpSpendsMaterialsAndShowsTheServersRank()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			MedalDetailMain d = OpenDetail(g, 0);
@@ -175,7 +175,7 @@ public class MedalTests
 	}
 
 	[Fact]
-	public void MedalJ8MaterialShowsWhereItDropsAndGoesToThatQuestList()
+	public void MedalMaterialShowsWhereItDropsAndGoesToThatQuestList()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			OpenDetail(g, 0);
@@ -204,7 +204,7 @@ public class MedalTests
 	}
 
 	[Fact]
-	public void MedalJ6LearnAnAbilitySpendsAP()
+	public void MedalLearnAnAbilitySpendsAP()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			AbilityWindow w = OpenAbilities(g);
@@ -228,10 +228,10 @@ public class MedalTests
 		}
 	}
 
-	/// J6 → J5: learning a skill ability (ヒール習得, 2 AP) on a medal that has a battle skill asks whether to use
+	/// Learning a skill ability (ヒール習得, 2 AP) on a medal that has a battle skill asks whether to use
 	/// the new one; yes sets it.
 	[Fact]
-	public void MedalJ6LearnedSkillAbilityIsSetForBattleWhenConfirmed()
+	public void MedalLearnedSkillAbilityIsSetForBattleWhenConfirmed()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			AbilityWindow w = OpenAbilities(g);
@@ -251,11 +251,11 @@ public class MedalTests
 		}
 	}
 
-	/// J9 after the first tutorial battle (prologue step 8 from the start: BattleReady, quest 1 won): leaving Result
+	/// After the first tutorial battle (prologue step 8 from the start: BattleReady, quest 1 won): leaving Result
 	/// moves to step 9 and the quest list, whose guide leads to the soul book; the medal list's guide leads through
 	/// the details to the ability tree, and learning an ability moves to step 10.
 	[Fact]
-	public void MedalJ9PrologueGuidesFromTheFirstBattleToTheFirstAbility()
+	public void MedalPrologueGuidesFromTheFirstBattleToTheFirstAbility()
 	{
 		using (Game g = BattleTests.Launch((int)PlayerPrefsState.SecondBattle)) {
 			ResultTests.Win(g, BattleTests.Fight(g), 1, 1);
@@ -287,9 +287,9 @@ public class MedalTests
 	}
 }
 
-/// J10–J11: the player's profile (equip sets, status) and spending status points (PP), opened by the menu bar's
+/// The player's profile (equip sets, status) and spending status points (PP), opened by the menu bar's
 /// profile button on the world map of a player past the tutorial. The server's player has two equip sets and 2 PP.
-public class MedalJ10PlayerStatusTests
+public class MedalPlayerStatusTests
 {
 	static PlayerStatus Open(Game g)
 	{
@@ -307,7 +307,7 @@ public class MedalJ10PlayerStatusTests
 	}
 
 	[Fact]
-	public void MedalJ10ProfileShowsTheEquipSetsAndPagesThroughThem()
+	public void MedalProfileShowsTheEquipSetsAndPagesThroughThem()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			PlayerStatus p = Open(g);
@@ -355,10 +355,10 @@ public class MedalJ10PlayerStatusTests
 		return w;
 	}
 
-	/// J11: the points go to the base stats until none are left (a plus then changes nothing, a minus gives one
+	/// The points go to the base stats until none are left (a plus then changes nothing, a minus gives one
 	/// back); OK shows the new stats on the profile. No request saves them: the code sends none.
 	[Fact]
-	public void MedalJ11StatusPointsRaiseBaseStatsUntilNoneAreLeft()
+	public void MedalStatusPointsRaiseBaseStatsUntilNoneAreLeft()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			StatusUpWindow w = OpenStatusUp(g);
@@ -390,9 +390,9 @@ public class MedalJ10PlayerStatusTests
 		}
 	}
 
-	/// J11: the back key drops the pending points and keeps the profile; the next one leaves for the world map.
+	/// The back key drops the pending points and keeps the profile; the next one leaves for the world map.
 	[Fact]
-	public void MedalJ11BackKeyCancelsPendingPointsAndKeepsTheProfile()
+	public void MedalBackKeyCancelsPendingPointsAndKeepsTheProfile()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			StatusUpWindow w = OpenStatusUp(g);

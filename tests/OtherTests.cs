@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// J33–J36: the Other menu, reached from the world map as the player does.
+/// The Other menu, reached from the world map as the player does.
 public class OtherTestsMenu
 {
 	/// From the world map (the notices closed) into Other.
@@ -133,7 +133,7 @@ public class OtherTestsMenu
 	}
 }
 
-/// J48: the debug overlay of the scene Main and the debug scene's movie buttons.
+/// The debug overlay of the scene Main and the debug scene's movie buttons.
 public class OtherTestsDebug
 {
 	/// A development build's start (--development), in a process of its own: AppDebug reads Debug.isDebugBuild once,
@@ -251,7 +251,7 @@ public class OtherTestsData
 	}
 }
 
-/// J52–J53: SPFX effects (the treasure box's one-shot effects are in BattleTests, the sparkle burst, J54, in ShopTests:
+/// SPFX effects (the treasure box's one-shot effects are in BattleTests, the sparkle burst in ShopTests:
 /// the ad refill opens it).
 public class OtherTestsEffects
 {

@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// J12–J18: the result screen after a quest won from the start (the quest list, its battle fought with the medals
+/// The result screen after a quest won from the start (the quest list, its battle fought with the medals
 /// tapped whenever full), with the server's answer to battles/success.
 public class ResultTests
 {
@@ -41,11 +41,11 @@ public class ResultTests
 		Assert.Equal("Items", State(r));
 	}
 
-	/// J12, J15: quest 303 won: battles/success reports the party, rating, exp and drops; the screen steps from the
+	/// Quest 303 won: battles/success reports the party, rating, exp and drops; the screen steps from the
 	/// stars through the medals and items to the first of the new medals (4, 5), whose details open with OK only
 	/// and come back; the last press leaves for the quest list.
 	[Fact]
-	public void ResultJ12J15ReportsTheWinRevealsNewMedalsAndLeaves()
+	public void ResultReportsTheWinRevealsNewMedalsAndLeaves()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			WorldMapTestsPath.ToQuests(g, 3);
@@ -84,12 +84,12 @@ public class ResultTests
 		}
 	}
 
-	/// J13, J16: quest 2 won (its boss by the medals' skills) gives each party medal the exp of the fallen enemies
+	/// Quest 2 won (its boss by the medals' skills) gives each party medal the exp of the fallen enemies
 	/// (85, or 70 when the boss falls before the goblin): the bars fill on the exp curve and level up (the mermaid
 	/// Lv.3 → 4 at 160, the harpy Lv.2 → 3 at 90) with their AP; after the new medals the quest's formation 守りの陣
 	/// is revealed.
 	[Fact]
-	public void ResultJ13J16MedalsLevelUpOnTheCurveAndTheQuestsFormationIsRevealed()
+	public void ResultMedalsLevelUpOnTheCurveAndTheQuestsFormationIsRevealed()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			WorldMapTestsPath.ToQuests(g, 1);
@@ -121,11 +121,11 @@ public class ResultTests
 		}
 	}
 
-	/// J14, J17: quest 201 (after its start drama) won: its slime drops a water crystal, shown in the items and
+	/// Quest 201 (after its start drama) won: its slime drops a water crystal, shown in the items and
 	/// inspected by a tap; its mermaid's medal is one the player owns, so it is united into the player's mermaid:
 	/// each row shows the value before and the gain.
 	[Fact]
-	public void ResultJ14J17AnItemInspectedAndADuplicateMedalUnited()
+	public void ResultAnItemInspectedAndADuplicateMedalUnited()
 	{
 		using (Game g = WorldMapTestsPath.ToMap()) {
 			WorldMapTestsPath.ToQuests(g, 2);
@@ -150,11 +150,11 @@ public class ResultTests
 		}
 	}
 
-	/// J18: a player at prologue step 14 wins a quest of area 1: the reply opens areas 2 and 3; area 3's package is
+	/// A player at prologue step 14 wins a quest of area 1: the reply opens areas 2 and 3; area 3's package is
 	/// not here, so it is added with the cleared area's loading images, and leaving ends the tutorial battle (15) and
 	/// goes through the download scene to the world map.
 	[Fact]
-	public void ResultJ18LeavingEndsTheTutorialBattleAndDownloadsTheNextArea()
+	public void ResultLeavingEndsTheTutorialBattleAndDownloadsTheNextArea()
 	{
 		using (Game g = WorldMapTestsPath.Start((int)PlayerPrefsState.TutorialRankup2_2)) {
 			g.WaitFor<QuestSelect>();

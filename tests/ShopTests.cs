@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// J23–J31, J54: stamina, its refills, the shop, presents, items, friends — from the world map of a player past the tutorial.
+/// Stamina, its refills, the shop, presents, items, friends — from the world map of a player past the tutorial.
 public class ShopTests
 {
 	static RecoveryWindow OpenRecovery(Game g)

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// J5, J7, J9: registration and naming, the title screen, quitting.
+/// Registration and naming, the title screen, quitting.
 public class TitleTests
 {
 	const string SubmitDisabled = "button Main/InputName/buttonSubmit: disabled";

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// J15–J22, J32, J55: the world map, its tutorial, areas, quests, the hourly login bonus, raid start.
+/// The world map, its tutorial, areas, quests, the hourly login bonus, raid start.
 public static class WorldMapTestsPath
 {
 	/// The program's path for a player who has registered (identityKey saved) at this prologueState:
