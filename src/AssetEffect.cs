@@ -52,7 +52,7 @@ public class AssetEffect : BaseLoadEffect
 					vec = spineChara.transform.position;
 					vec.y += y_padding;
 				}
-				objEff = (GameObject)Instantiate(asset as GameObject, vec, Quaternion.identity);
+				objEff = Instantiate(asset as GameObject, vec, Quaternion.identity);
 				objEff.transform.SetScale(scale.x, scale.y, scale.z);
 				objEff.transform.localRotation = Quaternion.Euler(rotate);
 				spfxEff = objEff.GetComponent<SPFXInstance>();

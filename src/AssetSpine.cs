@@ -49,7 +49,7 @@ public class AssetSpine : MonoBehaviour
 
 	public GameObject getInstanceSpine()
 	{
-		return (GameObject)Instantiate(assetSpine);
+		return Instantiate(assetSpine);
 	}
 
 	public void Term()

@@ -13,7 +13,7 @@ public static class GameObjectExtentions
 
 	public static GameObject Clone(this GameObject go, Transform parent)
 	{
-		GameObject obj = (GameObject)Object.Instantiate(go);
+		GameObject obj = Object.Instantiate(go);
 		obj.name = go.name;
 		if (parent != null) {
 			obj.transform.SetParent(parent, false);
