@@ -53,8 +53,8 @@ public class MaxSprite : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
-		// This check runs every frame before dispatch and overrides any state except TermExec. If it fires during
-		// StartDelay, image is still null, so FadeOutExec goes straight to TermExec.
+		// This check runs every frame before dispatch and overrides any state except TermExec. If it
+		// fires during StartDelay, image is still null, so FadeOutExec goes straight to TermExec.
 		if ((spineChara.currentSkillGauge < spineChara.maxSkillGauge || spineChara.isDead) && maxSpriteState != MaxSpriteState.TermExec)
         {
             if (objMaxSprite != null)
