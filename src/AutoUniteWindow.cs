@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class AutoUniteWindow : MonoBehaviour
@@ -273,10 +274,11 @@ public class AutoUniteWindow : MonoBehaviour
 
 		// Reads the head of both lists before they are shrunk below; the two lists are consumed in
 		// step, so the Nth material medal pairs with the Nth unite data and both must hold at
-		// least one entry here.
+		// least one entry here. The gains go onto the player's own medal of the same master medal
+		// (the material itself when the player holds no other).
 		UserMedalData materialUserMedal = this.materialUserMedals.First.Value;
 		UniteData uniteData = this.uniteDataList.First.Value;
-		this.targetUserMedal = materialUserMedal;
+		this.targetUserMedal = this.appData.userMedals.Values.FirstOrDefault(m => m.masterMedal.id == materialUserMedal.masterMedal.id && m != materialUserMedal) ?? materialUserMedal;
 		this.menuMedal.gameObject.SetActive(false);
 
 		// Each effect is stopped and given a play count before its delayed start, so a repeat
