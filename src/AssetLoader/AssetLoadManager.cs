@@ -320,10 +320,10 @@ namespace AssetLoader
         /// <value><c>true</c> if this instance is ready; otherwise, <c>false</c>.</value>
         public bool isReady {
             get {
-                // This reports ready only while both Caching.ready and Caching.enabled are false
-                // and Start has run.
-                return false == Caching.ready
-                    && false == Caching.enabled
+                // This reports ready once both Caching.ready and Caching.enabled are true and Start
+                // has run.
+                return true == Caching.ready
+                    && true == Caching.enabled
                     && true == this._is_initialize;
             }
         }
@@ -1047,9 +1047,9 @@ namespace AssetLoader
             Debug.Log("Start Download Asset.");
 
             while(false == this._is_initialize) { yield return null; } // Is Initialize ?
-            // This waits for any running update to finish but does not set the lock itself. It
-            // still clears the flag at the end.
+            // This waits for any running update to finish, then holds the lock until the end.
             while(this._is_asset_downloading) { yield return null; } // lock download.
+            this._is_asset_downloading = true;
 
             if(null != this.onDownloadAssetStart) {
                 this.onDownloadAssetStart();
@@ -1167,6 +1167,7 @@ namespace AssetLoader
         {
             Debug.Log("Asset Update Check.");
             bool result = false;
+            bool isFailed = false;
             // disable screen lock.
             Screen.sleepTimeout = -1;
 
@@ -1242,11 +1243,12 @@ namespace AssetLoader
                             // The first bundle that exhausts its retries stops the rest of this
                             // package. Later packages are still attempted.
                             if(isError) {
+                                isFailed = true;
                                 break;
                             }
                         }
                         // result becomes true as soon as any package finishes without a failed
-                        // bundle. A later package that fails does not set it back to false. A
+                        // bundle; a package that fails makes the whole update fail (isFailed). A
                         // package whose target list is empty also counts as success.
                         if(!isError) {
                             result = true;
@@ -1266,7 +1268,7 @@ namespace AssetLoader
 
             Debug.Log("Asset Update Complate.");
             {
-                if(null != callback) callback(result);
+                if(null != callback) callback(result && !isFailed);
             }
         }
         //==========================================================
