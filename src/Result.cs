@@ -344,6 +344,7 @@ public class Result : MonoBehaviour
             // From prologue state 15 onward, a newly opened later area sends the player to the
             // world map, or through the asset download scene if its package was not already
             // present.
+            bool isNextAreaScene = false;
             if (PlayerPrefs.GetInt("prologueState", -1) >= 15)
             {
                 foreach (long areaId in appData.masterAreas.Keys)
@@ -373,7 +374,8 @@ public class Result : MonoBehaviour
                                 );
                             }
                             // Stops at the first new area found, so only one scene change is
-                            // requested from this loop.
+                            // requested from this loop, and none to the quest list below.
+                            isNextAreaScene = true;
                             break;
                         }
                     }
@@ -387,7 +389,7 @@ public class Result : MonoBehaviour
             WebAPIProcess.GetInstance().Begin(webapi, TransitionData.BATTLE_SCENE_OUT.deray + TransitionData.WORLD_MAP_IN.duration);
             WebAPIProcess.GetInstance().Begin(new WebAPI.Users.MyPage.Get(), 0f);
 
-            AppMain.GetInstance().ChangeScene(
+            if (isNextAreaScene == false) AppMain.GetInstance().ChangeScene(
                 AppMain.Scene.QuestSelect, TransitionData.BATTLE_SCENE_OUT,
                 TransitionData.WORLD_MAP_IN, AppMain.SceneOption.Destroy, true, true, null
             );
