@@ -734,10 +734,9 @@ public class MedalDetailMain : MonoBehaviour
                                 string str_x = skillArea[bigX][litleY].Substring(0, 1);
                                 string str_y = skillArea[bigX][litleY].Substring(1, 1);
 
-                                // The side test adds the origin row a second time, so it is not
-                                // just bigX < 3. Example: origin row 2 and bigX 1 gives 3, which
-                                // picks Side1.
-                                if (bigX + int.Parse(origin_x_str) < 3)
+                                // skillArea rows 0-2 are the own side (Side0), rows 3-5 the
+                                // enemy's (Side1).
+                                if (bigX < 3)
                                 {
 									sideInt = 0;
                                	}
