@@ -71,9 +71,10 @@ public class WorldMapLine : MonoBehaviour {
 	private void DrawLine(int pointCount)
 	{
 		// 必要な黄色い○の個数から分けていき1個あたりの進む幅と高さを求める
-		float widthNum = (float)this.width / (float)pointCount;
+		// (with no gap, under one sprite width, the one dot stands at From)
+		float widthNum = (float)this.width / (float)Mathf.Max(pointCount, 1);
 		
-		float hightNum = (float)this.hight / (float)pointCount;
+		float hightNum = (float)this.hight / (float)Mathf.Max(pointCount, 1);
 		
 		// X値から Y値 を足していき等間隔にする
 		for(int i = 0 ; i <= pointCount; i++)
