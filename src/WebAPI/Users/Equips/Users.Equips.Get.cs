@@ -21,9 +21,6 @@ namespace WebAPI.Users.Equips
 				appData.userEquips.Clear ();
 				for (int i=0; i<equipsList.Count; i++) {
 					var dic = (Dictionary<string, object>)equipsList [i];
-					// Every equip's main medal is replaced with the medal stored under key 1 in
-					// userMedals, which must exist.
-					dic ["main_medal_id"] = appData.userMedals [1].id;
 					UserEquipData userQuestEquip = new UserEquipData (dic);
 					appData.userEquips.Add (userQuestEquip);
 				}
