@@ -186,7 +186,7 @@ public class CutIn : MonoBehaviour
 			// チュートリアル用に別の処理を使ってる
 			if (manager.isTutoFlg == true)
 			{
-				string spineName = string.Empty;
+				string spineName = string.Format("Skeletons/{0}", spineChara.masterMonsterData.spineFileName);
 
 				objSpine = Instantiate(Resources.Load(spineName)) as GameObject;
 				objSpine.transform.SetParent(manager.cutInCamera.transform);
