@@ -122,6 +122,18 @@ public class AssetTests
 	}
 
 	[Fact]
+	public void OnePackageFailingAmongGoodOnesFailsTheDownload()
+	{
+		// the first package's first bundle fails all of its tries; the other two packages download
+		using (Game g = new Game(-1, null, ".unity3d:500:3").Boot()) {
+			g.WaitFor<AssetDownload>();
+			Assert.True(g.RunUntil(() => g.Screen.Contains("window: windowError") || PlayerPrefs.GetInt("assetDownloadRemainCount", -1) == 0, 1500), g.Log);
+			Assert.Contains("window: windowError", g.Screen);
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void AssetResetWipesTheCacheAndDownloadsEverythingAgain()
 	{
 		using (Game g = BootTestsRoutes.WithCurrentAssets(99).Boot()) {

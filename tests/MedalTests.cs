@@ -117,6 +117,18 @@ public class MedalTests
 			.Single(t => t.gameObject.activeSelf && t.Find("SkillName") != null && t.Find("SkillName").GetComponent<UILabel>().text == skillName);
 	}
 
+	/// A self-based skill whose range row is the caster's own (origin row 2, offset row 0) is painted on the own side.
+	[Fact]
+	public void MedalSkillRangeOfASelfBasedSkillLiesOnTheOwnSide()
+	{
+		using (Game g = WorldMapTestsPath.ToMapWithPlayer("{\"id\":1,\"type\":1,\"base_x\":1,\"base_y\":1,\"offsets\":[[1,1],[1,0],[1,-1],[2,1],[2,0],[2,-1],[3,1],[3,0],[3,-1]]}",
+			"{\"id\":1,\"type\":0,\"base_x\":1,\"base_y\":1,\"offsets\":[[0,1]]}", "masters.json")) {
+			Transform page = SkillPage(OpenDetail(g, 2), "ポイズン");
+			Assert.Equal("skill_area_bg_n", WorldMapTestsPath.Child(page, "Cells/Side0/2/10/Sprite")?.GetComponent<UISprite>().spriteName);
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
 	[Fact]
 	public void MedalDetailsShowTheMedalAndItsStatusTab()
 	{

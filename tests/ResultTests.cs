@@ -139,10 +139,14 @@ public class ResultTests
 			g.Do("key Escape");
 			g.Frames(2);
 			Assert.False(Field<CommonWindow>(r, "windowItem").isOpen);
+			UserMedalData owned = AppData.GetInstance().userMedals[2];
 			for (int i = 0; i < 4 && State(r) != "Unite"; i++) Next(g, 90);
 			Assert.Equal("Unite", State(r));
 			AutoUniteWindow w = Game.Find<AutoUniteWindow>();
 			Assert.Equal(2L, Field<UserMedalData>(w, "targetUserMedal").id);
+			// the gains go onto the player's own mermaid, not onto the reply's copy of it
+			Assert.Same(owned, Field<UserMedalData>(w, "targetUserMedal"));
+			Assert.Equal(2, owned.uniteCount);
 			string s = g.Screen;
 			Assert.Contains("statusBase/Name: Unite数\nlabel Main/Result/windowAutoUnite/statusRoot/statusBase/CurrentValue: 2\n", s);
 			Assert.Contains("statusBase/Name: 体力\nlabel Main/Result/windowAutoUnite/statusRoot/statusBase/CurrentValue: 145\nlabel Main/Result/windowAutoUnite/statusRoot/statusBase/AddValue: [ffffff]([ffdd00]+5[ffffff])", s);
@@ -167,6 +171,7 @@ public class ResultTests
 			Assert.Equal(15, PlayerPrefs.GetInt("prologueState", -1));
 			g.WaitFor<AssetDownload>();
 			Assert.Equal(AppMain.Scene.WorldMap, AppData.GetInstance().assetDownloadNextScene);
+			Assert.DoesNotContain(StandIn.LogLines, l => l.Contains("ChangeScene(QuestSelect)"));	// no quest list asked for as well
 			Assert.True(g.RunUntil(() => g.Requested("GET /api/users/user-1/mypages") && !WebAPIProcess.GetInstance().IsBusy()), g.Log);
 			Assert.Empty(StandIn.Exceptions);
 		}

@@ -48,15 +48,15 @@ public static class WorldMapTestsPath
 		return g;
 	}
 
-	/// The server's data with the player's file changed in one place (a data folder as the server's --data takes it;
-	/// the server reads it when it starts, so it goes once the game is made).
-	public static Game ToMapWithPlayer(string from, string to)
+	/// The server's data with the player's file (or another of its files) changed in one place (a data folder as the
+	/// server's --data takes it; the server reads it when it starts, so it goes once the game is made).
+	public static Game ToMapWithPlayer(string from, string to, string file = "player.json")
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "game-test-server-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
-		string player = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "player.json"));
+		string player = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", file));
 		Assert.Contains(from, player);
-		File.WriteAllText(Path.Combine(dir, "player.json"), player.Replace(from, to));
+		File.WriteAllText(Path.Combine(dir, file), player.Replace(from, to));
 		try { return ToMap(dir); } finally { Directory.Delete(dir, true); }
 	}
 
@@ -129,6 +129,18 @@ public class WorldMapTests
 			Assert.Equal(150f, dots[1].localPosition.x, 2);
 			Assert.Equal(-200f, dots[4].localPosition.x, 2);
 			Assert.Equal(100f, dots[4].localPosition.y, 2);
+			Assert.Empty(StandIn.Exceptions);
+		}
+	}
+
+	/// Area 2 moved within one dot of area 1: its route line is one dot, standing at area 2.
+	[Fact]
+	public void RouteLineShorterThanADotDrawsItsOneDotAtTheArea()
+	{
+		using (Game g = WorldMapTestsPath.ToMapWithPlayer("\"x\":150,\"y\":-50,", "\"x\":-150,\"y\":100,", "world.json")) {
+			Transform[] dots = UnityEngine.Object.FindObjectsOfType<WorldMapLine>().SelectMany(l => Enumerable.Range(0, l.transform.childCount).Select(i => l.transform.GetChild(i))).ToArray();
+			Assert.Contains(dots, d => d.localPosition.x == -150f && d.localPosition.y == 100f);
+			Assert.All(dots, d => Assert.False(float.IsNaN(d.localPosition.x) || float.IsNaN(d.localPosition.y)));
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
