@@ -348,7 +348,8 @@ public class PresentWindow : MonoBehaviour
         AppMain.GetInstance().EnableEscape();
 
         LinkedList<UniteData> uniteList = new LinkedList<UniteData>();
-        uniteList.AddLast(new UniteData());
+        // The window takes a unite data in step with each medal.
+        foreach (UserMedalData medal in this.receivedMedals) uniteList.AddLast(new UniteData());
         this.uniteWindow.Show(this.receivedMedals, this.windowMain, uniteList);
     }
 }

@@ -117,10 +117,11 @@ public class ShopTests
 		}
 	}
 
+	/// The box with the gold present made a second medal present (the hound, which the player owns).
 	[Fact]
 	public void PresentIsReceivedOnceAndShowsItsExpiry()
 	{
-		using (Game g = WorldMapTestsPath.ToMap()) {
+		using (Game g = WorldMapTestsPath.ToMapWithPlayer("\"type\":3,\"amount\":1000,\"medal_id\":0,", "\"type\":1,\"amount\":1,\"medal_id\":1,")) {
 			AppData app = AppData.GetInstance();
 			CloseNotices(g).Do("tap MyMenu.OnClickPresent");
 			PresentWindow w = g.WaitFor<PresentWindow>();
@@ -146,6 +147,15 @@ public class ShopTests
 			g.Do("tap PresentWindow.OnClickAllCollect");
 			Idle(g);
 			Assert.True(w.noneText.gameObject.activeSelf);
+			// both medals' unites shown one after the other, then the window closes
+			g.Do("tap PresentWindow.OnClickMessageOK");
+			AutoUniteWindow unite = g.WaitFor<AutoUniteWindow>();
+			g.Do("tap AutoUniteWindow.OnClickNext");
+			g.Frames(5);
+			Assert.True(unite.gameObject.activeSelf);
+			g.Do("tap AutoUniteWindow.OnClickNext");
+			g.Frames(5);
+			Assert.False(unite.gameObject.activeSelf);
 			Assert.Empty(StandIn.Exceptions);
 		}
 	}
