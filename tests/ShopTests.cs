@@ -117,7 +117,7 @@ public class ShopTests
 		}
 	}
 
-	/// The box with the gold present made a second medal present (the hound, which the player owns).
+	/// The box's gold present is replaced by a second medal present (the hound, which the player owns).
 	[Fact]
 	public void PresentIsReceivedOnceAndShowsItsExpiry()
 	{
